@@ -1,0 +1,6 @@
+/// <summary>
+/// No overrides, so every action comes from inspector names or the defaults.
+/// </summary>
+public class BEActionCtr_en_5100001 : BEActionCtrl
+{
+}

@@ -1,0 +1,37 @@
+using System;
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// Single-hit variant with the same cut-in-then-wait Act_00 as wp05.
+/// </summary>
+public class BattleSkill_wp07 : BattleSkillBase
+{
+
+	public override IEnumerator SkillInitLoad(Action endCallback)
+	{
+		hitCount = 1;
+		yield return StartCoroutine(base.SkillInitLoad(endCallback));
+	}
+
+	public override void EndSkill()
+	{
+		base.EndSkill();
+	}
+
+	private IEnumerator Act_00()
+	{
+		string animName = PlaySkillAnimation();
+		// The cut-in must finish before the animation speed is set.
+		yield return StartCoroutine(CutIn());
+		ChangeAnimSpeed_Nomal(animName);
+		bool isPlaying = true;
+		do
+		{
+			isPlaying = CheckIsPlayingAnim(animName);
+			if (isPlaying) yield return null;
+		}
+		while (isPlaying);
+		EndSkill();
+	}
+}

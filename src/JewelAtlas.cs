@@ -1,0 +1,35 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+
+/// <summary>
+/// CardAtlas that loads jewel images instead of UI resources.
+/// </summary>
+public class JewelAtlas : CardAtlas
+{
+	// コンストラクタ
+	public JewelAtlas(string name, int width, int height, int padding)
+	{
+		Set(name, width, height, padding);
+	}
+
+	// Textureを読み込む
+	protected override IEnumerator LoadTextures(UIAtlas atlas, List<string> spriteFiles, Dictionary<ulong,Texture2D> textures, List<UISpriteData> sprites)
+	{
+		foreach (string file in spriteFiles)
+		{
+			using (ResourcesLoad resLoad = new ResourcesLoad(file, AssetBundleManager.ResourceType.JEWEL_IMAGE))
+			{
+				yield return resLoad.WaitLoadDone();
+				var tex2D = resLoad.asset as Texture2D;
+				// A repeated code throws here, as Dictionary.Add rejects duplicate keys.
+				textures.Add(resLoad.Code, tex2D);
+					
+				UISpriteData newSprite = new UISpriteData();
+				newSprite.name = Path.GetFileNameWithoutExtension(file);
+				sprites.Add(newSprite);
+			}
+		}
+	}
+}
