@@ -77,7 +77,7 @@ public class Api : SingletonMonoBehaviour<Api> {
 	/// <param name='silent_codes'>
 	/// Silent codes  通信エラーのポップアップを表示しないエラーコード配列
 	/// </param>
-	static public void Request(string api, Hashtable hash, System.Action<object> success, System.Func<IEnumerator> failed, ulong[] silent_codes = null){
+	static public void Request(string api, Hashtable hash, System.Action<object> success = null, System.Func<IEnumerator> failed = null, ulong[] silent_codes = null){
         SingletonMonoBehaviour<Api>.Instance.request( api, hash, success, failed, silent_codes, true, false );
 	}
 

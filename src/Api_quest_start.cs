@@ -16,7 +16,7 @@ public class Api_quest_start : DataBase
 	/// The item list is supplied by the caller. Init, which the base constructor presumably calls,
 	/// does not touch item_list.
 	/// </summary>
-	public Api_quest_start( object obj, List<Data_item> itemList ) : base( obj )
+	public Api_quest_start( object obj, List<Data_item> itemList = null ) : base( obj )
 	{
 		this.item_list = itemList;
 	}

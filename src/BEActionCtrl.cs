@@ -470,7 +470,7 @@ public class BEActionCtrl : BattleActionControl
 			{
 				return true;
 			}
-			else if (activeSkillStatus == Configuration.eSkillStatus.FrontOnly && (int)m_enemy.placement == (int)BattleEnemy.Placement.Front)
+			else if (activeSkillStatus == Configuration.eSkillStatus.FrontOnly && (int)m_enemy.placement == (int)BattleEnemy.ePlacement.Front)
 			{
 				return true;
 			}

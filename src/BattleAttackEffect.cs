@@ -15,6 +15,7 @@ public class BattleAttackEffect : MonoBehaviour
 		AllPlayer,		// プレイヤー全体
 		AllEnemy,		// 敵全体
 		FieldCenter,	// フィールド中央
+		Self = My, SELF = My, Static = FieldCenter,
 	}
 
 	[Serializable]

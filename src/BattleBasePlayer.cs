@@ -38,7 +38,7 @@ public abstract class BattleBasePlayer : BattleChara
 	public ulong user_id { get; protected set; }
 
 	// 前進して攻撃
-    public abstract IEnumerator Forward(List<BattleChara> targetList, float offset, bool isInitPos = false);
+    public abstract IEnumerator Forward(List<BattleChara> targetList, float offset = 0f, bool isInitPos = false);
 
 	// モデルコントローラーに渡すエフェクト用の対象GameObject
 	public virtual List<BattleChara> GetCreateEffectTargetList(BattleAttackEffect.eLocation locationType)

@@ -217,7 +217,7 @@ public class BattleCamera : SingletonMonoBehaviour<BattleCamera>
 	/// <summary>
 	/// カットインするように見るカメラ
 	/// </summary>
-	public void cutin(CutInCameraBase cam, bool force)
+	public void cutin(CutInCameraBase cam, bool force = false)
 	{
 		// 強制フラグがなく、先客がいる場合はもどる
 		if (!force && cutinCamera != null)

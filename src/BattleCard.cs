@@ -212,9 +212,9 @@ public class BattleCard : MonoBehaviour {
 			var ability = SingletonMonoBehaviour<BattlePlayerManager>.Instance.myPlayer.playerAbility;
 			// Each stat is card base plus sub-deck bonus for this slot plus the player ability
 			// bonus for the card's action_cd.
-			_atk = (uint)data_card.atk + sub_deck.GetSubAtk(no) + ability.AppendAtk(data_card.mst.action_cd);
-			_def = (uint)data_card.def + sub_deck.GetSubDef(no) + ability.AppendDef(data_card.mst.action_cd);
-			_hp = (uint)data_card.hp + sub_deck.GetSubHp(no) + ability.AppendHp(data_card.mst.action_cd);
+			_atk = (uint)((uint)data_card.atk + sub_deck.GetSubAtk(no) + ability.AppendAtk(data_card.mst.action_cd));
+			_def = (uint)((uint)data_card.def + sub_deck.GetSubDef(no) + ability.AppendDef(data_card.mst.action_cd));
+			_hp = (uint)((uint)data_card.hp + sub_deck.GetSubHp(no) + ability.AppendHp(data_card.mst.action_cd));
 
 			// Cost is reduced by a fraction, e.g. cost 40 with a 0.25 cut gives 40 - 10 = 30. A
 			// cut above 1 would go negative, and that is floored to 1 rather than 0.

@@ -68,7 +68,8 @@ public abstract class BattleChara : MonoBehaviour
 		SkillActionPreWait,
 		SkillAction,
 		SkillActionEnd,
-		SkillBack
+		SkillBack,
+		Intro
 	}
 	
 
@@ -99,7 +100,7 @@ public abstract class BattleChara : MonoBehaviour
 	/// Must run before SetHP, damage or buff calls, because those use hpGauge and changeInStateMgr
 	/// set here.
 	/// </summary>
-	public void Initialize (UtilGauge utilHpGauge, bool enemy_flag, Transform buffStatusIconParentTrans, Transform deBuffStatusIconParentTrans = null)
+	public void Initialize (UtilGauge utilHpGauge, bool enemy_flag = true, Transform buffStatusIconParentTrans = null, Transform deBuffStatusIconParentTrans = null)
 	{
 		hpGauge			= utilHpGauge;
 		enemyFlag		= enemy_flag;

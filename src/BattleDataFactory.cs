@@ -739,13 +739,13 @@ public class BattleDataFactory : SingletonMonoBehaviour<BattleDataFactory> {
         {
             uiTex.mainTexture = cutinTex;
             //切り抜きするテクスチャ位置の設定
-            float cutinMax = Priratix.Configuration.SKILL_TEXTURE_UVMAX;
+            float cutinMax = Configuration.SKILL_TEXTURE_UVMAX;
             float cutinPos = (float)Global.master<mst_card>()[mstCardId].cutin_position;
             // This works out to (cutinPos / cutinMax) * (1 - UVDIFF). For example, a ratio of 0.5
             // with UVDIFF 0.2 gives texPos 0.4, and then uvRect.y = 1 - 0.2 - 0.4 = 0.4.
-            float texPos = cutinPos / cutinMax - cutinPos / cutinMax * Priratix.Configuration.SKILL_TEXTURE_UVDIFF;
+            float texPos = cutinPos / cutinMax - cutinPos / cutinMax * Configuration.SKILL_TEXTURE_UVDIFF;
             Rect uvRect = uiTex.uvRect;
-            uvRect.y = 1 - Priratix.Configuration.SKILL_TEXTURE_UVDIFF - texPos;
+            uvRect.y = 1 - Configuration.SKILL_TEXTURE_UVDIFF - texPos;
             uiTex.uvRect = uvRect;
         }
 

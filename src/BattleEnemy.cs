@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using ExitGames.Client.Photon;
+using Hashtable = System.Collections.Hashtable;
 
 public class BattleEnemy : BattleChara
 {
@@ -172,6 +173,7 @@ public class BattleEnemy : BattleChara
 		Forward = 0,       // 前方
 		Rear,              // 後方
 		PreForward,        // 前進位置移動中
+		Front = Forward,
 	}
 
 	public enum eTimerMode : int
@@ -2568,7 +2570,7 @@ public class BattleEnemy : BattleChara
 							eleCd = _p.equipCard.attr;
 						}
 
-						if ( Configuration.ATTR_AFFINITY[ attr, 0 ] == eleCd ) {
+						if ( (byte)Configuration.ATTR_AFFINITY[ attr, 0 ] == eleCd ) {
 							newTargets.Add( p );
 						}
 					}

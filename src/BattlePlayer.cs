@@ -5,10 +5,10 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using System.Linq;
-using Tapjoy;
 
 public class BattlePlayer : BattleBasePlayer
 {
+	public enum eWeaponType { SWORD = 1, AX = 2, SPEAR = 3, LANCE = 4, ARC = 5, KITE_SHIELD = 6, HEAVY_SHIELD = 7, STAFF = 8, BULLET = 9, AKUMAJYO = 10, HEAL = 11 }
 	private const int SAVE_WAIT_TIME = 10;
 
     //バイオレーション
@@ -1522,7 +1522,7 @@ public class BattlePlayer : BattleBasePlayer
 		}
 
         bool hitFlag = true;
-        hitFlag = enemy.EnemyDamageHit(this, damage, eqCard.knockback_rate, eqCard.attr);
+        hitFlag = enemy.EnemyDamageHit(this, damage, (uint)eqCard.knockback_rate, eqCard.attr);
 
         //ラッシュシステム加算
         SingletonMonoBehaviour<BattlePlayerManager>.Instance.rushSystem.AddRush(eqCard.GetAddChainPoint(motionCombo));
@@ -2330,7 +2330,7 @@ public class BattlePlayer : BattleBasePlayer
 		bool justCounterFlag = false;
 		
 		//ガード時にジャストかつ、通常攻撃、武器いしゆみはリンゴのみ反撃かつスキル持ちカードならジャスト条件
-		if ( guardJustFlag && !skillDamage && enemy.attack_range == Configuration.eEnemyAttackRange.Near && equipCard.guardian_arts_cd == (byte)Configuration.eGuardianArts.WeaponType ) {
+		if ( guardJustFlag && !skillDamage && enemy.attack_range == Configuration.eAttackRange.Short && equipCard.guardian_arts_cd == (byte)Configuration.eGuardianArts.WeaponType ) {
 			justCounterFlag = true;
 		}
 		

@@ -649,7 +649,7 @@ public class BattleSkillBase : MonoBehaviour
     /// </summary>
     /// <param name="cam"></param>
     /// <param name="force"></param>
-    protected void CameraCutIn(BattleCamera.CutInCameraBase cam, bool force)
+    protected void CameraCutIn(BattleCamera.CutInCameraBase cam, bool force = false)
     {
         // The camera cut-in plays only for the local caster and only when no cooperative join has
         // been counted yet. Skills run by other players, or chained skills, keep the current

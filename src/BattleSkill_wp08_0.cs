@@ -50,7 +50,7 @@ public class BattleSkill_wp08_0 : BattleSkillBase
 	{
 		// Sound id is 23 plus element_cd; element 2 plays 25. Unsigned arithmetic, so element_cd
 		// must keep the id within the sound table.
-		uint se_no = 23 + mstSkill.element_cd;
+		uint se_no = 23u + mstSkill.element_cd;
 		SoundManager.PlaySE(se_no);
 		base.SkillHit();
 	}

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using System.Collections;
 using System.Collections.Generic;
-using FileIO;
+using static FileIO;
 
 public static class Billing
 {

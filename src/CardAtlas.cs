@@ -30,7 +30,7 @@ public class CardAtlas
 	// コンストラクタ
 	public CardAtlas() {}
 
-	public CardAtlas(string name, int width, int height, int padding)
+	public CardAtlas(string name, int width, int height, int padding = 1)
 	{
 		Set(name, width, height, padding);
 	}

@@ -46,6 +46,7 @@ public class Configuration {
 		Follower = 2,
 		Friend = 3,
 	}
+	public enum eGuardianArts { None, WeaponType }
 
     public enum eSkillStatus {
         Disable = 0, AllRange = 1, FrontOnly = 2, RearOnly = 3,
@@ -67,6 +68,7 @@ public class Configuration {
         Long,
         Boss_one,
         Boss_two,
+        Middle,
     }
 
     public enum eFluctuationType {     // 攻防時の揺らぎに使用 Normal = 通常, One = 1, Min = 下限値 Max = 上限値

@@ -53,7 +53,7 @@ public class Fade : SingletonMonoBehaviour<Fade>
 	//
 	// フェードアウトを実行
 	//
-	public static void Out( float time, Color color )
+	public static void Out( float time = 0.5f, Color color = default(Color) )
 	{
 		InitFade( 1f, time, color, false );
 	}

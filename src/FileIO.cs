@@ -455,4 +455,39 @@ static public class FileIO
 		void	Write(string format, object arg0, object arg1, object arg2);
 		void	Close();
 	}
+	/// <summary>
+	/// Text file reader used by ResourcesManager (Json, Txt). ReadLineAsync reads the whole file and
+	/// hands a reader over its text to the callback before returning, so a caller that polls a flag
+	/// set in the callback never waits. The path may come URI-escaped (ResourcesManager escapes it).
+	/// A missing or unreadable file gives an empty text.
+	/// </summary>
+	public class FileReader
+	{
+		private string mPath;
+		private System.Text.Encoding mEncoding;
+
+		public FileReader( string path, System.Text.Encoding encoding )
+		{
+			mPath = path;
+			mEncoding = encoding != null ? encoding : System.Text.Encoding.UTF8;
+		}
+
+		public void ReadLineAsync( Action<IFileReader> done )
+		{
+			string path = mPath;
+			if ( !File.Exists( path ) ) {
+				path = Uri.UnescapeDataString( path );
+			}
+			string text = string.Empty;
+			try {
+				text = File.ReadAllText( path, mEncoding );
+			}
+			catch( Exception e ) {
+				errorMsg( "FileReader", path, e );
+			}
+			if ( done != null ) {
+				done( new FileStreamReader( new MemoryStream( System.Text.Encoding.UTF8.GetBytes( text ) ) ) );
+			}
+		}
+	}
 }

@@ -368,7 +368,7 @@ public class GuardianDetailStatus : MonoBehaviour
         SetExpGauge();
     }
 
-    public void Setup(Data_card _card, eGuardianDetailPattern _ePattren, bool _isEvolution)
+    public void Setup(Data_card _card, eGuardianDetailPattern _ePattren, bool _isEvolution = false)
     {
         // Evolution preview shows the evolved master card at level 1, carrying over the current
         // jewel and limit break count.

@@ -24,9 +24,9 @@ public class GuardiansUtil
 		// Column 0 of ATTR_AFFINITY holds the attribute this one is strong against and column 1
 		// the one it is weak against; both rows are indexed by the raw attacker value, so it must
 		// lie within the table's first dimension.
-		if (Configuration.ATTR_AFFINITY [attackAttr, 0] == defenceAttr) {
+		if ((byte)Configuration.ATTR_AFFINITY [attackAttr, 0] == defenceAttr) {
 			type = Configuration.eAttrAffinityType.Weakness;
-		} else if (Configuration.ATTR_AFFINITY [attackAttr, 1] == defenceAttr) {
+		} else if ((byte)Configuration.ATTR_AFFINITY [attackAttr, 1] == defenceAttr) {
 			type = Configuration.eAttrAffinityType.Tolerance;
 		}
 		return type;

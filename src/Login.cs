@@ -21,7 +21,7 @@ public class Login : MonoBehaviour
             SingletonMonoBehaviour<LocalPushManager>.Instance.SetLocalPushLunchTime();
             SingletonMonoBehaviour<LocalPushManager>.Instance.SetLocalPushComeBack();
 
-            Global.user.Load(init: false);
+            Global.user.Load(false);
 
             Hashtable req = new Hashtable();
             req["usr_user_id"] = Global.user.id;

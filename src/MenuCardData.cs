@@ -643,8 +643,8 @@ public class MenuCardData : MenuListItem
         eSortType _eType,
         UIAtlas _cardAtlas,
         string _textureName,
-        Action<MenuCardData> _tapCallback,
-        Action<MenuCardData> _pressCallback,
+        Action<MenuCardData> _tapCallback = null,
+        Action<MenuCardData> _pressCallback = null,
         bool _isEvolution = false)
     {
         isTap = true;
@@ -893,8 +893,8 @@ public class MenuCardData : MenuListItem
                         eSortType _eType,
                         UIAtlas _cardAtlas,
                         string _textureName,
-                        Action<MenuCardData> _tapCallback,
-                        Action<MenuCardData> _pressCallback,
+                        Action<MenuCardData> _tapCallback = null,
+                        Action<MenuCardData> _pressCallback = null,
                         bool _isEvolution = false)
     {
 
@@ -1020,7 +1020,7 @@ public class MenuCardData : MenuListItem
     /// ソートタイプに応じてステータスラベルに表示する内容を変える
     /// </summary>
     /// <param name="_eType">ソートのタイプ</param>
-    public void SetStatusData(eSortType _eType, bool _isEvolution)
+    public void SetStatusData(eSortType _eType, bool _isEvolution = false)
     {
         if (mstCard == null)
         {

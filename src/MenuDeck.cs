@@ -292,7 +292,7 @@ public class MenuDeck : MenuListItem{
 		// in step; a pattern whose value is zero gives -1 and falls back to Quest on the next
 		// line.
 		eCostCalcType calcType = (eCostCalcType)((int)_pattern - 1);
-		calcType = (int)calcType < 0 ? eCostCalcType.Quest : calcType;
+		calcType = (int)calcType < 0 ? eCostCalcType.Single : calcType;
 
 		uint currentCost = deckList.CalculateCost(calcType);
 		// The NGUI colour tags show the current cost in red once it is over the deck limit, e.g.
@@ -649,7 +649,7 @@ public class MenuDeck : MenuListItem{
 
 					Data_card card = mDeck.sub[idx][n];
 					string fileName = funcGetFileName(card);
-					subCardList[n].Init(card, eSortType.rare, atlasMgr.cardAtlas.GetAtlas(fileName), fileName
+					subCardList[n].Init(card, eSortType.Rarity, atlasMgr.cardAtlas.GetAtlas(fileName), fileName
 						, null, (obj) =>
 						{
 							Hashtable args = new Hashtable();

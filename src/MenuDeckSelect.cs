@@ -499,7 +499,7 @@ public class MenuDeckSelect : MonoBehaviour
 		
 		// The handler is added only here, so ResetDeck does not register it a second time.
 		if(null != scroll.centerOnChild) {
-			scroll.centerOnChild.onCenter += OnCenter;
+			scroll.centerOnChild.onCenter += (go) => OnCenter(go);
 		}
 		
 		//最初の選択したデッキをセンターに

@@ -202,7 +202,7 @@ public class MenuFriendList : MenuBehaviour
     private void InitFollowList()
     {
         // Falls back to the global top and bottom anchors when this menu has none of its own.
-        menuList.Initialize(this, top != null ? top : menuRoot.global.pointTop1, bottom != null ? bottom : menuRoot.global.pointBottom1, itemObj, friendList.Count, UpdateListItemCallback, menuRoot.global.pointTop2, menuRoot.global.pointBottom2, isScroll: true);
+        menuList.Initialize(this, top != null ? top : menuRoot.global.pointTop1, bottom != null ? bottom : menuRoot.global.pointBottom1, itemObj, friendList.Count, UpdateListItemCallback, menuRoot.global.pointTop2, menuRoot.global.pointBottom2);
     }
     
     // Update is called once per frame
@@ -490,7 +490,7 @@ public class MenuFriendList : MenuBehaviour
                                 // In the follow list an unfollowed player is removed; the indices
                                 // after it shift, so the remaining items are renumbered.
                                 friendList.RemoveAt(friendItem.listIndex);
-                                menuList.RemoveListItem(this, friendItem.listIndex, (item, cnt) => item.SetIndex(cnt));
+                                menuList.RemoveListItem<MenuFriendListItem>(this, friendItem.listIndex, (item, cnt) => item.SetIndex(cnt));
                             }
                             else
                             {

@@ -1219,8 +1219,8 @@ public class MenuGachaList : MenuBehaviour
         _gachaList.Sort(
             delegate(Data_gacha x, Data_gacha y)
             {
-                int reset_x = x.sort_no;
-                int reset_y = y.sort_no;
+                int reset_x = (int)x.sort_no;
+                int reset_y = (int)y.sort_no;
 
                 // Compares y with x, so offers are ordered by descending sort_no.
                 return Comparer<int>.Default.Compare(reset_y, reset_x);

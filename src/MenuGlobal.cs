@@ -850,7 +850,7 @@ public class MenuGlobal : MenuBehaviour {
 	/// サブを設定する
 	/// </summary>
 	/// <param name="_subNo"></param>
-	public void DrawSubNo( string _subNo ,bool _active)
+	public void DrawSubNo( string _subNo ,bool _active = false)
 	{
 		// btnNum 0 shows "Leader", otherwise Main plus btnNum+1, e.g. 1 gives "Main2".
 		string mainNum = MenuGuardianSubConfirmation.btnNum == 0 ? "Leader " : "Main" + (MenuGuardianSubConfirmation.btnNum + 1) ;
@@ -890,7 +890,7 @@ public class MenuGlobal : MenuBehaviour {
 		}
 	}
 
-	public void DrawCustomButton(bool _isActive,string _isTitle,string _isContest){
+	public void DrawCustomButton(bool _isActive,string _isTitle = "",string _isContest = ""){
 		cardCountBG.gameObject.SetActive(_isActive);
 		if(_isActive){
 			cardCountLabel.text	= _isContest;

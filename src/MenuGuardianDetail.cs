@@ -1048,6 +1048,7 @@ public class MenuGuardianDetail : MonoBehaviour
         PictorialBook,          //図鑑詳細
         Return,                 //Returnボタン
         Other_User,             //他プレイヤー詳細
+        Edit = Detail,
     }
 
 }

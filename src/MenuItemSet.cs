@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
-using FileIO;
+using static FileIO;
 using Priratix;
 
 /// <summary>

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Hashtable = System.Collections.Hashtable;
 
-using FileIO;
+using static FileIO;
 
 /// <summary>
 /// メニュー マルチ 募集部屋

@@ -176,7 +176,7 @@ public class MenuPresentDetail : Popup
 			messageText.enabled		= false;
 		}
 		// A present with no reward code shows no thumbnail and its counts are left unchanged.
-		if(_present != null && _present.present_cd != (uint)ePresentCD.NONE)
+		if(_present != null && _present.present_cd != (uint)ePresentCD.None)
 		{
 			thumbnailGroup.SetActive(true);		//取得物アリ!
 			var itemName = GetItemName((ePresentCD)_present.present_cd, _present.present_id);

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
-using FileIO;
+using static FileIO;
 /// <summary>
 /// Results screen after a quest. ChangeMenu steps through points, cards, items, materials, first
 /// reward and follow offers in order, skipping any page with nothing to show, then returns to the

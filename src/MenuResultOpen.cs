@@ -74,6 +74,7 @@ public class MenuResultOpen : MonoBehaviour
 		NormalGacha,
 		// 11連(10+1)ガチャ
 		ElevenContinuityGacha,
+		SUMMON_NORMAL = NormalGacha, SUMMON_PREMIUM = ElevenContinuityGacha,
 		// クエストによるカードの獲得
 		QuestGet,
 		Max,
@@ -240,9 +241,9 @@ public class MenuResultOpen : MonoBehaviour
 		// data and must not be empty.
 		yield return StartCoroutine(CreateAtlas(itemList[0]));
 
-		menulist.Initialize(menubehavior: menu, topTransform: listTop, bottomTransform: listBottom,
-				    setItem: itemObj, setCount: (itemList == null ? 0 : itemList.Count),
-				    setDelegate: (item, cnt) => {
+		menulist.Initialize(menu, listTop, listBottom,
+				    itemObj, (itemList == null ? 0 : itemList.Count),
+				    (item, cnt) => {
 			
 				mItemList.Add(item as MenuListItem);
 

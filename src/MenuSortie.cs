@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System;
-using FileIO;
+using static FileIO;
 
 /// <summary>
 /// Sortie screen for one quest step: shows the AP cost and deck cost state, sends quest/start, then
@@ -121,7 +121,7 @@ public class MenuSortie : MenuBehaviour
 			}
 			
 			// deck_no is 1-based and the selector index is 0-based, so deck 1 is index 0.
-			deckSelect.Initialize(list, OnDeckSelect, (uint)menuRoot.global.mypage.user_data.deck_no-1, End, MenuDeckSelect.DeckDrawPattern.Single, menuRoot.global.mypage.user_data.max_cost
+			deckSelect.Initialize(list, OnDeckSelect, (uint)menuRoot.global.mypage.user_data.deck_no-1, End, DeckDrawPattern.Single, menuRoot.global.mypage.user_data.max_cost
 				, (_isDetailcall)=> {
 					isDetailcall =_isDetailcall;
 				});

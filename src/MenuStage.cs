@@ -4,6 +4,7 @@ using System.IO;
 using System.Collections.Generic;
 using System.Linq;
 using ExitGames.Client.Photon;
+using Hashtable = System.Collections.Hashtable;
 using System;
 
 /// <summary>

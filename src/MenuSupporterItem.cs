@@ -128,7 +128,7 @@ public class MenuSupporterItem : MenuListItem
                 SingletonMonoBehaviour<MenuUIRoot>.Instance.global.LockGlobalTypeExcepting(MenuGlobal.eGlobalButton.Back);
             }
         };
-        cardData.Init(data.card_data, eSortType.Level, catras: catras, texName: cardName, onClick: null, onLongPress: onDetail, elementVisible: false);
+        cardData.Init(data.card_data, eSortType.Level, catras, cardName, null, onDetail);
         cardData.keySpriteEnable(false);
 
 		// A jewel id of 0 means no jewel is set, so the jewel sprite and label are hidden.

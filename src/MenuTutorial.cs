@@ -649,7 +649,7 @@ public class MenuTutorial : SingletonMonoBehaviour<MenuTutorial> {
 		StartButton.SetActive(false);
 		StartButton.SetActive(true);
 	}
-	public void QuestStartClick(GameObject button, bool active) {
+	public void QuestStartClick(GameObject button, bool active = false) {
 		button.GetComponent<BoxCollider2D>().enabled = active;
 	}
 
@@ -711,7 +711,7 @@ public class MenuTutorial : SingletonMonoBehaviour<MenuTutorial> {
 	/// Entry for the one-time tutorials for later features. Each handler checks its own progress
 	/// flag, so calling again after completion does nothing.
 	/// </summary>
-	static public void secondTutoRun(TutorialManager.eDegreeOfProgressSecond prog, object[] obj) {
+	static public void secondTutoRun(TutorialManager.eDegreeOfProgressSecond prog, params object[] obj) {
 		if (!TutorialManager.isInstance) {
 			return;
 		}
@@ -901,7 +901,7 @@ public class MenuTutorial : SingletonMonoBehaviour<MenuTutorial> {
 				case 7:
 					panel4 = SetPanel(obj[4] as GameObject, frontDepth);
 					MarkerMove(menuRoot.global.transform, new Vector3( -90f, 60f, 0f ), TutorialMarker.eDirection.Down, false, true);
-					inductionMarker.StartTouch(TutorialMarker.eDirection.Down, textActive: false);
+					inductionMarker.StartTouch(TutorialMarker.eDirection.Down, touchTextActive: false);
 				break;
 				case 8:
 					Destroy(panel4);
@@ -1200,7 +1200,7 @@ public class MenuTutorial : SingletonMonoBehaviour<MenuTutorial> {
 			yield return tutoMng.StartCoroutine(tutoMng.DispPopUpMessageWindow(GetText("Tuto_Menu2_ItemSet_Title"), stringArray, TutorialManager.eWindowPosType.Bottom, true));
 		}
 		MarkerMove(menuRoot.global.transform, new Vector3( 200f, 0f, 0f ), TutorialMarker.eDirection.Down, true, false);
-		inductionMarker.StartTouch(TutorialMarker.eDirection.Down, textActive: true, move: false);
+		inductionMarker.StartTouch(TutorialMarker.eDirection.Down, touchTextActive: true, effect: false);
 		// Depth 99 is set after StartTouch and replaces the marker's frontDepth + 11.
 		SetPanel(InductionMarker.gameObject, 99);
 	}
@@ -1403,7 +1403,7 @@ public class MenuTutorial : SingletonMonoBehaviour<MenuTutorial> {
 	/// Runs only while OrganizationTuto is waiting. In the end it raises obj[2] and adds a one-time
 	/// click handler that hides the guides.
 	/// </summary>
-	public void OrganizationTuto2(object[] obj) {
+	public void OrganizationTuto2(params object[] obj) {
 		if (!isOrganization) {
 			return;
 		}

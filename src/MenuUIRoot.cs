@@ -171,7 +171,7 @@ public class MenuUIRoot : SingletonMonoBehaviour<MenuUIRoot>
     /// メニューシーンを読み込み完了後にオブジェクトメニューを表示する
     /// </summary>
     /// <param name="menuScene">Menu scene.</param>
-    public void LoadMenu(string menuScene, Hashtable data)
+    public void LoadMenu(string menuScene, Hashtable data = null)
     {
         Lock();
 

@@ -42,7 +42,7 @@ public class MenuUrawaza : MenuBehaviour
         Max
     }
 
-	private System.Collections.Generic.List<Repository.Data_urawaza>[] urawazaList;
+	private System.Collections.Generic.List<Data_urawaza>[] urawazaList;
 
     bool firstFlag;
     #endregion
@@ -101,7 +101,7 @@ public class MenuUrawaza : MenuBehaviour
 		}
 
 		// リストデータ作成
-		urawazaList = new System.Collections.Generic.List<Repository.Data_urawaza>[(int)eKind.Max];
+		urawazaList = new System.Collections.Generic.List<Data_urawaza>[(int)eKind.Max];
 
 		System.Collections.Hashtable playerDataHash	= new System.Collections.Hashtable();
 		playerDataHash["usr_user_id"] = Global.user.id;
@@ -110,7 +110,7 @@ public class MenuUrawaza : MenuBehaviour
 		// list, so indexing after this callback never meets a null slot.
 		Api.Request("urawaza/urawazaList", playerDataHash, (result) => {
             var db = new DataBase(result);
-            var list = db.CreateList<Repository.Data_urawaza>("urawaza_list");
+            var list = db.CreateList<Data_urawaza>("urawaza_list");
 
             urawazaList[(int)eKind.Image] = list.Where(u => u.download_cd == (uint)eKind.Image).ToList();
             urawazaList[(int)eKind.Text] = list.Where(u => u.download_cd == (uint)eKind.Text).ToList();

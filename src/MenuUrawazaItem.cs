@@ -19,9 +19,9 @@ public class MenuUrawazaItem : MenuListItem
 	[UnityEngine.SerializeField]
 	UISprite m_icon;
 
-    Repository.Data_urawaza m_data;
+    Data_urawaza m_data;
 
-	Action<Repository.Data_urawaza> m_callback;
+	Action<Data_urawaza> m_callback;
 
     bool m_isFirst;
 
@@ -40,7 +40,7 @@ public class MenuUrawazaItem : MenuListItem
         SetNewObj();
     }
 
-	public void Initialize(Repository.Data_urawaza _data, Action<Repository.Data_urawaza> _call = null)
+	public void Initialize(Data_urawaza _data, Action<Data_urawaza> _call = null)
 	{
 		m_callback = _call;
 		

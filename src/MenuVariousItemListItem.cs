@@ -1,4 +1,4 @@
-using UI;
+using static UI;
 using U = UtilMenu;
 
 /// <summary>
@@ -19,7 +19,7 @@ public class MenuVariousItemListItem : MenuListItem
 
     UnityEngine.Transform parent;
 
-    public Repository.Data_item data;
+    public Data_item data;
 
 	UIAtlas atlas;
 
@@ -66,7 +66,7 @@ public class MenuVariousItemListItem : MenuListItem
 	/// <summary>
 	/// With null data the row shows an empty box sprite, no name and a count of x0.
 	/// </summary>
-	public void Initialize(UIAtlas _atlas, UnityEngine.Transform _parent, Repository.Data_item _data)
+	public void Initialize(UIAtlas _atlas, UnityEngine.Transform _parent, Data_item _data)
     {
         parent = _parent;
         data = _data;

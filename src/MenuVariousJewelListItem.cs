@@ -1,6 +1,6 @@
 using UnityEngine;
 using DataContext;
-using UI;
+using static UI;
 using U = UtilMenu;
 
 /// <summary>
@@ -42,7 +42,7 @@ public class MenuVariousJewelListItem : MenuListItem
 	MenuWarehouseJewel parent;
 	MenuWarehouseJewelSell parentSell;
 
-	public Repository.Data_jewel data;
+	public Data_jewel data;
 
 	bool isList;				//持ち物かどうかのフラグ
 	bool isSelected;			//売り場の選択チェック
@@ -73,7 +73,7 @@ public class MenuVariousJewelListItem : MenuListItem
     /// <summary>
     /// In list mode data must not be null, because isEquiped is read from it.
     /// </summary>
-    public void Initialize(int _index, UIAtlas _atlas, MenuWarehouseJewel _parent, Repository.Data_jewel _data, bool _isList)
+    public void Initialize(int _index, UIAtlas _atlas, MenuWarehouseJewel _parent, Data_jewel _data, bool _isList = false)
     {
 		index = _index;
         parent = _parent;
@@ -127,7 +127,7 @@ public class MenuVariousJewelListItem : MenuListItem
 	/// <summary>
 	/// Same as Initialize but for the sell screen; parentSell is what OnClickSelected uses.
 	/// </summary>
-	public void InitializeSell(int _index, UIAtlas _atlas, MenuWarehouseJewelSell _parent, Repository.Data_jewel _data, bool _isList)
+	public void InitializeSell(int _index, UIAtlas _atlas, MenuWarehouseJewelSell _parent, Data_jewel _data, bool _isList)
 	{
 		index = _index;
 		parentSell = _parent;

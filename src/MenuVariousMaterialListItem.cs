@@ -1,5 +1,5 @@
 using UnityEngine;
-using UI;
+using static UI;
 using U = UtilMenu;
 
 /// <summary>
@@ -24,7 +24,7 @@ public class MenuVariousMaterialListItem : MenuListItem
 
 
 	//データ保持用
-	public Repository.Data_material data;
+	public Data_material data;
 
     #endregion
 
@@ -43,7 +43,7 @@ public class MenuVariousMaterialListItem : MenuListItem
 	#endregion
 
 	#region method
-	public void Initialize(UIAtlas _atlas, MenuWarehouseMaterial _parent, Repository.Data_material _data)
+	public void Initialize(UIAtlas _atlas, MenuWarehouseMaterial _parent, Data_material _data)
     {
         data = _data;
 

@@ -19,7 +19,7 @@ public class MenuWorldItem : MenuListItem {
 	MenuWorld mWorld;
 
 	//リソース
-	Repository.Data_world mData;
+	Data_world mData;
 
 	float time;
 
@@ -31,7 +31,7 @@ public class MenuWorldItem : MenuListItem {
 		newSpr = newObj.GetComponent<UISprite>();
 	}
 
-	public void Initialize(MenuWorld world,Repository.Data_world data)
+	public void Initialize(MenuWorld world,Data_world data)
 	{
 		mWorld = world;
 		mData = data;

@@ -23,7 +23,7 @@ public class PlayerSpineControl : MonoBehaviour {
     /// Init the specified _isCollderEnable.
     /// </summary>
     /// <param name="_isCollderEnable">If set to <c>true</c> is collder enable.</param>
-	public void Init(bool _isCollderEnable)
+	public void Init(bool _isCollderEnable = true)
 	{
 		Init(_isCollderEnable, "Idle_normal");
 	}

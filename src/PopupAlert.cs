@@ -7,6 +7,7 @@ using UnityEngine;
 /// </summary>
 public class PopupAlert : Popup
 {
+	public enum eButton { Ok = 1, Ng = 2 }
 	/// <summary>
 	/// Only the label text is carried; the button index comes from its position in the argument
 	/// list.
@@ -75,7 +76,7 @@ public class PopupAlert : Popup
 	}
 
 	/// <summary> OKボタンのポップアップを生成 </summary>
-	public static PopupAlert CreateOk( string _title, string msg, Action<int> callback )
+	public static PopupAlert CreateOk( string _title, string msg, Action<int> callback = null )
 	{
 		return CreateOk( _title, msg, callback, UtilText.GetText( "PopUp_Ok" ,"OK") );
 	}

@@ -59,7 +59,7 @@ public class PopupBuyHistory : Popup
 	/// The callback is accepted but never stored or called, so the caller gets no notice of the
 	/// close.
 	/// </summary>
-	public static PopupBuyHistory Create(uint free,uint charge,Action<int> callback)
+	public static PopupBuyHistory Create(uint free,uint charge,Action<int> callback = null)
 	{
 		if(null == sRoot)
 		{

@@ -26,6 +26,45 @@ public class ResourceObj
 		// key
 		m_FileName = fileName;
 	}
+
+	// Resource given by create / SetResource to an object made with the parameterless
+	// constructor (ResourcesManager.load). The subclasses keep their own.
+	private object mCreated;
+
+	public ResourceObj()
+	{
+	}
+
+	/// <summary>
+	/// Text types (Json, Txt) take the text itself and hold it at once (ResourcesManager calls
+	/// this without running the enumerator); other types load path from Resources (the art is
+	/// missing, so this gives the placeholder or null).
+	/// </summary>
+	public System.Collections.IEnumerator create(string pathOrText, eResFileType type)
+	{
+		if (type == eResFileType.Json || type == eResFileType.Txt) {
+			mCreated = pathOrText;
+		}
+		else if (type == eResFileType.Png || type == eResFileType.Jpg) {
+			mCreated = Resources.Load(pathOrText, typeof(Texture2D));
+		}
+		else {
+			mCreated = Resources.Load(pathOrText);
+		}
+		return new object[0].GetEnumerator();
+	}
+
+	public System.Collections.IEnumerator create(Object obj, eResFileType type)
+	{
+		SetResource(obj, type);
+		return new object[0].GetEnumerator();
+	}
+
+	public void SetResource(Object obj, eResFileType type)
+	{
+		mCreated = (obj != null) ? obj : null;
+	}
+
 	//--------------------------------------------------------------
 	//　プロパティ
 	//--------------------------------------------------------------
@@ -80,7 +119,7 @@ public class ResourceObj
 	 */
 	public virtual object GetRes( int nIdx = 0 ){
 		// The base class holds no resource, so it returns null and IsError is true.
-		return null;
+		return nIdx == 0 ? mCreated : null;
 	}
 	//--------------------------------------------------------------
 	/** 所持している AssetBundleを取得
@@ -107,7 +146,7 @@ public class ResourceObj
 	 */
 	public virtual int GetResCount()
 	{
-		return 0;
+		return mCreated != null ? 1 : 0;
 	}
 	//--------------------------------------------------------------
 	/** リソースを所持していなければエラー

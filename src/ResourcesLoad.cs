@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-public static class ResourcesLoad
+public partial class ResourcesLoad
 {
 
 	private static ResourcesManager resMgr{ get{ return SingletonMonoBehaviour<ResourcesManager>.Instance;} }
@@ -504,7 +504,7 @@ public static class ResourcesLoad
 					// For Downloaded it is an AssetBundle whose mainAsset is passed on. Any other
 					// load type also takes the mainAsset branch.
 					if(ResourcesManager.loadType == ResourcesManager.LoadType.AssetBundle || ResourcesManager.loadType == ResourcesManager.LoadType.InternalData)
-						action( uKey, ResObj.GetRes(0));
+						action( uKey, ResObj.GetRes(0) as Object);
 					else
 						action( uKey, (ResObj.GetRes(0) as AssetBundle).mainAsset);
 				}

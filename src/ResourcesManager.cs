@@ -14,6 +14,7 @@ public class ResourcesManager : SingletonMonoBehaviour<ResourcesManager> {
 		Resources = 0, //リソースからロード
 		Downloaded = 1,  //ダウンロードからロード
 		InternalData = 2,  //アプリ内データからロード
+		AssetBundle = 3, InResources = 4,
 	}
 #endregion
 

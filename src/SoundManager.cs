@@ -5,6 +5,10 @@ using System.Collections;
 /// サウンドマネージャー
 /// </summary>
 public class SoundManager : SingletonMonoBehaviour<SoundManager>{
+	public static class eSE { public const uint TAB = 1; public const uint CANCEL = 2; public const uint POPUP2 = 3; public const uint POPUP3 = 4; public const uint POPUP4 = 5; }
+	public static class eDefault { public const uint TouchButton = 1; public const uint Success = 2; }
+	public static class eSoundId { public const uint SE_006 = 6; public const uint SE_007 = 7; public const uint SE_011 = 11; }
+	public static class SEID { public const uint GAUGE = 1; }
 
 	public delegate void PlayEnd();
 	

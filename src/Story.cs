@@ -265,7 +265,7 @@ public class Story : MonoBehaviour
     /// </summary>
     private static Action callback = null;
 
-    static public void SetCallback(Action cb)
+    static public void SetCallback(Action cb = null)
     {
         callback = cb;
     }

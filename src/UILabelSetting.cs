@@ -8,6 +8,8 @@ using UnityEngine;
 /// </summary>
 public class UILabelSetting
 {
+    public enum LabelType { Bold = 4, Attantion = 10 }
+    public void SetLabelStatus(LabelType _type, UILabel _label) { SetLabelStatus((int)_type, _label); }
     public string typeName;
 
     public Color color;

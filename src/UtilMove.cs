@@ -22,7 +22,7 @@ public class UtilMove
 		move(new myDelegate(iTween.MoveFrom), obj, side, Vector2.zero, time, delay, easetype);
 	}
 
-	public static void enter( GameObject obj, Vector2 offset, float time, float delay = 0.0f, iTween.EaseType easetype = iTween.EaseType.easeOutCubic )
+	public static void enter( GameObject obj, Vector2 offset, float time = 0.5f, float delay = 0.0f, iTween.EaseType easetype = iTween.EaseType.easeOutCubic )
 	{
 		move(new myDelegate(iTween.MoveFrom), obj, SIDE.OFFSET, offset, time, delay, easetype);
 	}

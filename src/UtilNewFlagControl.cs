@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using FileIO;
+using static FileIO;
 using System.Text;
 
 public class UtilNewFlagControl

@@ -1,0 +1,11 @@
+// Stand-in for the game's AssetBundleManager resource kinds (own code, written from the game's callers).
+public class AssetBundleManager
+{
+	/// <summary>Kind of a resource loaded through ResourcesLoad.</summary>
+	public enum ResourceType
+	{
+		UI,
+		ITEM_IMAGE,
+		JEWEL_IMAGE,
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for the game's menu sound ids MenuSound (own code, written from the game's callers).
+public class MenuSound
+{
+	/// <summary>Menu SE and BGM ids. The values are not known; numbered in order.</summary>
+	public enum Sound
+	{
+		BGM_RESULT_DRAW = 1,
+		CONFIRM,
+		GUARDIAN_DETAIL,
+		BACK,
+		OTHER_MENU,
+		MENU,
+	}
+}

@@ -1,0 +1,15 @@
+// Stand-in for the game's follow codes Priratix.Friends (own code, written from the game's callers).
+namespace Priratix
+{
+	/// <summary>
+	/// follow_cd of a supporter, read as a byte: the same codes as Configuration.eFriendCd
+	/// (0 drifter, 1 I follow, 2 follows me, 3 both).
+	/// </summary>
+	public enum Friends : byte
+	{
+		NOT_FRIEND = 0,
+		FOLLOWS = 1,
+		FOLLOWED = 2,
+		BOTH_FOLLOW = 3,
+	}
+}

@@ -1,0 +1,10 @@
+// Stand-in for the game's named label colours UtilColor (own code, written from the game's callers).
+using UnityEngine;
+
+public static class UtilColor
+{
+	public static readonly Color32 White = new Color32(255, 255, 255, 255);
+	public static readonly Color32 Black = new Color32(0, 0, 0, 255);
+	public static readonly Color32 Red = new Color32(255, 0, 0, 255);
+	public static readonly Color32 Green = new Color32(0, 255, 0, 255);
+}

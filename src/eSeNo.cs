@@ -1,0 +1,7 @@
+// Stand-in for the game's guardian-detail SE ids eSeNo (own code, written from the game's callers).
+/// <summary>Guardian detail SE ids. The values are not known; numbered in order.</summary>
+public enum eSeNo
+{
+	edittimeup_start = 1,
+	se_card_slot,
+}

@@ -1,0 +1,147 @@
+// Stand-in for the game server's home, gacha and quest APIs (own code, written from the client's callers).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	public static partial class Routes
+	{
+		static JsonNode Mypage(ApiRequest r)
+		{
+			ServerUser u = r.User;
+			GameServerHost host = r.Host;
+			var profiles = new JsonArray();
+			foreach (ulong id in u.Follows)
+			{
+				ServerUser other = host.State.FindUser(id);
+				if (other != null) profiles.Add(Shapes.Supporter(host, u, other));
+			}
+			foreach (ServerUser other in host.State.Users.Values.Where(x => x.Follows.Contains(u.Id) && !u.Follows.Contains(x.Id)))
+			{
+				profiles.Add(Shapes.Supporter(host, u, other));
+			}
+			return new JsonObject
+			{
+				["user_data"] = Shapes.User(u),
+				["card_list"] = Shapes.Cards(host, u),
+				["deck_list"] = Shapes.Decks(u),
+				["world_list"] = Shapes.Worlds(host, u),
+				["banner_list"] = new JsonArray(),
+				["present_unread_count"] = u.Presents.Count(p => !p.Read),
+				["present_count"] = u.Presents.Count,
+				["kingdom_blink_flag"] = 0,
+				["info_list"] = new JsonArray(new JsonObject { ["message"] = "Welcome, " + u.Name + "!" }),
+				["item_list"] = Shapes.Items(u),
+				["ability_list"] = Shapes.Abilities(host, u),
+				["material_list"] = Shapes.Materials(u),
+				["campaign_list"] = new JsonArray(),
+				["jewel_list"] = Shapes.Jewels(u),
+				["profile_list"] = profiles,
+				["event_list"] = new JsonArray(),
+			};
+		}
+
+		// No login bonus campaign runs: every list is empty, so the client goes on to MyPage.
+		static JsonNode LoginBonus(ApiRequest r)
+		{
+			ServerUser u = r.User;
+			return new JsonObject
+			{
+				["login_bonus_list"] = new JsonArray(),
+				["all_login_bonus_list"] = new JsonArray(),
+				["mst_login_bonus"] = new JsonArray(),
+			};
+		}
+
+		// The offers: 1 friend-point summon (200 fp), 2 premium summon (5 ore, 50 for ten).
+		static JsonArray Gachas(ApiRequest r)
+		{
+			string img = r.BaseUrl + "/download/common/banner/gacha_";
+			return new JsonArray(
+				new JsonObject
+				{
+					["mst_gacha_id"] = 1, ["currency_count"] = 200, ["currency_count_n"] = 2000, ["gacha_name"] = "Friend Summon",
+					["gacha_desc"] = "Summon with friend points.", ["gacha_count_n"] = 10, ["main_img"] = img + "1.png",
+					["left_btn_txt_big"] = "1 summon", ["right_btn_txt_big"] = "10 summons", ["left_btn_txt_small"] = "200 FP", ["right_btn_txt_small"] = "2000 FP",
+					["sort_no"] = 2,
+				},
+				new JsonObject
+				{
+					["mst_gacha_id"] = 2, ["currency_count"] = 5, ["currency_count_n"] = 50, ["gacha_name"] = "Premium Summon",
+					["gacha_desc"] = "Summon with ore.", ["gacha_count_n"] = 10, ["main_img"] = img + "2.png",
+					["left_btn_txt_big"] = "1 summon", ["right_btn_txt_big"] = "10 summons", ["left_btn_txt_small"] = "5 ore", ["right_btn_txt_small"] = "50 ore",
+					["sort_no"] = 1,
+				});
+		}
+
+		static JsonNode GachaList(ApiRequest r)
+		{
+			ServerUser u = r.User;
+			return new JsonObject { ["gacha_list"] = Gachas(r) };
+		}
+
+		// Draws cards from mst_card (rows marked "gacha", else any); the tutorial's draw is free.
+		static JsonNode GachaExec(ApiRequest r)
+		{
+			ServerUser u = r.User;
+			GameServerHost host = r.Host;
+			bool tutorial = r.Api.StartsWith("tutorial/");
+			ulong gachaId = r.ULong("mst_gacha_id", 2);
+			bool ten = r.Int("continuity_flag") != 0;
+			int count = ten ? 10 : 1;
+			uint freeOre = 0, paidOre = 0;
+			if (!tutorial)
+			{
+				uint cost = gachaId == 1 ? (ten ? 2000u : 200u) : (ten ? 50u : 5u);
+				if (gachaId == 1)
+				{
+					if (u.Fp < cost) throw new ApiException(300, "Not enough friend points.");
+					u.Fp -= cost;
+				}
+				else
+				{
+					if (u.Ore < cost) throw new ApiException(301, "Not enough ore.");
+					u.Ore -= cost;
+					freeOre = cost;
+				}
+			}
+			var pool = host.Master.Rows("mst_card").Where(c => JsonRead.U32(c, "gacha") != 0).ToList();
+			if (pool.Count == 0) pool = host.Master.Rows("mst_card");
+			var got = new JsonArray();
+			for (int i = 0; i < count && pool.Count > 0; i++)
+			{
+				var row = tutorial ? pool[pool.Count - 1] : pool[host.State.Random(0, pool.Count)];
+				UserCard c = host.State.AddCard(u, JsonRead.U64(row, "mst_card_id"));
+				JsonObject o = Shapes.Card(host, u, c);
+				o["present_cd"] = 1;
+				o["present_id"] = c.MstCardId;
+				o["present_count"] = 1;
+				got.Add(o);
+			}
+			return new JsonObject
+			{
+				["get_list"] = got,
+				["card_list"] = Shapes.Cards(host, u),
+				["user_data"] = Shapes.User(u),
+				["gacha_list"] = Gachas(r),
+				["used_ore"] = new JsonObject { ["free"] = freeOre, ["purchased"] = paidOre },
+			};
+		}
+
+		// Helpers: the players this user follows or is followed by, then the server's own helpers.
+		static JsonNode HelperList(ApiRequest r)
+		{
+			ServerUser u = r.User;
+			GameServerHost host = r.Host;
+			var list = new JsonArray();
+			foreach (ServerUser other in host.State.Users.Values.Where(x => x.Id != u.Id && (u.Follows.Contains(x.Id) || x.Follows.Contains(u.Id))))
+			{
+				list.Add(Shapes.Supporter(host, u, other, 10));
+			}
+			for (int i = 0; i < 3; i++) list.Add(Shapes.Supporter(host, u, host.State.Npc(i), 5));
+			return new JsonObject { ["profile_list"] = list };
+		}
+	}
+}

@@ -1,0 +1,254 @@
+// The player (own code): the stand-in for the Unity player's main loop, driven by input commands on stdin.
+//   tap Class.Method [name] | touch | type Class.field text | wait S | screen | tree (debug: all objects) | quit
+using System;
+using System.Collections;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+
+namespace UnityEngine
+{
+    public static class Player
+    {
+        const double FrameSeconds = 1.0 / 60.0;
+        static readonly BlockingCollection<string> commands = new BlockingCollection<string>();
+        static volatile bool inputClosed;
+        internal static volatile bool quitRequested;
+        static float waitUntil = -1f;
+
+        public static int Main(string[] args)
+        {
+            Console.OutputEncoding = new System.Text.UTF8Encoding(false);
+            string first = args.Length > 0 && !string.IsNullOrEmpty(args[0]) ? args[0] : "testStartup";
+            var reader = new Thread(ReadInput) { IsBackground = true, Name = "stdin" };
+            reader.Start();
+            Application.LoadLevel(first);
+            Scenes.ProcessPending();
+            var clock = Stopwatch.StartNew();
+            double last = clock.Elapsed.TotalSeconds;
+            while (!quitRequested)
+            {
+                double now = clock.Elapsed.TotalSeconds;
+                float dt = (float)(now - last);
+                last = now;
+                Time.Advance(dt);
+                if (!RunCommand()) break;
+                if (quitRequested) break;
+                Frame(dt);
+                double spent = clock.Elapsed.TotalSeconds - now;
+                if (spent < FrameSeconds) Thread.Sleep(TimeSpan.FromSeconds(FrameSeconds - spent));
+            }
+            Engine.BroadcastAll("OnApplicationQuit", null);
+            PlayerPrefs.Save();
+            Console.Out.Flush();
+            return 0;
+        }
+
+        static void ReadInput()
+        {
+            try
+            {
+                string line;
+                while ((line = Console.In.ReadLine()) != null) commands.Add(line);
+            }
+            catch (Exception) { }
+            inputClosed = true;
+        }
+
+        // One engine frame: starts, updates, coroutines, late updates, GUI, end of frame, destroys, scene loads.
+        internal static void Frame(float dt)
+        {
+            Phase(Input.BeginFrame);
+            Phase(Engine.RunStarts);
+            Phase(() =>
+            {
+                fixedAccum += Time.deltaTime;
+                for (int n = 0; fixedAccum >= Time.fixedDeltaTime && n < 5; n++)
+                {
+                    fixedAccum -= Time.fixedDeltaTime;
+                    Engine.RunUpdates(s => s.FixedUpdate);
+                }
+                if (fixedAccum > Time.fixedDeltaTime) fixedAccum = 0f;
+            });
+            Phase(() => Engine.RunUpdates(s => s.Update));
+            Phase(Invoker.Tick);
+            Phase(Coroutines.Tick);
+            Phase(() => Anim.Tick(Time.deltaTime));
+            Phase(() => Engine.RunUpdates(s => s.LateUpdate));
+            Phase(() => Engine.RunUpdates(s => s.OnGUI));
+            Phase(Coroutines.TickEndOfFrame);
+            Phase(Engine.FlushDestroys);
+            Phase(Scenes.ProcessPending);
+            Phase(Engine.Compact);
+        }
+        static float fixedAccum;
+        static void Phase(Action a)
+        {
+            try { a(); } catch (Exception ex) { Engine.Report(ex); }
+        }
+
+        // Executes at most one command per frame; returns false when the program should end.
+        static bool RunCommand()
+        {
+            if (waitUntil >= 0f)
+            {
+                if (Time.unscaledTime < waitUntil) return true;
+                waitUntil = -1f;
+            }
+            if (!commands.TryTake(out var line))
+                return !(inputClosed && commands.Count == 0);
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#")) return true;
+            int sp = line.IndexOf(' ');
+            string cmd = sp < 0 ? line : line.Substring(0, sp), rest = sp < 0 ? "" : line.Substring(sp + 1).Trim();
+            try
+            {
+                switch (cmd)
+                {
+                    case "quit": return false;
+                    case "wait":
+                        waitUntil = Time.unscaledTime + float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture);
+                        break;
+                    case "touch": Input.pressRequested = true; Out.Line("[touch]"); break;
+                    case "tap": Tap(rest); break;
+                    case "type": TypeText(rest); break;
+                    case "screen": Screen_(); break;
+                    case "tree": Tree(); break;
+                    default: Out.Line("[error] unknown command: " + line); break;
+                }
+            }
+            catch (Exception ex) { Out.Line("[error] " + cmd + ": " + ex.Message); }
+            return true;
+        }
+
+        static MonoBehaviour Active(string cls)
+        {
+            var t = Engine.FindType(cls);
+            if (t == null || !typeof(MonoBehaviour).IsAssignableFrom(t)) return null;
+            return Engine.FindObjectOfType(t) as MonoBehaviour;
+        }
+
+        static void Tap(string rest)
+        {
+            var parts = rest.Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+            string target = parts.Length > 0 ? parts[0] : "", name = parts.Length > 1 ? parts[1].Trim() : null;
+            int dot = target.LastIndexOf('.');
+            if (dot < 0) { Out.Line("[error] tap: expected Class.Method"); return; }
+            string cls = target.Substring(0, dot), method = target.Substring(dot + 1);
+            var mb = Active(cls);
+            if (mb == null) { Out.Line("[error] tap: no active " + cls); return; }
+            var m = Messages.Find(mb.GetType(), method, name != null ? 1 : 0) ?? Messages.Find(mb.GetType(), method, 0);
+            if (m == null) { Out.Line("[error] tap: no method " + cls + "." + method); return; }
+            GameObject button = null;
+            if (name != null) button = new GameObject(name);
+            var uiButtonType = Engine.FindType("UIButton");
+            FieldInfo curF = uiButtonType?.GetField("current", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+            PropertyInfo curP = curF == null ? uiButtonType?.GetProperty("current", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic) : null;
+            object old = curF != null ? curF.GetValue(null) : curP?.GetValue(null);
+            object btn = null;
+            if (button != null && uiButtonType != null && typeof(Component).IsAssignableFrom(uiButtonType))
+            {
+                button._activeSelf = false; // a stand-in button: no lifecycle
+                btn = Engine.AddComponent(button, uiButtonType, false);
+            }
+            try
+            {
+                if (curF != null) curF.SetValue(null, btn); else if (curP != null && curP.CanWrite) curP.SetValue(null, btn);
+                Out.Line("[tap] " + cls + "." + method);
+                var ps = m.GetParameters();
+                object[] a = null;
+                if (ps.Length > 0)
+                {
+                    a = new object[ps.Length];
+                    if (ps[0].ParameterType == typeof(GameObject)) a[0] = button;
+                    else if (ps[0].ParameterType == typeof(string)) a[0] = name;
+                    else if (btn != null && ps[0].ParameterType.IsInstanceOfType(btn)) a[0] = btn;
+                    for (int i = 0; i < ps.Length; i++) if (a[i] == null && ps[i].ParameterType.IsValueType) a[i] = Activator.CreateInstance(ps[i].ParameterType);
+                }
+                var r = Engine.Call(mb, m, a);
+                if (r is IEnumerator e) Coroutines.Start(mb, e, method);
+            }
+            finally
+            {
+                if (curF != null) curF.SetValue(null, old); else if (curP != null && curP.CanWrite) curP.SetValue(null, old);
+                if (button != null) Engine.Destroy(button, 0f);
+            }
+        }
+
+        static void TypeText(string rest)
+        {
+            var parts = rest.Split(new[] { ' ' }, 2);
+            string target = parts[0], text = parts.Length > 1 ? parts[1] : "";
+            int dot = target.LastIndexOf('.');
+            if (dot < 0) { Out.Line("[error] type: expected Class.field"); return; }
+            string cls = target.Substring(0, dot), field = target.Substring(dot + 1);
+            var mb = Active(cls);
+            if (mb == null) { Out.Line("[error] type: no active " + cls); return; }
+            object input = null;
+            const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            for (var t = mb.GetType(); t != null && input == null; t = t.BaseType)
+            {
+                var f = t.GetField(field, all | BindingFlags.DeclaredOnly);
+                if (f != null) { input = f.GetValue(mb); break; }
+                var p = t.GetProperty(field, all | BindingFlags.DeclaredOnly);
+                if (p != null) { input = p.GetValue(mb); break; }
+            }
+            if (input == null) { Out.Line("[error] type: no field " + cls + "." + field); return; }
+            if (input is GameObject g) input = g.components.FirstOrDefault(c => c.GetType().Name == "UIInput") ?? (object)g;
+            foreach (var name in new[] { "value", "text" })
+            {
+                var p = input.GetType().GetProperty(name, all);
+                if (p != null && p.CanWrite && p.PropertyType == typeof(string)) { p.SetValue(input, text); Out.Line("[type] " + cls + "." + field); return; }
+                var f = input.GetType().GetField(name, all);
+                if (f != null && f.FieldType == typeof(string)) { f.SetValue(input, text); Out.Line("[type] " + cls + "." + field); return; }
+            }
+            Out.Line("[error] type: " + cls + "." + field + " has no value/text");
+        }
+
+        static void Screen_()
+        {
+            Out.Line("[screen] scenes: " + string.Join(", ", Scenes.loaded));
+            var labelType = Engine.FindType("UILabel");
+            if (labelType == null) return;
+            var textP = labelType.GetProperty("text", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            foreach (var g in Engine.objects.ToArray())
+            {
+                if (g.destroyed || !g.activeInHierarchy) continue;
+                foreach (var c in g.components)
+                {
+                    if (c.destroyed || !labelType.IsInstanceOfType(c) || (c is Behaviour b && !b._enabled)) continue;
+                    string text = textP == null ? "" : textP.GetValue(c) as string;
+                    Out.Line("[label] " + PathOf(g) + ": " + (text ?? "").Replace("\n", "\\n"));
+                }
+            }
+        }
+
+        // Debug aid: every live object of the scene with its active state and components.
+        static void Tree()
+        {
+            foreach (var g in Engine.objects.ToArray())
+            {
+                if (g.destroyed || g.tr.root.go.isTemplate) continue;
+                Out.Line("[tree] " + PathOf(g) + (g.activeInHierarchy ? "" : " (inactive)") + ": "
+                    + string.Join(" ", g.components.Where(c => !(c is Transform) && !c.destroyed).Select(c => c.GetType().Name)));
+            }
+        }
+
+        internal static string PathOf(GameObject g)
+        {
+            var parts = new List<string>();
+            for (var t = g.tr; t != null; t = t.parentT) parts.Add(t.go.name);
+            parts.Reverse();
+            return string.Join("/", parts);
+        }
+
+        // Public helpers for the other stand-ins.
+        // Sends a message by name to every active MonoBehaviour (as Photon's callbacks do); extra args are passed positionally.
+        public static void BroadcastAll(string method, params object[] args) { Engine.BroadcastAll(method, args); }
+        // Whether the engine is between frames or not does not matter: this just reports the last-activated live instance.
+        public static T FindActive<T>() where T : MonoBehaviour { return Engine.FindObjectOfType(typeof(T)) as T; }
+    }
+}

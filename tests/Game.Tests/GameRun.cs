@@ -1,0 +1,71 @@
+// Test helper: starts the game server stand-in in process on a free loopback port, then runs the
+// game's player (the built Game.dll) as a child process with a fresh data folder and input commands.
+using System;
+using System.Diagnostics;
+using System.IO;
+using GameServer;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+	public sealed class GameRun : IDisposable
+	{
+		public static readonly string RepoRoot = FindRepoRoot();
+		public readonly GameServerHost Server;
+		public readonly string DataDir;
+		public readonly int Port;
+
+		public GameRun()
+		{
+			DataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(DataDir);
+			Server = new GameServerHost(Path.Combine(RepoRoot, "data"));
+			Port = Server.Start(0);
+		}
+
+		// Runs the player from firstScene with the given input commands; returns everything it printed.
+		public string Play(string firstScene, params string[] commands)
+		{
+			var psi = new ProcessStartInfo("dotnet")
+			{
+				WorkingDirectory = RepoRoot,
+				RedirectStandardInput = true,
+				RedirectStandardOutput = true,
+				RedirectStandardError = true,
+				UseShellExecute = false,
+			};
+			psi.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Game.dll"));
+			psi.ArgumentList.Add(firstScene);
+			psi.Environment["GAME_HOSTS"] = "203.0.113.10=127.0.0.1:" + Port;
+			psi.Environment["GAME_DATA_DIR"] = DataDir;
+			using var process = Process.Start(psi);
+			var stderr = process.StandardError.ReadToEndAsync();
+			var stdout = process.StandardOutput.ReadToEndAsync();
+			foreach (var command in commands)
+				process.StandardInput.WriteLine(command);
+			process.StandardInput.Close();
+			if (!process.WaitForExit(240000))
+			{
+				process.Kill(true);
+				throw new TimeoutException("player did not stop:\n" + stdout.Result);
+			}
+			return stdout.Result + stderr.Result;
+		}
+
+		public void Dispose()
+		{
+			Server.Stop();
+			try { Directory.Delete(DataDir, true); } catch (IOException) { }
+		}
+
+		static string FindRepoRoot()
+		{
+			var dir = new DirectoryInfo(AppContext.BaseDirectory);
+			while (dir != null && !File.Exists(Path.Combine(dir.FullName, "Game.csproj")))
+				dir = dir.Parent;
+			return dir?.FullName ?? throw new DirectoryNotFoundException("Game.csproj not found");
+		}
+	}
+}
