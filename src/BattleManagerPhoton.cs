@@ -867,7 +867,7 @@ public class BattleManagerPhoton : Photon.MonoBehaviour {
     }
     [RPC]
     public void RecvCombo(int addNum) {
-        SingletonMonoBehaviour<BattlePlayerManager>.Instance.rushSystem.AddRush((float)addNum);
+        SingletonMonoBehaviour<BattlePlayerManager>.Instance.rushSystem.AddRush(addNum);
     }
 
     /// <summary>

@@ -3,6 +3,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Runtime.CompilerServices;
 using GameServer;
 using Xunit;
 
@@ -60,9 +61,9 @@ namespace Game.Tests
 			try { Directory.Delete(DataDir, true); } catch (IOException) { }
 		}
 
-		static string FindRepoRoot()
+		static string FindRepoRoot([CallerFilePath] string source = "")
 		{
-			var dir = new DirectoryInfo(AppContext.BaseDirectory);
+			var dir = new DirectoryInfo(Path.GetDirectoryName(source));
 			while (dir != null && !File.Exists(Path.Combine(dir.FullName, "Game.csproj")))
 				dir = dir.Parent;
 			return dir?.FullName ?? throw new DirectoryNotFoundException("Game.csproj not found");

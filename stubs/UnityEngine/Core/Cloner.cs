@@ -71,7 +71,7 @@ namespace UnityEngine
             foreach (var c in src.components)
             {
                 if (c is Transform || c.destroyed) continue;
-                var nc = Engine.AddComponent(g, c.GetType(), false);
+                var nc = Engine.AddComponent(g, c.GetType(), false, false);
                 if (nc == null) continue;
                 if (c is Behaviour b) ((Behaviour)nc)._enabled = b._enabled;
                 map[c] = nc;

@@ -58,14 +58,15 @@ namespace UnityEngine
 
         // ---- components ----
         internal static Component AddComponent(GameObject g, Type type) { return AddComponent(g, type, true); }
-        internal static Component AddComponent(GameObject g, Type type, bool lifecycle)
+        internal static Component AddComponent(GameObject g, Type type, bool lifecycle, bool require = true)
         {
             if (g == null || type == null) return null;
             if (type == typeof(Transform)) return g.transform;
             if (type.IsAbstract || !typeof(Component).IsAssignableFrom(type)) { Debug.LogError("AddComponent: cannot add " + type.Name); return null; }
-            foreach (var req in type.GetCustomAttributesData().Where(a => a.AttributeType.Name == "RequireComponent"))
-                foreach (var arg in req.ConstructorArguments)
-                    if (arg.Value is Type rt && rt != type && g.GetComponent(rt) == null && !rt.IsAbstract) AddComponent(g, rt, lifecycle);
+            for (var bt = type; require && bt != null && bt != typeof(MonoBehaviour); bt = bt.BaseType)
+                foreach (var req in bt.GetCustomAttributesData().Where(a => a.AttributeType.Name == "RequireComponent"))
+                    foreach (var arg in req.ConstructorArguments)
+                        if (arg.Value is Type rt && !rt.IsAssignableFrom(type) && g.GetComponent(rt) == null && !rt.IsAbstract) AddComponent(g, rt, lifecycle);
             Component c;
             try { c = (Component)Activator.CreateInstance(type, true); }
             catch (Exception ex) { Report(ex); c = (Component)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type); }
