@@ -6,18 +6,14 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 
-/// <summary>
-/// Runs one quest in the Battle scene: builds the players and the enemy waves through their managers,
-/// drives them each frame, handles the HUD buttons, drops, continue and pause, saves the battle for
-/// resume (battle/ under the document folder) and, at the end, sends quest/result and loads
-/// MenuQuestResult.
-/// </summary>
+// Runs one quest in the Battle scene: builds the players and the enemy waves through their managers,
+// drives them each frame, handles the HUD buttons, drops, continue and pause, saves the battle for
+// resume (battle/ under the document folder) and, at the end, sends quest/result and loads
+// MenuQuestResult.
 public class BattleManager : SingletonMonoBehaviour<BattleManager>
 {
-	/// <summary>
-	/// Battle phase. Enemies run their own state machines only from MultiStart to MultiClear (in single
-	/// and multi play alike), so the phases where everything must hold still lie outside that range.
-	/// </summary>
+	// Battle phase. Enemies run their own state machines only from MultiStart to MultiClear (in single
+	// and multi play alike), so the phases where everything must hold still lie outside that range.
 	public enum eMode
 	{
 		None,
@@ -39,7 +35,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 		Skill,
 	}
 
-	/// <summary>Common armor break: every enemy broken at once; cards charge three times as fast in Update.</summary>
+	// Common armor break: every enemy broken at once; cards charge three times as fast in Update.
 	public enum eArmorBreakState
 	{
 		None,
@@ -56,10 +52,10 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 	private const uint BGM_BOSS = 1004;
 	private const float ARMOR_BREAK_TIME = 10f;
 
-	/// <summary>Link to the multiplayer side; never null once the scene has woken (offline it reports not connected).</summary>
+	// Link to the multiplayer side; never null once the scene has woken (offline it reports not connected).
 	public static BattleManagerPhoton photon;
 
-	/// <summary>Set when the player lost a battle; the guardian list reads and clears it (it then opens on reinforcement).</summary>
+	// Set when the player lost a battle; the guardian list reads and clears it (it then opens on reinforcement).
 	public static bool isGiveup { get; set; }
 
 	// the scene's managers (singletons beside this object)
@@ -103,7 +99,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 	public eArmorBreakState abState { get; private set; }
 	public bool isArmorBreak { get; private set; }
 	public bool isWhiteOutWin { get; private set; }
-	/// <summary>0..1..0 every two seconds, for flashing sprites.</summary>
+	// 0..1..0 every two seconds, for flashing sprites.
 	public float pingPongTime { get; private set; }
 
 	private bool isMulti;
@@ -114,7 +110,6 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 	private bool bossBgm;
 	private bool isRecording;
 	private bool autoOn;
-	private bool buttonsOn;
 	private uint dispZill;
 	private uint dispTreasure;
 	private bool continueDone;
@@ -173,7 +168,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 		isTutorial = SingletonMonoBehaviour<TutorialManager>.isInstance && !TutorialManager.isNowProgress(TutorialManager.eDegreeOfProgress.End);
 
 		// the quest is saved so that a restart comes back here (MenuSortie has done it already)
-		if (!FileManager.IsFileExists(DocPath(QUEST_DATA))) {
+		if (!resume) {
 			BattleSaveQuestData(isMulti);
 		}
 
@@ -201,10 +196,12 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 			Try(() => itemList.ResumeItem(use_item_list.GetUseItemList()));
 			itemList.gameObject.SetActive(false);
 		}
-		Try(playerManager.Init);
+		Try(() => playerManager.Init());
 
 		if (isTutorial) {
-			GameObject obj = dataFactory.battleTutorial != null ? dataFactory.CreateBattleTutorial() : new GameObject("BattleTutorial");
+			GameObject obj = null;
+			if (dataFactory.battleTutorial != null) Try(() => { obj = dataFactory.CreateBattleTutorial(); });
+			if (obj == null) obj = new GameObject("BattleTutorial");
 			tutorial = obj.GetComponent<BattleTutorial>() ?? obj.AddComponent<BattleTutorial>();
 			// the tutorial knows from its progress which wave to start from
 			Try(() => { stageNum = tutorial.TutorialInit(); });
@@ -230,11 +227,11 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 			bool resumeWave = first && saved != null && saved.Contains("enemy") && saved.getValue<object>("enemy") != null;
 
 			battleMode = eMode.Init;
-			if (enemyManager.battleEnemyList != null) Try(enemyManager.Delete);
+			if (enemyManager.battleEnemyList != null) Try(() => enemyManager.Delete());
 			enemyManager.battleEnemyList = new List<BattleEnemy>();
 			yield return StartCoroutine(Run(enemyManager.InitializeLoad(team.enemy_list, boss), 5f));
-			Try(enemyManager.Init);
-			if (isMulti) Try(enemyManager.InitializePhoton);
+			Try(() => enemyManager.Init());
+			if (isMulti) Try(() => enemyManager.InitializePhoton());
 
 			if (resumeWave) {
 				Try(() => playerManager.Resume(saved.getValue<object>("player")));
@@ -244,16 +241,19 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 			battleMode = eMode.MultiStart;
 			Debug.Log("Battle: wave " + (stageNum + 1) + "/" + questData.enemy_team.Count + (boss ? " (boss)" : ""));
 			if (boss) {
-				Try(SingletonMonoBehaviour<BattleCamera>.Instance.setBossMode);
-				Try(cutInFactory.WarningObject.disp);
+				Try(() => SingletonMonoBehaviour<BattleCamera>.Instance.setBossMode());
+				Try(() => cutInFactory.WarningObject.disp());
 				yield return new WaitForSeconds(1.5f);
 			} else {
-				Try(SingletonMonoBehaviour<BattleCamera>.Instance.setZakoMode);
+				Try(() => SingletonMonoBehaviour<BattleCamera>.Instance.setZakoMode());
 				Try(() => cutInFactory.BattleNoObject.disp(stageNum + 1));
 			}
 			if (first) {
 				Try(() => SingletonMonoBehaviour<BattleCamera>.Instance.cutin(new BattleCameraQuestStart(questData.mst_quest_step_id, stageAsset), true));
-				yield return StartCoroutine(Run(playerManager.StartProduction(), 5f));
+				// (a player that could not be built, e.g. for want of its model, has no entrance)
+				if (playerManager.myPlayer != null && playerManager.myPlayer.gameObject.activeInHierarchy) {
+					yield return StartCoroutine(Run(playerManager.StartProduction(), 5f));
+				}
 			}
 			if (resumeWave) {
 				yield return StartCoroutine(Run(enemyManager.ResumeProduction(boss), 5f));
@@ -261,22 +261,22 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 				yield return StartCoroutine(Run(enemyManager.StartProduction(boss), 5f));
 			}
 			if (boss) {
-				Try(cutInFactory.FightFYLObject.disp);
+				Try(() => cutInFactory.FightFYLObject.disp());
 			} else {
-				Try(cutInFactory.BattleStartObject.disp);
+				Try(() => cutInFactory.BattleStartObject.disp());
 			}
 
 			Try(() => enemyManager.ActiveUI(true));
 			if (resumeWave) {
-				Try(playerManager.BattleResumeStart);
-				Try(enemyManager.BattleResumeStart);
+				Try(() => playerManager.BattleResumeStart());
+				Try(() => enemyManager.BattleResumeStart());
 			} else {
-				Try(playerManager.BattleStart);
-				Try(enemyManager.BattleStart);
+				Try(() => playerManager.BattleStart());
+				Try(() => enemyManager.BattleStart());
 			}
 			SetButtons(true);
 			battleMode = eMode.Battle;
-			if (tutorial != null) Try(tutorial.TutorialStart);
+			if (tutorial != null) Try(() => tutorial.TutorialStart());
 			if (!resumeWave) BattleSave(false);
 			first = false;
 
@@ -321,30 +321,29 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 			HideSkillWindow();
 			yield return StartCoroutine(WaitEnemyDeadEnd());
 			yield return StartCoroutine(CollectTreasures());
-			if (tutorial != null) Try(tutorial.BattleEnd);
+			if (tutorial != null) Try(() => tutorial.BattleEnd());
 
 			if (outcome == 2 || stageNum + 1 >= questData.enemy_team.Count) {
 				win = true;
 				break;
 			}
 
-			Try(playerManager.WaveEnd);
+			Try(() => playerManager.WaveEnd());
 			BattleSave(true);
 			stageNum++;
-			Try(SingletonMonoBehaviour<BattleCamera>.Instance.setHalfTime);
+			Try(() => SingletonMonoBehaviour<BattleCamera>.Instance.setHalfTime());
 			yield return new WaitForSeconds(1.0f);
 		}
 
 		yield return StartCoroutine(Finish(win));
 	}
 
-	/// <summary>One battle frame: the players, then (in single play) the enemies.</summary>
+	// One battle frame: the players, then the enemies.
 	private void ActionUpdate()
 	{
-		Try(playerManager.ActionUpdate);
-		if (!isMulti) {
-			Try(() => enemyManager.ActionUpdate(battleMode != eMode.Battle));
-		}
+		Try(() => playerManager.ActionUpdate());
+		// (enemies act only for their owner, see BattleEnemy.isMine)
+		Try(() => enemyManager.ActionUpdate(battleMode != eMode.Battle));
 	}
 
 	private IEnumerator WaitEnemyDeadEnd()
@@ -370,7 +369,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 		treasures.Clear();
 	}
 
-	/// <summary>The player fell: the tutorial revives for free, otherwise the continue popup decides.</summary>
+	// The player fell: the tutorial revives for free, otherwise the continue popup decides.
 	private IEnumerator PlayerDown()
 	{
 		battleMode = eMode.Continue;
@@ -385,9 +384,9 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 
 		continueDone = false;
 		if (tutorial != null) {
-			Try(tutorial.Continue);
+			if (!Try(() => tutorial.Continue())) TutorialContinue();
 		} else {
-			ShowContinue();
+			if (!Try(ShowContinue)) battleMode = eMode.GameOver;
 		}
 		while (!continueDone && battleMode == eMode.Continue) {
 			yield return null;
@@ -430,14 +429,15 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 
 	private void Revive()
 	{
-		Try(() => photon.SendPlayerContinue(playerManager.myPlayer.user_id));
-		Try(() => playerManager.Continue(() => {
+		Action revived = () => {
 			continueDone = true;
 			if (battleMode == eMode.Continue) {
 				battleMode = eMode.Battle;
 				SetButtons(true);
 			}
-		}));
+		};
+		Try(() => photon.SendPlayerContinue(playerManager.myPlayer.user_id));
+		if (!Try(() => playerManager.Continue(revived))) revived();
 	}
 
 	private IEnumerator WhiteOut()
@@ -459,10 +459,9 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 	private IEnumerator Unison()
 	{
 		SetButtons(false);
-		Vector3 center = playerManager.myPlayer.transform.position;
-		SingletonMonoBehaviour<BattleCamera>.Instance.cutin(new BattleCameraUnison(center), true);
+		Try(() => SingletonMonoBehaviour<BattleCamera>.Instance.cutin(new BattleCameraUnison(playerManager.myPlayer.transform.position), true));
 		yield return new WaitForSeconds(2.0f);
-		photon.UnisonReset();
+		Try(() => photon.UnisonReset());
 		if (battleMode == eMode.UnisonSkill) {
 			battleMode = eMode.Battle;
 			SetButtons(true);
@@ -475,17 +474,16 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 		return list != null && list.Count > 0 && list.All(e => e.breakFlag);
 	}
 
-	/// <summary>Every enemy broken at once: all of them hold still and the cards charge fast for a while.</summary>
+	// Every enemy broken at once: all of them hold still and the cards charge fast for a while.
 	private IEnumerator CommonArmorBreak()
 	{
 		isArmorBreak = true;
 		abState = eArmorBreakState.Start;
-		enemyManager.InitArmorBreak();
-		enemyManager.StartArmorBreak();
-		BattlePlayer player = playerManager.myPlayer;
-		player.StartArmorBreak();
-		yield return StartCoroutine(player.ProductionArmorBreak(null));
-		enemyManager.ProductionArmorBreak();
+		Try(() => enemyManager.InitArmorBreak());
+		Try(() => enemyManager.StartArmorBreak());
+		Try(() => playerManager.myPlayer.StartArmorBreak());
+		yield return StartCoroutine(Run(playerManager.myPlayer.ProductionArmorBreak(null), 5f));
+		Try(() => enemyManager.ProductionArmorBreak());
 		abState = eArmorBreakState.Update;
 		float t = 0f;
 		while (t < ARMOR_BREAK_TIME && battleMode == eMode.Battle) {
@@ -494,33 +492,35 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 		}
 		abState = eArmorBreakState.End;
 		isArmorBreak = false;
-		enemyManager.ResetArmorBreak();
+		Try(() => enemyManager.ResetArmorBreak());
 		abState = eArmorBreakState.None;
 	}
 
-	/// <summary>Win or loss: the cut-in, the tutorial hooks, then quest/result and MenuQuestResult.</summary>
+	// Win or loss: the cut-in, the tutorial hooks, then quest/result and MenuQuestResult.
 	private IEnumerator Finish(bool win)
 	{
 		battleMode = eMode.Result;
+		// a declined continue leaves the battle paused
+		Try(() => { timeManager.SetMasterTimeRate(1f); timeManager.SetTimeScale(1f); });
 		SetButtons(false);
 		HideSkillWindow();
 		if (autoOn && autoPlay != null) autoPlay.AutoPlayOff();
-		Try(playerManager.BattleEnd);
+		Try(() => playerManager.BattleEnd());
 
 		if (win) {
 			Try(() => cutInFactory.ClearObject.disp(true));
-			Try(playerManager.Win);
+			Try(() => playerManager.Win());
 			float t = 0f;
 			while (!Check(playerManager.CheckMyPlayerEnd) && t < 3f) {
 				t += Time.deltaTime;
 				yield return null;
 			}
 			if (tutorial != null) {
-				Try(tutorial.ALLBattleEnd);
-				Try(tutorial.End);
+				Try(() => tutorial.ALLBattleEnd());
+				Try(() => tutorial.End());
 			}
 		} else {
-			Try(cutInFactory.GameoverObject.disp);
+			Try(() => cutInFactory.GameoverObject.disp());
 			// after a lost battle the guardian list opens on reinforcement
 			isGiveup = true;
 		}
@@ -528,7 +528,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 
 		Debug.Log("Battle: " + (win ? "won" : "lost") + ", sending quest/result");
 		StopRecoding();
-		Try(playerManager.End);
+		Try(() => playerManager.End());
 		SaveResultData();
 
 		Hashtable hash = new Hashtable();
@@ -537,12 +537,20 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 		hash["quest_result"] = quest_result.ToJson();
 		hash["use_item_list"] = use_item_list.ToJson();
 		bool end = false;
+		bool sent = false;
 		Api.Request("quest/result", hash, (result) => {
 			Global.quest_result = new Api_quest_result(result);
 			DeleteSaveData();
+			sent = true;
 			end = true;
-		}, null);
+		}, () => ResultFailed(() => { end = true; }));
 		while (!end) yield return null;
+		if (!sent) {
+			// the saved battle stays, so the next start resumes it and sends the result again
+			SoundManager.StopBGM();
+			App.LoadLevel("MenuMypage");
+			yield break;
+		}
 
 		SoundManager.StopBGM();
 		bool multi = isMulti;
@@ -562,6 +570,12 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 	}
 	#endregion
 
+	private IEnumerator ResultFailed(Action done)
+	{
+		done();
+		yield break;
+	}
+
 	#region 状態
 	public bool IsBossBattle()
 	{
@@ -569,7 +583,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 		return questData.enemy_team[stageNum].teamType == EnemyTeamType.Boss;
 	}
 
-	/// <summary>The highest demo priority among this wave's enemies; its owner switches the BGM.</summary>
+	// The highest demo priority among this wave's enemies; its owner switches the BGM.
 	public int MostHighPriority()
 	{
 		int max = int.MinValue;
@@ -582,7 +596,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 		return max;
 	}
 
-	/// <summary>rate: the attacker's chance in percent; inForceRate: the target's acceptance in percent.</summary>
+	// rate: the attacker's chance in percent; inForceRate: the target's acceptance in percent.
 	public bool CheckInForceBadStatus(int rate, int inForceRate)
 	{
 		int chance = rate * inForceRate / 100;
@@ -615,7 +629,6 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 	#region ボタン
 	private void SetButtons(bool on)
 	{
-		buttonsOn = on;
 		ActiveAttackButton(on);
 		ActiveGuardButton(on);
 		ActiveItemButton(on);
@@ -674,7 +687,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 		return itemList;
 	}
 
-	/// <summary>The attack button shows the weapon of the equipped card.</summary>
+	// The attack button shows the weapon of the equipped card.
 	public void ChangeAttackButtonCard(int cardNo)
 	{
 		BattlePlayer player = playerManager.myPlayer;
@@ -714,7 +727,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 		}
 	}
 
-	/// <summary>Opens or closes the item list (it still answers while the tutorial locks the battle).</summary>
+	// Opens or closes the item list (it still answers while the tutorial locks the battle).
 	public void OnItemPress()
 	{
 		if (itemList == null || battleMode != eMode.Battle || itemButton != null && !itemButton.isEnabled) return;
@@ -726,7 +739,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 		}
 	}
 
-	/// <summary>An item of the list was used (BattleItem has counted it in use_item_list).</summary>
+	// An item of the list was used (BattleItem has counted it in use_item_list).
 	public void OnItemUseClicked()
 	{
 		if (itemList != null) itemList.gameObject.SetActive(false);
@@ -774,7 +787,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 	#endregion
 
 	#region ドロップ
-	/// <summary>A defeated enemy: counts the kill and its rewards, shows the numbers and drops its treasure.</summary>
+	// A defeated enemy: counts the kill and its rewards, shows the numbers and drops its treasure.
 	public void ItemDrop(Transform target, ulong mst_enemy_id, uint exp, uint zill, uint mana, ulong unique_id, byte rarity)
 	{
 		quest_result.AddDefeatEnemy(mst_enemy_id);
@@ -790,7 +803,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 		}
 	}
 
-	/// <summary>Drops a treasure box; its content is won at once, the box is opened when the wave ends.</summary>
+	// Drops a treasure box; its content is won at once, the box is opened when the wave ends.
 	public void DropTreasure(Transform target, ulong mst_enemy_id, ulong unique_id, byte rarity)
 	{
 		int before = quest_result.get_treasure_data.Count;
@@ -803,14 +816,14 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 		}));
 	}
 
-	/// <summary>A treasure box reached the face icon.</summary>
+	// A treasure box reached the face icon.
 	public void AddTreasure(ulong mst_enemy_id, byte rarity)
 	{
 		dispTreasure++;
 		UpdateHud();
 	}
 
-	/// <summary>The dropped numbers reached the HUD.</summary>
+	// The dropped numbers reached the HUD.
 	public void AddNo(uint exp, uint zill, uint mana)
 	{
 		dispZill += zill;
@@ -846,10 +859,8 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 		return MiniJSON.Json.Deserialize(text);
 	}
 
-	/// <summary>
-	/// Saves the battle for resume. nextStage: the wave was just cleared, so the save starts the next
-	/// wave afresh; otherwise the players' and enemies' states are saved too.
-	/// </summary>
+	// Saves the battle for resume. nextStage: the wave was just cleared, so the save starts the next
+	// wave afresh; otherwise the players' and enemies' states are saved too.
 	public void BattleSave(bool nextStage)
 	{
 		if (questData == null) return;
@@ -870,7 +881,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 		}
 	}
 
-	/// <summary>Reads the saved battle: null, or a DataBase with stageNum, quest_result, use_item_list (and player/enemy).</summary>
+	// Reads the saved battle: null, or a DataBase with stageNum, quest_result, use_item_list (and player/enemy).
 	public static void BattleLoad(Action<DataBase> callback)
 	{
 		object json = null;
@@ -883,7 +894,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 		if (callback != null) callback(json is Dictionary<string, object> ? new DataBase(json) : null);
 	}
 
-	/// <summary>Saves the started quest (Global.quest_start and what goes with it); multi: a multiplayer quest.</summary>
+	// Saves the started quest (Global.quest_start and what goes with it); multi: a multiplayer quest.
 	public static void BattleSaveQuestData(bool multi)
 	{
 		if (Global.quest_start == null) return;
@@ -897,7 +908,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 		WriteJson(QUEST_DATA, data);
 	}
 
-	/// <summary>Restores Global.quest_start (and the multi flag) from the saved quest; false when there is none.</summary>
+	// Restores Global.quest_start (and the multi flag) from the saved quest; false when there is none.
 	public static bool BattleLoadQuestData()
 	{
 		try {
@@ -921,7 +932,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 		}
 	}
 
-	/// <summary>Removes the saved battle and the saved quest.</summary>
+	// Removes the saved battle and the saved quest.
 	public static void DeleteSaveData()
 	{
 		foreach (string name in new[] { BATTLE_DATA, QUEST_DATA }) {
@@ -930,7 +941,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 		}
 	}
 
-	/// <summary>Keeps what is sent to quest/result until the result screen has it.</summary>
+	// Keeps what is sent to quest/result until the result screen has it.
 	private void SaveResultData()
 	{
 		Dictionary<string, object> data = new Dictionary<string, object>();
@@ -958,10 +969,10 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 		if (loggedErrors.Add(key)) Debug.LogWarning("BattleManager: " + e);
 	}
 
-	private void Try(Action action)
+	private bool Try(Action action)
 	{
-		try { action(); }
-		catch (Exception e) { LogOnce(e); }
+		try { action(); return true; }
+		catch (Exception e) { LogOnce(e); return false; }
 	}
 
 	private bool Check(Func<bool> check)
@@ -970,14 +981,13 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 		catch (Exception e) { LogOnce(e); return false; }
 	}
 
-	/// <summary>Runs a coroutine step by step, stopping it on an exception or after timeout seconds.</summary>
+	// Runs a coroutine step by step, stopping it on an exception or after timeout seconds.
 	private IEnumerator Run(IEnumerator routine, float timeout)
 	{
 		bool done = false;
 		Coroutine co = StartCoroutine(Guard(routine, () => { done = true; }));
-		float t = 0f;
-		while (!done && t < timeout) {
-			t += Time.deltaTime;
+		float end = Time.realtimeSinceStartup + timeout;
+		while (!done && Time.realtimeSinceStartup < end) {
 			yield return null;
 		}
 		if (!done) {

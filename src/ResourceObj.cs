@@ -48,6 +48,12 @@ public class ResourceObj
 		else if (type == eResFileType.Png || type == eResFileType.Jpg) {
 			mCreated = Resources.Load(pathOrText, typeof(Texture2D));
 		}
+		else if (type == eResFileType.AssetBundle || type == eResFileType.Spine) {
+			// A downloaded bundle: its main asset is the placeholder named by the path (a prefab
+			// from views/, or a blank skeleton), as LoadBundle reads it.
+			string assetPath = System.IO.Path.ChangeExtension(pathOrText, null);
+			mCreated = new AssetBundle { mainAsset = Resources.Load(assetPath, type == eResFileType.Spine ? typeof(SkeletonDataAsset) : typeof(GameObject)) };
+		}
 		else {
 			mCreated = Resources.Load(pathOrText);
 		}

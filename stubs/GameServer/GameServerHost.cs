@@ -294,6 +294,7 @@ namespace GameServer
 			}
 			string file = SafePath(rel);
 			if (file == null || !File.Exists(file)) file = SafePath("master/" + rel);
+			if (file == null || !File.Exists(file)) file = SafePath("art/" + rel);
 			if (file == null || !File.Exists(file))
 			{
 				Write(ctx, 404, "text/plain", Encoding.UTF8.GetBytes("not found"));
@@ -325,7 +326,26 @@ namespace GameServer
 			AddFiles(list, baseUrl, "master", 1, "");
 			AddFiles(list, baseUrl, "text", 4, "text/");
 			AddFiles(list, baseUrl, "story", 2, "story/");
+			AddArt(list, baseUrl);
 			return list;
+		}
+
+		// The art's placeholders (data/art/<path as the client stores it>, empty files): cd 2, saved as is.
+		void AddArt(JsonArray list, string baseUrl)
+		{
+			string dir = Path.Combine(DataDir, "art");
+			if (!Directory.Exists(dir)) return;
+			var files = new List<string>(Directory.GetFiles(dir, "*", SearchOption.AllDirectories));
+			files.Sort(StringComparer.Ordinal);
+			foreach (string f in files)
+			{
+				string rel = Path.GetRelativePath(dir, f).Replace(Path.DirectorySeparatorChar, '/');
+				list.Add(new JsonObject
+				{
+					["download_cd"] = 2,
+					["download_url"] = baseUrl + "/download/common/" + string.Join("/", Array.ConvertAll(rel.Split('/'), Uri.EscapeDataString)),
+				});
+			}
 		}
 
 		void AddFiles(JsonArray list, string baseUrl, string folder, int cd, string urlFolder)

@@ -3,6 +3,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using GameServer;
 using Xunit;
@@ -53,6 +54,37 @@ namespace Game.Tests
 				throw new TimeoutException("player did not stop:\n" + stdout.Result);
 			}
 			return stdout.Result + stderr.Result;
+		}
+
+		// From the program's start to the Title, then through the first-run popup's registration.
+		public static readonly string[] StartToRegistration =
+		{
+			"tap testStartup.StartClicked", "wait 7",
+			"tap Title.OnClickedStart", "wait 1",
+			"tap TitleTutorialPop.OnClickedOK",
+			"type TitleTutorialPop.userName Tester",
+			"tap TitleTutorialPop.OnClickedRegister", "wait 3",
+		};
+
+		// From the program's start to my page, for a registered user past the tutorial.
+		public static readonly string[] StartToMyPage =
+		{
+			"tap testStartup.StartClicked", "wait 8",
+			"tap Title.OnClickedStart", "wait 6",
+		};
+
+		// Registers a user through the Title, as a new player does; with pastTutorial the server
+		// marks its tutorial done, as the debug window's skip does. Returns the server's user.
+		public ServerUser RegisterUser(bool pastTutorial)
+		{
+			Play("testStartup", StartToRegistration);
+			var user = Server.State.Users.Values.Single();
+			if (pastTutorial)
+			{
+				user.TutorialProgress = 999;
+				user.TutorialProgress2 = "11111111111";
+			}
+			return user;
 		}
 
 		public void Dispose()

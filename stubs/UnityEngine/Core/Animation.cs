@@ -46,6 +46,7 @@ namespace UnityEngine
         }
     }
 
+    [Serializable]
     public sealed class AnimationCurve
     {
         public Keyframe[] keys { get; set; }

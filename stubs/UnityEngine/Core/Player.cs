@@ -124,10 +124,18 @@ namespace UnityEngine
             return true;
         }
 
-        static MonoBehaviour Active(string cls)
+        // With a name, the instance on the live object so named (or whose path ends in "/name") is preferred,
+        // as a tap on one card of a list reaches that card's own handler.
+        static MonoBehaviour Active(string cls, string name = null)
         {
             var t = Engine.FindType(cls);
             if (t == null || !typeof(MonoBehaviour).IsAssignableFrom(t)) return null;
+            if (name != null)
+            {
+                var named = Engine.objects.ToArray().Where(g => !g.destroyed && g.activeInHierarchy && (g.name == name || PathOf(g).EndsWith("/" + name)))
+                    .SelectMany(g => g.components).LastOrDefault(c => !c.destroyed && t.IsInstanceOfType(c));
+                if (named != null) return (MonoBehaviour)named;
+            }
             return Engine.FindObjectOfType(t) as MonoBehaviour;
         }
 
@@ -138,7 +146,7 @@ namespace UnityEngine
             int dot = target.LastIndexOf('.');
             if (dot < 0) { Out.Line("[error] tap: expected Class.Method"); return; }
             string cls = target.Substring(0, dot), method = target.Substring(dot + 1);
-            var mb = Active(cls);
+            var mb = Active(cls, name);
             if (mb == null) { Out.Line("[error] tap: no active " + cls); return; }
             var m = Messages.Find(mb.GetType(), method, name != null ? 1 : 0) ?? Messages.Find(mb.GetType(), method, 0);
             if (m == null) { Out.Line("[error] tap: no method " + cls + "." + method); return; }
@@ -166,6 +174,10 @@ namespace UnityEngine
                     if (ps[0].ParameterType == typeof(GameObject)) a[0] = button;
                     else if (ps[0].ParameterType == typeof(string)) a[0] = name;
                     else if (btn != null && ps[0].ParameterType.IsInstanceOfType(btn)) a[0] = btn;
+                    else if (ps[0].ParameterType == typeof(int) && int.TryParse(name, out var n)) a[0] = n;   // an EventDelegate's int argument (PopupAlert.OnClick 1)
+                    else if (name != null && typeof(Component).IsAssignableFrom(ps[0].ParameterType))          // an EventDelegate's component argument: that component on the object called name
+                        a[0] = Engine.objects.ToArray().Where(g => !g.destroyed && g.activeInHierarchy && (g.name == name || PathOf(g).EndsWith("/" + name)))
+                            .SelectMany(g => g.components).LastOrDefault(c => !c.destroyed && ps[0].ParameterType.IsInstanceOfType(c));
                     for (int i = 0; i < ps.Length; i++) if (a[i] == null && ps[i].ParameterType.IsValueType) a[i] = Activator.CreateInstance(ps[i].ParameterType);
                 }
                 var r = Engine.Call(mb, m, a);

@@ -13,6 +13,9 @@
 //                                  Transform included) or @Resources/Path (a prefab loaded by Resources.Load)
 //   size PATH:Class.member = N     an array/List of N placeholders (children named member0..memberN-1)
 //   list PATH:Class.member = T1, T2, ...   an array/List whose elements are TARGETs as above (or plain values)
+//   set/ref PATH:Class.member[i].field = ...  a field of element i of an array/List of a [Serializable] class/struct
+//   set/ref PATH:Class.member.field = ...     a field of a [Serializable] class/struct field
+//                                  (size makes such elements; each element's null references get placeholders under "<member><i>")
 // Anything the file does not say: each null serialized field (public or [SerializeField]) of a UnityEngine.Object type
 // gets a placeholder child named after the field, holding the declared component (recursively, to a depth limit);
 // arrays/Lists not given stay empty; textures, materials, clips, fonts get blank assets.
@@ -145,6 +148,7 @@ namespace UnityEngine
         {
             int eq = rest.IndexOf('=');
             string lhs = rest.Substring(0, eq).Trim(), rhs = rest.Substring(eq + 1).Trim();
+            if (lhs.Contains("[") || lhs.Substring(lhs.LastIndexOf(':') + 1).Split('.').Length == 3) { ApplyElement(root, kw, lhs, rhs); return; }
             int dot = lhs.LastIndexOf('.');
             string member = lhs.Substring(dot + 1), pc = lhs.Substring(0, dot);
             int colon = pc.LastIndexOf(':');
@@ -167,7 +171,7 @@ namespace UnityEngine
                     int n = int.Parse(rhs);
                     var et = ElemType(mt);
                     var items = new List<object>();
-                    for (int i = 0; i < n; i++) items.Add(Placeholder(g, member + i, et, 1));
+                    for (int i = 0; i < n; i++) items.Add(IsPlainSerializable(et) ? Activator.CreateInstance(et, true) : Placeholder(g, member + i, et, 1));
                     value = MakeList(mt, items);
                     break;
                 }
@@ -180,6 +184,58 @@ namespace UnityEngine
                 }
             }
             if (f != null) f.SetValue(comp, value); else p.SetValue(comp, value);
+        }
+
+        // "PATH:Class.member[i].field = VALUE" / "PATH:Class.member.field = VALUE": a field of element i of an array/List
+        // of a [Serializable] class or struct, or of such a class/struct field.
+        static void ApplyElement(GameObject root, string kw, string lhs, string rhs)
+        {
+            int colon = lhs.LastIndexOf(':');
+            var g = MakePath(root, lhs.Substring(0, colon).Trim());
+            string[] parts = lhs.Substring(colon + 1).Trim().Split('.');
+            var comp = (object)g.GetComponent(parts[0]) ?? AddByName(g, parts[0], null);
+            if (comp == null || parts.Length != 3) throw new Exception("no component " + parts[0]);
+            string member = parts[1];
+            int index = -1;
+            if (member.Contains("["))
+            {
+                index = int.Parse(member.Substring(member.IndexOf('[') + 1).TrimEnd(']'));
+                member = member.Substring(0, member.IndexOf('['));
+            }
+            var f = FindField(comp.GetType(), member) ?? throw new Exception("no member " + member);
+            var list = index >= 0 ? f.GetValue(comp) as IList : null;
+            if (index >= 0 && (list == null || index >= list.Count)) throw new Exception("no element " + index);
+            var et = index >= 0 ? ElemType(f.FieldType) : f.FieldType;
+            object e = (index >= 0 ? list[index] : f.GetValue(comp)) ?? Activator.CreateInstance(et, true);
+            var ef = FindField(et, parts[2]) ?? throw new Exception("no member " + parts[2]);
+            ef.SetValue(e, kw == "ref" ? Target(root, rhs, ef.FieldType) : ParseValue(rhs, ef.FieldType));
+            if (index >= 0) list[index] = e; else f.SetValue(comp, e);
+        }
+
+        // A [Serializable] plain class or struct holding references (Unity serializes its elements in an array/List).
+        static bool IsPlainSerializable(Type t, bool withReferences = false)
+        {
+            if (typeof(Object).IsAssignableFrom(t) || t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsAbstract || !t.IsSerializable) return false;
+            return !withReferences || t.GetFields(Inst).Any(x => !x.IsStatic && typeof(Object).IsAssignableFrom(x.FieldType));
+        }
+
+        // Each element of such an array/List gets a placeholder object "<member><i>" holding placeholders for its null references.
+        static void FillElements(GameObject owner, string member, IList list, Type et, int depth)
+        {
+            for (int i = 0; i < list.Count; i++)
+            {
+                object e = list[i] ?? Activator.CreateInstance(et, true);
+                GameObject holder = null;
+                foreach (var ef in et.GetFields(Inst))
+                {
+                    if (ef.IsStatic || ef.IsNotSerialized || !typeof(Object).IsAssignableFrom(ef.FieldType)) continue;
+                    if (ef.GetValue(e) is Object o && !o.destroyed) continue;
+                    if (holder == null) holder = MakePath(owner, member + i);
+                    var v = Placeholder(holder, ef.Name, ef.FieldType, depth + 1);
+                    if (v != null) ef.SetValue(e, v);
+                }
+                list[i] = e;
+            }
         }
 
         const BindingFlags Inst = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
@@ -276,8 +332,13 @@ namespace UnityEngine
                 if (ft.IsArray || (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)))
                 {
                     if (cur == null && typeof(Object).IsAssignableFrom(ElemType(ft))) f.SetValue(c, MakeList(ft, new List<object>()));
+                    else if (cur is IList el && IsPlainSerializable(ElemType(ft), true)) FillElements(c.go, f.Name, el, ElemType(ft), depth);
                     continue;
                 }
+                // Unity serializes an event field as an empty event, never null.
+                if (cur == null && typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(ft) && !ft.IsAbstract && Cloner.IsSerialized(f)) { f.SetValue(c, Activator.CreateInstance(ft)); continue; }
+                // So is an AnimationCurve field: an empty curve.
+                if (cur == null && ft == typeof(AnimationCurve) && Cloner.IsSerialized(f)) { f.SetValue(c, new AnimationCurve()); continue; }
                 if (!typeof(Object).IsAssignableFrom(ft)) continue;
                 if (cur is Object o && !o.destroyed) continue;
                 if (depth >= MaxDepth && typeof(Component).IsAssignableFrom(ft)) continue;
@@ -292,8 +353,11 @@ namespace UnityEngine
             {
                 if (t != typeof(GameObject) && t != typeof(Transform) && t.IsAbstract) return null;
                 if (t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour)) return null;
-                var g = new GameObject(name);
-                g.tr.parentT = parent.tr; parent.tr.children.Add(g.tr);
+                // A child that views/ already made under this name is the referenced object.
+                var made = parent.tr.children.FirstOrDefault(ch => ch.go.name == name);
+                if (made != null && t != typeof(GameObject) && t != typeof(Transform) && made.go.GetComponent(t) != null) return made.go.GetComponent(t);
+                var g = made != null ? made.go : new GameObject(name);
+                if (made == null) { g.tr.parentT = parent.tr; parent.tr.children.Add(g.tr); }
                 if (t == typeof(GameObject)) return g;
                 if (t == typeof(Transform)) return g.tr;
                 var comp = Engine.AddComponent(g, t, false);
