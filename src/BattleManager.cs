@@ -111,7 +111,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 	private bool isRecording;
 	private bool autoOn;
 	private uint dispZill;
-	private uint dispTreasure;
+	private int dispTreasure;
 	private bool continueDone;
 	private List<BattleDropTreasure> treasures = new List<BattleDropTreasure>();
 
@@ -356,17 +356,21 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 		}
 	}
 
+	// Opens the wave's treasure boxes and waits (a few seconds at most) for their contents to reach the face icon.
 	private IEnumerator CollectTreasures()
 	{
+		int target = dispTreasure;
 		foreach (BattleDropTreasure box in treasures) {
-			if (box != null) box.Collect();
-		}
-		float t = 0f;
-		while (treasures.Any(b => b != null && b.gameObject.activeInHierarchy && b.isCollect && b.isDrop) && t < 3f) {
-			t += Time.deltaTime;
-			yield return null;
+			if (box == null) continue;
+			target++;
+			BattleDropTreasure b = box;
+			Try(() => b.Collect());
 		}
 		treasures.Clear();
+		float end = Time.realtimeSinceStartup + 3f;
+		while (dispTreasure < target && Time.realtimeSinceStartup < end) {
+			yield return null;
+		}
 	}
 
 	// The player fell: the tutorial revives for free, otherwise the continue popup decides.
@@ -562,8 +566,18 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 			yield return null;
 		}
 
+		mst_quest_step endStep = Global.master<mst_quest_step>()[questData.mst_quest_step_id];
 		if (isTutorial && SingletonMonoBehaviour<MenuTutorial>.isInstance) {
 			SingletonMonoBehaviour<MenuTutorial>.Instance.QuestEndStory();
+		} else if (win && !Global.isQuestStepClear && endStep != null && !string.IsNullOrEmpty(endStep.end_scenario_id)) {
+			// the closing story plays on the first clear, as the opening one does (MenuSortie), then the result
+			Global.storyId = endStep.end_scenario_id;
+			Story.SetCallback(() => {
+				Global.storyId = "";
+				Story.SetCallback(null);
+				App.LoadLevel("MenuQuestResult");
+			});
+			App.LoadLevel("Story");
 		} else {
 			App.LoadLevel("MenuQuestResult");
 		}
@@ -833,7 +847,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 	private void UpdateHud()
 	{
 		if (zillLabel != null) zillLabel.text = Math.Max(dispZill, quest_result.get_zill).ToString();
-		if (treasureLabel != null) treasureLabel.text = Math.Max(dispTreasure, (uint)quest_result.get_treasure_data.Count).ToString();
+		if (treasureLabel != null) treasureLabel.text = Math.Max(dispTreasure, quest_result.get_treasure_data.Count).ToString();
 	}
 	#endregion
 

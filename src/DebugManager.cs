@@ -7,7 +7,8 @@ using UnityEngine;
 /// Debug host kept across scenes: holds the display switches and runs the console commands. A
 /// typed line (commandInput, then OnCommandSubmit, or Exec directly) is split into words and given
 /// to each command group in turn until one handles it. A first word naming a group ("common",
-/// "dornevia", "quadetor") sends the rest of the line to that group only.
+/// "dornevia", "quadetor") sends the rest of the line to that group only; "BattleCarried" on the
+/// sortie screen starts GuardiansDebugManager's quest shortcut.
 /// </summary>
 public class DebugManager : MonoBehaviour
 {
@@ -130,7 +131,10 @@ public class DebugManager : MonoBehaviour
 
 		bool handled = false;
 		DebugCommandBase target = commands.Find((c) => c.GetName() == args[0].ToLower());
-		if (target != null && args.Length > 1) {
+		if (args[0] == "BattleCarried" && StartBattleCarried()) {
+			handled = true;
+		}
+		else if (target != null && args.Length > 1) {
 			string[] rest = new string[args.Length - 1];
 			System.Array.Copy(args, 1, rest, 0, rest.Length);
 			handled = target.OnMessage(rest);
@@ -145,6 +149,24 @@ public class DebugManager : MonoBehaviour
 		}
 		Debug.Log("DebugManager: " + line + (handled ? "" : " (not handled)"));
 		return handled;
+	}
+
+	/// <summary>
+	/// "BattleCarried" on the sortie screen: GuardiansDebugManager's quest shortcut for the quest step
+	/// and helper chosen there, in place of their battle. Elsewhere the line is not handled.
+	/// </summary>
+	private bool StartBattleCarried()
+	{
+		MenuSortie sortie = Object.FindObjectOfType<MenuSortie>();
+		if (sortie == null || !SingletonMonoBehaviour<GuardiansDebugManager>.isInstance) {
+			return false;
+		}
+		const System.Reflection.BindingFlags chosen = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+		Data_supporter supporter = (Data_supporter)typeof(MenuSortie).GetField("dSupp", chosen).GetValue(sortie);
+		Data_quest_step step = (Data_quest_step)typeof(MenuSortie).GetField("mStep", chosen).GetValue(sortie);
+		GuardiansDebugManager debug = SingletonMonoBehaviour<GuardiansDebugManager>.Instance;
+		debug.StartCoroutine(debug.BattleCarried(supporter, step));
+		return true;
 	}
 
 	/// <summary>Splits on blanks; double quotes keep blanks inside one word.</summary>

@@ -260,7 +260,51 @@ public class MenuGuardianDetailScene : MenuBehaviour
 	//---------------------------------------------------------
 	IEnumerator DataSetup()
 	{
-		yield break;
+		switch (this._drawPattern)
+		{
+		case MenuGuardianDetail.eDrawPattern.Reinforcement_Check:
+			// The materials chosen on the material list come back with the card (ReinforcementBackStep).
+			this._util = this.menuRoot.LastData("SubWindowAccessUtility") as SubWindowAccessUtility;
+			this._materialCardList.Clear();
+			this._readCardName.Clear();
+			this._readCardName.Add(GuardiansUtil.GetTexCardName(this._baseCard));
+			if (this._util != null)
+			{
+				this._materialCardList.AddRange(this._util.cardList.ToArray());
+				foreach (Data_card _card in this._materialCardList)
+				{
+					if (_card != null && !this._readCardName.Contains(GuardiansUtil.GetTexCardName(_card)))
+					{
+						this._readCardName.Add(GuardiansUtil.GetTexCardName(_card));
+					}
+				}
+			}
+			yield return StartCoroutine(CreateCardAtlas());
+			DataBase item = this.menuRoot.global.mypage.item_list.FirstOrDefault(n => n.mst.item_cd == 2 && n.mst.item_type_cd == 101);
+			if (item == null)
+			{
+				item = Global.master<mst_item>().list.FirstOrDefault(n => n.item_cd == 2 && n.item_type_cd == 101);
+			}
+			this.guardianDetail.ReinforceSetup(this.menuRoot.global.mypage.user_data, this.atlasMgr.cardAtlas, item, this._util, SetUpSuccess);
+			break;
+
+		case MenuGuardianDetail.eDrawPattern.Evolution_Check:
+			ArrayList tmpArrayList = this.EvolutionMaterial();
+			this._readCardName.Clear();
+			this._readCardName.Add("blank_card");
+			foreach (object _obj in tmpArrayList)
+			{
+				Data_card _card = _obj as Data_card;
+				this._readCardName.Add(_card != null ? GuardiansUtil.GetTexCardName(_card) : GuardiansUtil.GetTexCardName((ulong)_obj));
+			}
+			yield return StartCoroutine(CreateCardAtlas());
+			this.guardianDetail.EvolutionSetup(tmpArrayList, this.menuRoot.global.mypage.user_data, this.atlasMgr.cardAtlas, SetUpSuccess);
+			break;
+
+		case MenuGuardianDetail.eDrawPattern.Jewel:
+			yield return StartCoroutine(this.guardianDetail.JewelSetup(this._baseCard, this.menuRoot.global.mypage.jewel_list, this.menuRoot.global.mypage.card_list, this.panel.depth, ApiJewelEquip));
+			break;
+		}
 	}
 
 	//---------------------------
@@ -277,6 +321,10 @@ public class MenuGuardianDetailScene : MenuBehaviour
 		}
 
 		if ( _sceneName == "ApiRequest" ) {
+			if ( this._drawPattern == MenuGuardianDetail.eDrawPattern.Evolution_Check ) {
+				this.ApiEvolution();
+				return;
+			}
 			this.RarityCheck(this._util);
 			return;
 		}

@@ -607,6 +607,9 @@ public class MenuMultiRoom : MenuBehaviour
 
 	IEnumerator SetTeamMember(PhotonPlayer[] playerList)
 	{
+		// Waits a frame first: a run that finished inside StartCoroutine would clear
+		// mMemberCoroutine before SetTeam stores it, and no refresh would start again.
+		yield return null;
         atlasMgr.CreateCardAtlas("CardAtlas");
 
         // The blank card texture is queued for loading once, only if the atlas does not have it

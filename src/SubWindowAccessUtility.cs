@@ -284,7 +284,7 @@ public class SubWindowAccessUtility
 					break;
 				}
 				needExp = next.exp - mcl.exp;
-				remainExp = (int)needExp - remainExp;
+				remainExp = (int)needExp + remainExp;
 				if (remainExp > 0)
 				{
 					exp = (uint)remainExp;

@@ -45,9 +45,12 @@ namespace GameServer
 			JsonNode n;
 			if (o == null || !o.TryGetPropertyValue(key, out n) || n == null) return 0;
 			var v = n.AsValue();
-			ulong u; long l; double d; string s;
+			ulong u; long l; double d; string s; int i; uint ui;
 			if (v.TryGetValue(out u)) return u;
 			if (v.TryGetValue(out l)) return (ulong)l;
+			// A value built in code (not parsed) answers only to its own type.
+			if (v.TryGetValue(out i)) return (ulong)i;
+			if (v.TryGetValue(out ui)) return ui;
 			if (v.TryGetValue(out d)) return (ulong)d;
 			if (v.TryGetValue(out s) && ulong.TryParse(s, out u)) return u;
 			return 0;

@@ -43,16 +43,36 @@ namespace GameServer
 			};
 		}
 
-		// No login bonus campaign runs: every list is empty, so the client goes on to MyPage.
+		// Two campaigns: the daily bonus (cd 1) and a week-long event bonus, each a 7-day schedule whose
+		// last day is special; today's rows follow the user's count of consecutive logins.
 		static JsonNode LoginBonus(ApiRequest r)
 		{
 			ServerUser u = r.User;
-			return new JsonObject
+			DateTime today = DateTime.Now.Date;
+			var masters = new JsonArray();
+			var all = new JsonArray();
+			var todays = new JsonArray();
+			string[] titles = { "Daily Bonus", "Event Bonus" };
+			uint count = Math.Max(u.LoginCount, 1u);
+			for (int id = 1; id <= 2; id++)
 			{
-				["login_bonus_list"] = new JsonArray(),
-				["all_login_bonus_list"] = new JsonArray(),
-				["mst_login_bonus"] = new JsonArray(),
-			};
+				masters.Add(new JsonObject
+				{
+					["mst_login_bonus_id"] = id, ["login_bonus_cd"] = id, ["login_bonus_title"] = titles[id - 1], ["sort_no"] = id,
+					["start_date"] = Shapes.Date(today.AddDays(-1)), ["end_date"] = Shapes.Date(today.AddDays(7)),
+				});
+				for (uint day = 1; day <= 7; day++)
+				{
+					var row = new JsonObject
+					{
+						["mst_login_bonus_id"] = id, ["login_bonus_count"] = day, ["present_cd"] = 9, ["present_id"] = 0,
+						["special_flag"] = day == 7 ? 1 : 0, ["login_item_name"] = (day * 100) + " FP", ["message"] = titles[id - 1] + ": day " + day,
+					};
+					all.Add(row);
+					if (day == (count - 1) % 7 + 1) todays.Add(row.DeepClone());
+				}
+			}
+			return new JsonObject { ["login_bonus_list"] = todays, ["all_login_bonus_list"] = all, ["mst_login_bonus"] = masters };
 		}
 
 		// The offers: 1 friend-point summon (200 fp), 2 premium summon (5 ore, 50 for ten).

@@ -233,7 +233,7 @@ namespace GameServer
 			{
 				JsonObject m = host.Master.Row("mst_card", OwnCard(u, id).MstCardId);
 				exp += JsonRead.U32(m, "material_exp");
-				cost += 100 * Math.Max(1u, JsonRead.U32(m, "rarity"));
+				cost += 100 * c.Lv;   // as the client shows it: the base card's level x 100 a material
 			}
 			if (u.Mana < cost) throw new ApiException(302, "Not enough soul.");
 			u.Mana -= cost;
@@ -282,7 +282,8 @@ namespace GameServer
 			if (to == 0 || host.Master.Row("mst_card", to) == null) throw new ApiException(304, "This guardian cannot evolve.");
 			var ids = Ids(r.Str("usr_user_card_ids")).Where(id => id != c.Id).ToList();
 			foreach (ulong id in ids) OwnCard(u, id);
-			uint cost = 500 * Math.Max(1u, JsonRead.U32(mst, "rarity"));
+			// as the client shows it: the card's level cap x 100 x 1.5 a material
+			uint cost = (uint)((JsonRead.U32(mst, "max_lv") + c.LimitBreakCount * 5) * 100 * 1.5 * ids.Count);
 			if (u.Mana < cost) throw new ApiException(302, "Not enough soul.");
 			u.Mana -= cost;
 			RemoveCards(u, ids);
@@ -370,7 +371,8 @@ namespace GameServer
 		static JsonObject ReceiveResult(GameServerHost host, ServerUser u, List<UserCard> added)
 		{
 			var o = With(host, u, "user_data", "item_list", "jewel_list", "material_list", "card_list");
-			o["add_card_list"] = new JsonArray(added.Select(c => (JsonNode)Shapes.Card(host, u, c)).ToArray());
+			// only when cards came: the client's detail popup takes the list's first card when the key is there
+			if (added.Count > 0) o["add_card_list"] = new JsonArray(added.Select(c => (JsonNode)Shapes.Card(host, u, c)).ToArray());
 			o["present_unread_count"] = u.Presents.Count(p => !p.Read);
 			o["present_count"] = u.Presents.Count;
 			return o;
@@ -380,7 +382,7 @@ namespace GameServer
 		{
 			int before = u.Cards.Count;
 			GivePresent(host, u, p.PresentCd, p.PresentId, p.Count);
-			u.Presents.Remove(p);
+			p.Read = true;   // a received present stays in the box, read, until deleted
 			return u.Cards.Skip(before).ToList();
 		}
 
@@ -388,7 +390,7 @@ namespace GameServer
 		{
 			ServerUser u = r.User;
 			var p = u.Presents.FirstOrDefault(x => x.Id == r.ULong("usr_user_present_id"));
-			if (p == null) throw new ApiException(600, "This present has already been received.");
+			if (p == null || p.Read) throw new ApiException(600, "This present has already been received.");
 			if (p.PresentCd == 1 && u.Cards.Count >= u.MaxCard) throw new ApiException(601, "Your guardian box is full.");
 			return ReceiveResult(r.Host, u, Receive(r.Host, u, p));
 		}
@@ -398,7 +400,7 @@ namespace GameServer
 			ServerUser u = r.User;
 			var added = new List<UserCard>();
 			int count = 0;
-			foreach (var p in u.Presents.Where(x => !x.Protect).ToList())
+			foreach (var p in u.Presents.Where(x => !x.Protect && !x.Read).ToList())
 			{
 				if (p.PresentCd == 1 && u.Cards.Count >= u.MaxCard) continue;
 				added.AddRange(Receive(r.Host, u, p));
@@ -427,14 +429,14 @@ namespace GameServer
 			return new JsonObject();
 		}
 
-		// By player id or by a part of the name; 30 a page.
+		// By player id (the 8-digit invitation code the status screen shows) or by a part of the name; 30 a page.
 		static JsonNode FollowSearch(ApiRequest r)
 		{
 			ServerUser u = r.User;
 			string name = r.Str("user_name");
 			ulong pid = r.ULong("player_id");
 			var found = r.Host.State.Users.Values.Concat(r.Host.State.Npcs).Where(x => x.Id != u.Id
-				&& (pid != 0 ? x.Id == pid : (name.Length == 0 || x.Name.IndexOf(name, StringComparison.OrdinalIgnoreCase) >= 0)));
+				&& (pid != 0 ? x.InvitationCode == pid : (name.Length == 0 || x.Name.IndexOf(name, StringComparison.OrdinalIgnoreCase) >= 0)));
 			var list = new JsonArray(found.Skip(r.Int("page") * 30).Take(30).Select(x => (JsonNode)Shapes.Supporter(r.Host, u, x)).ToArray());
 			return new JsonObject { ["profile_list"] = list };
 		}
@@ -548,6 +550,14 @@ namespace GameServer
 			var row = r.Host.Master.Row("mst_factory_recipe", r.ULong("mst_factory_recipe_id"));
 			if (row == null) throw new ApiException(804, "Unknown recipe.");
 			uint count = (uint)Math.Max(1, r.Int("count", 1));
+			// All or nothing: the whole batch must be affordable.
+			for (int i = 1; i <= 5; i++)
+			{
+				uint have;
+				u.Materials.TryGetValue(JsonRead.U64(row, "mst_material_id" + i), out have);
+				if (JsonRead.U64(row, "mst_material_id" + i) != 0 && have < JsonRead.U32(row, "material_count" + i) * count) throw new ApiException(803, "Not enough materials.");
+			}
+			if (u.Zill < JsonRead.U32(row, "need_zill") * count) throw new ApiException(802, "Not enough zill.");
 			for (uint i = 0; i < count; i++)
 			{
 				uint zill = JsonRead.U32(row, "need_zill");
@@ -559,20 +569,24 @@ namespace GameServer
 			return With(r.Host, u, "user_data", "card_list", "item_list", "jewel_list", "material_list");
 		}
 
-		// Gathering at the farm (3), mine (4), forest (5) or river (6): a few of one material.
+		// Gathering at the farm (3), mine (4), forest (5) or river (6): one stamina point for a few of one material.
 		static JsonNode ReceiveFactory(ApiRequest r)
 		{
 			ServerUser u = r.User;
 			uint cd = (uint)r.Int("factory_cd");
 			var f = u.Factories.FirstOrDefault(x => x.FactoryCd == cd);
+			if (u.MpNow == 0) throw new ApiException(805, "You are too tired to gather.");
+			u.MpNow--;
 			uint lv = f != null ? f.Lv : 1;
 			var mats = r.Host.Master.Rows("mst_material");
 			var drops = new JsonArray();
 			if (mats.Count > 0)
 			{
-				ulong id = JsonRead.U64(mats[(int)(cd % (uint)mats.Count)], "mst_material_id");
+				// farm: herb, mine: stone, forest: wood, river: fish (when those rows exist)
+				ulong[] byFactory = { 4, 2, 1, 5 };
+				ulong id = cd >= 3 && cd <= 6 && r.Host.Master.Row("mst_material", byFactory[cd - 3]) != null ? byFactory[cd - 3] : JsonRead.U64(mats[(int)(cd % (uint)mats.Count)], "mst_material_id");
 				r.Host.State.AddMaterial(u, id, lv + 1);
-				drops.Add(new JsonObject { ["present_cd"] = 5, ["present_id"] = id, ["present_count"] = lv + 1 });
+				drops.Add(new JsonObject { ["present_cd"] = 3, ["present_id"] = id, ["present_count"] = lv + 1 });
 			}
 			u.LastFactoryReceive = DateTime.Now;
 			var o = With(r.Host, u, "user_data", "material_list");
@@ -583,7 +597,9 @@ namespace GameServer
 		static JsonNode TwitterCure(ApiRequest r)
 		{
 			ServerUser u = r.User;
+			if (u.TwitterCureUsed) throw new ApiException(806, "Stamina was already restored.");
 			u.TwitterCureUsed = true;
+			u.MpNow = u.MpMax;
 			return With(r.Host, u, "user_data");
 		}
 

@@ -42,7 +42,7 @@ namespace GameServer
 				["bp_base_time"] = 1800,
 				["mp_now"] = u.MpNow,
 				["mp_max"] = u.MpMax,
-				["mp_heal_time"] = Date(now),
+				["mp_heal_time"] = Date(u.MpNow < u.MpMax ? now.AddSeconds(600) : now),   // the next point's time; none is due at full
 				["mp_max_time"] = Date(now),
 				["mp_base_time"] = 600,
 			};

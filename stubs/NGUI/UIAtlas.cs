@@ -54,7 +54,7 @@ public class UIAtlas : MonoBehaviour
     [SerializeField] Material material;
     [SerializeField] List<UISpriteData> mSprites = new List<UISpriteData>();
     [SerializeField] float mPixelSize = 1f;
-    [SerializeField] UIAtlas mReplacement;
+    UIAtlas mReplacement;   // not serialized: a placeholder replacement would hide this atlas's sprites (the game sets none)
 
     public Material spriteMaterial
     {

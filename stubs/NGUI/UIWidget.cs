@@ -17,7 +17,17 @@ public class UIWidget : UIRect
     public bool hideIfOffScreen = false;
 
     [System.NonSerialized] public UIPanel panel;
-    [System.NonSerialized] public UIDrawCall drawCall;
+    [System.NonSerialized] UIDrawCall mDrawCall;
+    // Set once the widget is drawn: here every active widget is drawn, each by a draw call of its own, made on first use.
+    public UIDrawCall drawCall
+    {
+        get
+        {
+            if (mDrawCall == null && gameObject.activeInHierarchy) mDrawCall = new GameObject("_UIDrawCall [" + name + "]").AddComponent<UIDrawCall>();
+            return mDrawCall;
+        }
+        set { mDrawCall = value; }
+    }
 
     public Color color
     {

@@ -1,5 +1,5 @@
 // The player (own code): the stand-in for the Unity player's main loop, driven by input commands on stdin.
-//   tap Class.Method [name] | touch | type Class.field text | wait S | screen | tree (debug: all objects) | quit
+//   tap Class.Method [name] | tap GUI.Button text | touch | key KeyCode (down for one frame) | type Class.field text | wait S | screen | tree (debug: all objects) | quit
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -78,7 +78,7 @@ namespace UnityEngine
             Phase(Coroutines.Tick);
             Phase(() => Anim.Tick(Time.deltaTime));
             Phase(() => Engine.RunUpdates(s => s.LateUpdate));
-            Phase(() => Engine.RunUpdates(s => s.OnGUI));
+            Phase(() => { Engine.RunUpdates(s => s.OnGUI); GUI.pressed = null; });
             Phase(Coroutines.TickEndOfFrame);
             Phase(Engine.FlushDestroys);
             Phase(Scenes.ProcessPending);
@@ -113,6 +113,7 @@ namespace UnityEngine
                         waitUntil = Time.unscaledTime + float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture);
                         break;
                     case "touch": Input.pressRequested = true; Out.Line("[touch]"); break;
+                    case "key": Input.keyRequests.Add((KeyCode)Enum.Parse(typeof(KeyCode), rest, true)); Out.Line("[key] " + rest); break;
                     case "tap": Tap(rest); break;
                     case "type": TypeText(rest); break;
                     case "screen": Screen_(); break;
@@ -143,6 +144,8 @@ namespace UnityEngine
         {
             var parts = rest.Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
             string target = parts.Length > 0 ? parts[0] : "", name = parts.Length > 1 ? parts[1].Trim() : null;
+            // An immediate-mode button (GUI.Button drawn in OnGUI), pressed by its text.
+            if (target == "GUI.Button") { GUI.pressed = name; Out.Line("[tap] GUI.Button " + name); return; }
             int dot = target.LastIndexOf('.');
             if (dot < 0) { Out.Line("[error] tap: expected Class.Method"); return; }
             string cls = target.Substring(0, dot), method = target.Substring(dot + 1);
@@ -150,6 +153,11 @@ namespace UnityEngine
             if (mb == null) { Out.Line("[error] tap: no active " + cls); return; }
             var m = Messages.Find(mb.GetType(), method, name != null ? 1 : 0) ?? Messages.Find(mb.GetType(), method, 0);
             if (m == null) { Out.Line("[error] tap: no method " + cls + "." + method); return; }
+            // A real button called name, in the handler's own object, that the code has disabled does not answer a tap.
+            var shown = name == null ? null : Engine.objects.ToArray().Where(g => !g.destroyed && g.activeInHierarchy && (g.name == name || PathOf(g).EndsWith("/" + name))
+                    && (PathOf(g) + "/").StartsWith(PathOf(mb.go) + "/"))
+                .SelectMany(g => g.components).LastOrDefault(c => !c.destroyed && c.GetType().Name == "UIButton");
+            if (shown != null && shown.GetType().GetProperty("isEnabled")?.GetValue(shown) is false) { Out.Line("[tap] " + cls + "." + method + ": " + name + " is disabled"); return; }
             GameObject button = null;
             if (name != null) button = new GameObject(name);
             var uiButtonType = Engine.FindType("UIButton");

@@ -2,7 +2,8 @@
 //
 // views/ format: one plain text file per scene (views/<Scene>.txt) or prefab (views/<Resources path>.txt,
 // e.g. views/Popup/PopupQuestInfo.txt). Blank lines and lines starting with # are ignored.
-// PATH is an object path below the root, parts joined by "/"; "." is the root itself.
+// PATH is an object path below the root, parts joined by "/"; "." is the root itself; in a scene, "/Name/..." is
+// another root object of the scene, beside the main one.
 //   root: ClassA ClassB            component classes of the root (default: the class named like the scene/prefab)
 //   object PATH: ClassA ClassB     a child object at PATH (missing parents are made), holding these classes (maybe none)
 //   active PATH: false             the object's active state (true/false)
@@ -12,7 +13,8 @@
 //   ref PATH:Class.member = TARGET a reference: TARGET is PATH (its GameObject), PATH:Class (a component on it,
 //                                  Transform included) or @Resources/Path (a prefab loaded by Resources.Load)
 //   size PATH:Class.member = N     an array/List of N placeholders (children named member0..memberN-1)
-//   list PATH:Class.member = T1, T2, ...   an array/List whose elements are TARGETs as above (or plain values)
+//   list PATH:Class.member = T1, T2, ...   an array/List whose elements are TARGETs as above (or plain values;
+//                                  for EventDelegate lists such as a UIButton's onClick, PATH:Class.Method)
 //   set/ref PATH:Class.member[i].field = ...  a field of element i of an array/List of a [Serializable] class/struct
 //   set/ref PATH:Class.member.field = ...     a field of a [Serializable] class/struct field
 //                                  (size makes such elements; each element's null references get placeholders under "<member><i>")
@@ -52,6 +54,8 @@ namespace UnityEngine
             root._activeSelf = template;   // a template root is active-as-template; a scene root activates at the end
             var rootClasses = new List<string> { name };
             var later = new List<string[]>();
+            var outerRoots = sOtherRoots;
+            var otherRoots = sOtherRoots = template ? null : new List<GameObject>();
             var actives = new List<KeyValuePair<GameObject, bool>>();
             foreach (var raw in lines)
             {
@@ -104,6 +108,8 @@ namespace UnityEngine
                 catch (Exception ex) { Warn(path, item[0] + " " + item[1] + " (" + ex.Message + ")"); }
             }
             FillTree(root, 0);
+            sOtherRoots = outerRoots;
+            if (otherRoots != null) foreach (var other in otherRoots) { FillTree(other, 0); Engine.SetActive(other, true); }
             bool rootActive = true;
             foreach (var a in actives) { if (a.Key == root) rootActive = a.Value; else a.Key._activeSelf = a.Value; }
             if (template) root._activeSelf = rootActive;
@@ -125,10 +131,22 @@ namespace UnityEngine
             return g.GetComponent(t) ?? Engine.AddComponent(g, t, false);
         }
 
+        // Root objects of the scene beside its main root ("/Name" paths), while a scene is built.
+        static List<GameObject> sOtherRoots;
+
         static GameObject MakePath(GameObject root, string path)
         {
             if (path == "." || path == "") return root;
             var t = root.tr;
+            if (path.StartsWith("/") && sOtherRoots != null)
+            {
+                var first = path.Substring(1).Split('/')[0];
+                var other = sOtherRoots.FirstOrDefault(o => o.name == first);
+                if (other == null) { other = new GameObject(first, false); other._activeSelf = false; sOtherRoots.Add(other); }
+                path = path.Substring(1 + first.Length).TrimStart('/');
+                if (path == "") return other;
+                t = other.tr;
+            }
             foreach (var part in path.Split('/'))
             {
                 var ch = t.Find(part);
@@ -179,7 +197,7 @@ namespace UnityEngine
                 {
                     var et = ElemType(mt);
                     bool refs = typeof(Object).IsAssignableFrom(et);
-                    value = MakeList(mt, rhs.Split(',').Select(s => s.Trim()).Where(s => s.Length > 0).Select(s => refs ? Target(root, s, et) : ParseValue(s, et)).ToList());
+                    value = MakeList(mt, rhs.Split(',').Select(s => s.Trim()).Where(s => s.Length > 0).Select(s => et == typeof(EventDelegate) ? Handler(root, s) : refs ? Target(root, s, et) : ParseValue(s, et)).ToList());
                     break;
                 }
             }
@@ -286,6 +304,13 @@ namespace UnityEngine
             var l = (IList)Activator.CreateInstance(t);
             foreach (var i in items) l.Add(i);
             return l;
+        }
+
+        // "PATH:Class.Method": a handler wired in the scene (an NGUI EventDelegate, e.g. a button's onClick)
+        static object Handler(GameObject root, string s)
+        {
+            int dot = s.LastIndexOf('.');
+            return new EventDelegate((MonoBehaviour)Target(root, s.Substring(0, dot), typeof(MonoBehaviour)), s.Substring(dot + 1));
         }
 
         static object Target(GameObject root, string s, Type want)

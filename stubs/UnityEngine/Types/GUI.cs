@@ -1,4 +1,4 @@
-// Stand-in for Unity's immediate-mode GUI and Gizmos (own code, written from the game's callers): nothing is drawn, no button is ever pressed.
+// Stand-in for Unity's immediate-mode GUI and Gizmos (own code, written from the game's callers): nothing is drawn; a button is pressed only by the player's `tap GUI.Button <text>`, at the next OnGUI pass.
 namespace UnityEngine
 {
     public class GUIStyle
@@ -18,8 +18,10 @@ namespace UnityEngine
         public static bool enabled { get; set; } = true;
         public static int depth { get; set; }
 
-        public static bool Button(Rect position, string text) { return false; }
-        public static bool Button(Rect position, string text, GUIStyle style) { return false; }
+        // The text of the button that the player's input pressed, until the end of the next OnGUI pass.
+        internal static string pressed;
+        public static bool Button(Rect position, string text) { return text != null && text == pressed; }
+        public static bool Button(Rect position, string text, GUIStyle style) { return Button(position, text); }
         public static bool Button(Rect position, Texture image) { return false; }
         public static void Label(Rect position, string text) { }
         public static void Label(Rect position, string text, GUIStyle style) { }
