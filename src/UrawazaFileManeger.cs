@@ -96,16 +96,15 @@ public class UrawazaFileManeger : SingletonMonoBehaviour<UrawazaFileManeger> {
 			return false;
 
 		List<FileOne> findList = save_fileList.ToList ().Where(s => s.m_save_cd == _data.download_cd).ToList ();
-		// The name to compare must include the leading '/', since Substring keeps it. A path with
-		// no '/' is compared as a whole.
-		bool isExists = findList.Any (d => d.m_save_path.Substring (d.m_save_path.LastIndexOf ('/')) == _name);
+		// The saved path's file name (after its last '/') is compared with the name.
+		bool isExists = findList.Any (d => d.m_save_path.Substring (d.m_save_path.LastIndexOf ('/') + 1) == _name);
 
 		if (!isExists)
 			return false;
 
 		// An entry whose file is gone from disk is dropped from the list here, but the list is not
 		// saved.
-		FileOne removeData = findList.Find (d => d.m_save_path.Substring (d.m_save_path.LastIndexOf ('/')) == _name);
+		FileOne removeData = findList.Find (d => d.m_save_path.Substring (d.m_save_path.LastIndexOf ('/') + 1) == _name);
 		if (!FileManager.IsFileExists (removeData.m_save_path)) {
 			save_fileList.Remove (removeData);
 			return false;
@@ -119,7 +118,7 @@ public class UrawazaFileManeger : SingletonMonoBehaviour<UrawazaFileManeger> {
 			return string.Empty;
 	
 		List<FileOne> findList = save_fileList.ToList ().Where (s => s.m_save_cd == _data.download_cd).ToList ();
-		FileOne getData = findList.Find (d => d.m_save_path.Substring (d.m_save_path.LastIndexOf ('/')) == _name);
+		FileOne getData = findList.Find (d => d.m_save_path.Substring (d.m_save_path.LastIndexOf ('/') + 1) == _name);
 
 		if (getData == null)
 			return string.Empty;

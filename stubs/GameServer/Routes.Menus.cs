@@ -42,11 +42,11 @@ namespace GameServer
 			h["purchase/shopList"] = r => new JsonObject { ["purchase_shop_list"] = ShopList() };
 			h["purchase/status"] = r => { ServerUser u = r.User; return new JsonObject { ["free"] = u.Ore, ["purchased"] = 0 }; };
 			h["purchase/buy"] = PurchaseBuy;
-			h["campaign/receive"] = r => { ServerUser u = r.User; return new JsonObject(); };
-			h["invite/regist"] = r => { ServerUser u = r.User; return new JsonObject(); };
+			h["campaign/receive"] = CampaignReceive;   // Routes.Menu.cs
+			h["invite/regist"] = InviteRegist;
 			h["quest/info"] = QuestInfo;
 			h["event/story"] = r => new JsonObject { ["event_data"] = new JsonObject { ["start_scenario_id"] = "" } };
-			h["urawaza/urawazaList"] = r => new JsonObject { ["urawaza_list"] = new JsonArray() };
+			h["urawaza/urawazaList"] = UrawazaList;   // Routes.Menu.cs
 		}
 
 		static JsonObject With(GameServerHost host, ServerUser u, params string[] keys)
@@ -626,6 +626,8 @@ namespace GameServer
 			uint add = 1;
 			var receipt = JsonNode.Parse(r.Str("receipt_json", "{}")) as JsonObject;
 			string product = JsonRead.Str(receipt, "productId");
+			// A receipt already turned into ore (resent after the reply was lost) is answered 203, and adds nothing.
+			if (!u.PaidOrders.Add(JsonRead.Str(receipt, "orderId"))) throw new ApiException(203, "This purchase has already been processed.");
 			foreach (JsonObject p in ShopList().OfType<JsonObject>())
 			{
 				if (JsonRead.Str(p, "product_code") == product) add = JsonRead.U32(p, "product_add_num");

@@ -96,6 +96,7 @@ namespace GameServer
 				["helper_follow_cd"] = followCd,
 			};
 			u.CurrentQuestStepId = stepId;
+			u.CurrentHelperId = helper != null ? helper.Id : 0;
 			u.LastQuestStart = result.DeepClone();
 			return result;
 		}
@@ -201,10 +202,19 @@ namespace GameServer
 			{
 				["quest_result_data"] = data,
 				["user_data"] = Shapes.User(u),
-				["profile_list"] = new JsonArray(),
+				["profile_list"] = HelperOffer(host, u),
 			};
 			u.LastQuestResult = result.DeepClone();
 			return result;
+		}
+
+		// The quest's helper, offered for following when the player does not follow them yet.
+		static JsonArray HelperOffer(GameServerHost host, ServerUser u)
+		{
+			var list = new JsonArray();
+			ServerUser helper = u.CurrentHelperId != 0 ? host.State.FindUser(u.CurrentHelperId) : null;
+			if (helper != null && !u.Follows.Contains(helper.Id)) list.Add(Shapes.Supporter(host, u, helper));
+			return list;
 		}
 
 		static string GivePresent(GameServerHost host, ServerUser u, uint cd, ulong id, uint count)

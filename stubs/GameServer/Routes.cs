@@ -21,8 +21,8 @@ namespace GameServer
 			h["user/issuanceCode"] = IssuanceCode;
 			h["tutorial/step"] = TutorialStep;
 			// Calls whose result the client ignores.
-			h["push/registPushToken"] = r => new JsonObject();
-			h["push/registPushFlag"] = r => new JsonObject();
+			h["push/registPushToken"] = r => { r.User.PushToken = r.Str("user_push_token"); return new JsonObject(); };
+			h["push/registPushFlag"] = r => { r.User.PushFlag = (uint)r.Int("push_flag"); return new JsonObject(); };
 			h["debug/changeParam"] = DebugChangeParam;
 			// Home, tutorial and quests.
 			h["mypage"] = Mypage;
@@ -86,7 +86,7 @@ namespace GameServer
 				["login_bonus_flag"] = newDay ? 1 : 0,
 				["fp_charge"] = 0,
 				["fp_count"] = 0,
-				["regulation_cd"] = 0,
+				["regulation_cd"] = u.RegulationCd,
 				["tutorial_progress"] = u.TutorialProgress.ToString(),
 				["tutorial_progress2"] = u.TutorialProgress2,
 			};

@@ -68,6 +68,10 @@ namespace GameServer
 		public int TutorialProgress = 1;
 		public string TutorialProgress2 = "00000000000";
 		public uint Lv = 1, Exp, DeckNo = 1, MaxCost = 30, MaxCard = 50, MaxFriend = 20;
+		public byte RegulationCd;   // login's regulation_cd: not 0 turns the campaign and invite entries off
+		public HashSet<string> UsedCodes = new HashSet<string>();   // campaign codes entered, and "invite" once invited
+		public string PushToken;     // push/registPushToken
+		public uint PushFlag = 1;    // push/registPushFlag: 1 on, 0 off
 		public uint Ore = 10, Zill = 5000, Mana = 5000, Fp = 500, Abp = 3;
 		public uint ApNow = 20, ApMax = 20, BpNow = 3, BpMax = 3, MpNow = 10, MpMax = 10;
 		public DateTime LastLogin = DateTime.MinValue;
@@ -85,10 +89,12 @@ namespace GameServer
 		public HashSet<ulong> Book = new HashSet<ulong>();      // every mst_card_id ever owned
 		public DateTime LastFactoryReceive = DateTime.MinValue;
 		public bool TwitterCureUsed;
+		public HashSet<string> PaidOrders = new HashSet<string>();   // store order ids whose ore purchase/buy has added
 		// The last quest/start result and quest/result result, replayed by tutorial/tutorialResponse.
 		public System.Text.Json.Nodes.JsonNode LastQuestStart;
 		public System.Text.Json.Nodes.JsonNode LastQuestResult;
 		public ulong CurrentQuestStepId;
+		public ulong CurrentHelperId;   // the helper of the quest in play (offered for following at its result)
 
 		public UserCard Card(ulong id) { return Cards.FirstOrDefault(c => c.Id == id); }
 		public UserDeck Deck(uint no) { return Decks.FirstOrDefault(d => d.DeckNo == no); }

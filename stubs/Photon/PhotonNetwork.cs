@@ -111,6 +111,17 @@ public static class PhotonNetwork
         });
     }
 
+    // The network drops (an outside event: the player's `tap PhotonHandler.LoseConnection`). As PUN does, the room is
+    // gone and OnConnectionFail comes before OnDisconnectedFromPhoton.
+    internal static void LoseConnection()
+    {
+        if (!connected) return;
+        LeaveRoomNow(false);
+        state = PeerState.Disconnected;
+        Call("OnConnectionFail", DisconnectCause.TimeoutDisconnect);
+        Call("OnDisconnectedFromPhoton");
+    }
+
     // ---- lobby ----
     public static bool JoinLobby() { return JoinLobby(null); }
     public static bool JoinLobby(TypedLobby typedLobby)
@@ -385,6 +396,8 @@ public static class PhotonNetwork
 internal class PhotonHandler : UnityEngine.MonoBehaviour
 {
     private double nextSerialize;
+
+    private void LoseConnection() { PhotonNetwork.LoseConnection(); }
 
     private void Update()
     {

@@ -43,5 +43,95 @@ namespace Game.Tests
 			Assert.Contains("[scene] MenuMypage", second.Substring(second.LastIndexOf("[tap]")));
 			Assert.Contains("user/loginBonus", run.Server.Calls);
 		}
+
+		[Fact]
+		public void MaintenanceShowsItsTextUntilItEndsAndADownloadFlagSendsToGetUpdate()
+		{
+			using var run = new GameRun();
+			run.RegisterUser(pastTutorial: true);
+			run.Server.Maintenance = 1;
+			run.Server.MaintenanceResult = new System.Text.Json.Nodes.JsonObject { ["text"] = "Back at noon.", ["maintenance_banner_list"] = new System.Text.Json.Nodes.JsonArray() };
+			run.Server.Log = line => { if (line.StartsWith("API mypage/check")) run.Server.Maintenance = 0; };
+			var output = run.Play("testStartup", "tap testStartup.StartClicked", "wait 4", "tap PopupAlertButton.OnClicked", "wait 2", "screen",
+				"tap Maintenance.OnClickedUpdata", "wait 3");
+
+			var shown = output.Substring(output.IndexOf("[scene] Maintenance"));
+			Assert.Contains("Back at noon.", shown.Substring(0, shown.IndexOf("[tap] Maintenance")));
+			Assert.Contains("[scene] Title", shown.Substring(shown.IndexOf("[tap] Maintenance")));
+
+			run.Server.Log = line => { if (line.StartsWith("API gacha/gachaList")) run.Server.MasterVersion = 2; };
+			output = run.Play("testStartup", GameRun.StartToMyPage.Concat(new[] { "tap MenuGlobal.OnSummonsClicked", "wait 2", "tap PopupAlertButton.OnClicked", "wait 2" }).ToArray());
+
+			Assert.Contains("[scene] GetUpdate", output.Substring(output.IndexOf("[tap] MenuGlobal.OnSummonsClicked")));
+		}
+
+		[Fact]
+		public void TakeOverIssuesACodeInHelpAndAnotherDeviceReceivesItOnTitle()
+		{
+			using var run = new GameRun();
+			var user = run.RegisterUser(pastTutorial: true);
+			var output = run.Play("testStartup", GameRun.StartToMyPage.Concat(new[] {
+				"tap MenuGlobal.OnMenuClicked", "wait 1", "tap MenuPopupMenu.OnButtonClicked Btn_12", "wait 2",
+				"tap MenuGZ_Help.OnTakeOverClicked", "wait 1", "type PopupTakeOverIssue.inputText secret99",
+				"tap PopupTakeOverIssue.OnClickSet", "wait 2", "screen" }).ToArray());
+
+			Assert.NotNull(user.TransferCode);
+			Assert.Contains(user.TransferCode, output.Substring(output.LastIndexOf("[screen]")));
+
+			Directory.Delete(run.DataDir, true);
+			Directory.CreateDirectory(run.DataDir);
+			output = run.Play("testStartup", new[] { "tap testStartup.StartClicked", "wait 7", "tap Title.OnClickedTakeover", "wait 1",
+				"type TakeOvetPop.inputCode WRONGCODE1", "type TakeOvetPop.inputPass secret99", "tap TakeOvetPop.OnClickOK", "wait 1",
+				"tap PopupAlertButton.OnClicked", "wait 1", "type TakeOvetPop.inputCode " + user.TransferCode, "tap TakeOvetPop.OnClickOK", "wait 2",
+				"tap PopupAlertButton.OnClicked", "wait 4" });
+
+			Assert.Equal(2, run.Server.Calls.Count(c => c == "user/loginPw"));
+			var refused = output.Substring(0, output.LastIndexOf("[type] TakeOvetPop.inputCode"));
+			Assert.DoesNotContain("[scene] Login", refused);
+			Assert.Contains("[scene] Login", output.Substring(refused.Length));
+			Assert.Equal(3, run.Server.Calls.Count(c => c == "user/login"));
+			Assert.Single(run.Server.State.Users);
+		}
+	
+		[Fact]
+		public void MyPageShowsTheUserAndDeckAndItsFooterAndMenuOpenTheirScenes()
+		{
+			using var run = new GameRun();
+			run.RegisterUser(pastTutorial: true);
+			var commands = GameRun.StartToMyPage.Concat(new[] { "screen", "tap MenuMypage.OnInfomationButton", "wait 1",
+				"tap MenuGlobal.OnGuardianClicked", "wait 2", "tap MenuGlobal.OnBackClicked", "wait 2",
+				"tap MenuGlobal.OnSummonsClicked", "wait 2", "tap MenuGlobal.OnHomeClicked", "wait 2",
+				"tap MenuGlobal.OnClickedOrb", "wait 2", "tap MenuGlobal.OnHomeClicked", "wait 2" }).ToList();
+			var menus = new[] { (1, "MenuShop"), (3, "MenuStatus"), (4, "MenuFriend"), (5, "MenuStoryArchive"),
+				(7, "MenuAbility"), (9, "MenuCampaign"), (10, "MenuStage"), (12, "MenuGZ_Help"), (13, "MenuConfig") };
+			foreach (var (button, _) in menus)
+				commands.AddRange(new[] { "tap MenuGlobal.OnMenuClicked", "wait 1", "tap MenuPopupMenu.OnButtonClicked Btn_" + button, "wait 2", "tap MenuGlobal.OnHomeClicked", "wait 2" });
+			var output = run.Play("testStartup", commands.ToArray());
+
+			Assert.DoesNotContain("[scene] LoginBonus", output);
+			var page = output.Substring(output.IndexOf("[screen]"));
+			Assert.Contains("/labelName: Tester", page);
+			Assert.Contains("/healCost/labelAP: 20/20", page);
+			Assert.Contains("/guardianName: Ash the Swordsman", page);
+			Assert.Contains("/web/info/index", output.Substring(output.IndexOf("[tap] MenuMypage.OnInfomationButton")));
+			var scenes = output.Split('\n').Where(l => l.StartsWith("[scene] ") || l.StartsWith("[tap] MenuGlobal.OnHome")).ToList();
+			foreach (var scene in new[] { "MenuGuardianMenuList", "MenuGachaList", "MenuShopCharges" }.Concat(menus.Select(m => m.Item2)))
+				Assert.Contains("[scene] " + scene, scenes);
+			Assert.True(scenes.Count(l => l == "[scene] MenuMypage") >= 3);
+		}
+
+		[Fact]
+		public void AFullCardBoxStopsTheQuestUntilTheBoxIsExtended()
+		{
+			using var run = new GameRun();
+			var user = run.RegisterUser(pastTutorial: true);
+			user.MaxCard = (uint)user.Cards.Count - 1;
+			var output = run.Play("testStartup", GameRun.StartToMyPage.Concat(new[] { "tap MenuMypage.OnQuestSoloClicked", "wait 1",
+				"tap PopupAlert.OnClick 1", "wait 1", "tap PopupAlert.OnClick 1", "wait 2", "screen" }).ToArray());
+
+			Assert.DoesNotContain("[scene] MenuStage", output);
+			Assert.Contains("user/addMaxCard", run.Server.Calls);
+			Assert.Equal((uint)user.Cards.Count + 4, user.MaxCard);
+		}
 	}
 }

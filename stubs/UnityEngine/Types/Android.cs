@@ -10,12 +10,30 @@ namespace UnityEngine
         internal string className { get; private set; }
 
         public void Call(string methodName, params object[] args) { }
-        public T Call<T>(string methodName, params object[] args) { return default(T); }
+        // An object-valued call gives a stand-in object, so chains (activity, package manager) go on; the
+        // stand-in device has no other app installed, so a launch intent lookup gives null.
+        public T Call<T>(string methodName, params object[] args)
+        {
+            if (typeof(T) == typeof(AndroidJavaObject) && methodName != "getLaunchIntentForPackage")
+                return (T)(object)new AndroidJavaObject(methodName);
+            return default(T);
+        }
         public void CallStatic(string methodName, params object[] args) { }
         public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
-        public T Get<T>(string fieldName) { return default(T); }
+        // The game's GCM plugin (jp.beldarel.lib.gcm.GcmManager) gives a stand-in registration id once asked.
+        public T Get<T>(string fieldName)
+        {
+            if (typeof(T) == typeof(string) && fieldName == "mRegisterationId" && className.EndsWith(".GcmManager", StringComparison.Ordinal))
+                return (T)(object)StandInRegistrationId;
+            return default(T);
+        }
+        public const string StandInRegistrationId = "stand-in-gcm-registration-id";
         public void Set<T>(string fieldName, T val) { }
-        public T GetStatic<T>(string fieldName) { return default(T); }
+        public T GetStatic<T>(string fieldName)
+        {
+            if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)new AndroidJavaObject(fieldName);   // e.g. UnityPlayer.currentActivity
+            return default(T);
+        }
         public void SetStatic<T>(string fieldName, T val) { }
         public void Dispose() { }
     }
