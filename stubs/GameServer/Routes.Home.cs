@@ -28,7 +28,7 @@ namespace GameServer
 				["card_list"] = Shapes.Cards(host, u),
 				["deck_list"] = Shapes.Decks(u),
 				["world_list"] = Shapes.Worlds(host, u),
-				["banner_list"] = new JsonArray(),
+				["banner_list"] = Banners(r),
 				["present_unread_count"] = u.Presents.Count(p => !p.Read),
 				["present_count"] = u.Presents.Count,
 				["kingdom_blink_flag"] = 0,
@@ -41,6 +41,21 @@ namespace GameServer
 				["profile_list"] = profiles,
 				["event_list"] = new JsonArray(),
 			};
+		}
+
+		// The home banners: an event's story page, the gacha and the ore shop (images from the art placeholders).
+		static JsonArray Banners(ApiRequest r)
+		{
+			var banners = new JsonArray();
+			foreach (string link in new[] { r.BaseUrl + "/event/home/1_story", "/gacha/2", "/payment" })
+			{
+				banners.Add(new JsonObject
+				{
+					["link_url"] = link, ["image_url"] = r.BaseUrl + "/download/common/banner/gacha_1.png", ["tapjoy_name"] = "banner",
+					["start_date"] = Shapes.Date(DateTime.Now.AddDays(-1)), ["end_date"] = Shapes.Date(DateTime.Now.AddDays(7)),
+				});
+			}
+			return banners;
 		}
 
 		// Two campaigns: the daily bonus (cd 1) and a week-long event bonus, each a 7-day schedule whose

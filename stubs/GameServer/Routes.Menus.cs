@@ -45,7 +45,7 @@ namespace GameServer
 			h["campaign/receive"] = CampaignReceive;   // Routes.Menu.cs
 			h["invite/regist"] = InviteRegist;
 			h["quest/info"] = QuestInfo;
-			h["event/story"] = r => new JsonObject { ["event_data"] = new JsonObject { ["start_scenario_id"] = "" } };
+			h["event/story"] = r => new JsonObject { ["event_data"] = new JsonObject { ["start_scenario_id"] = "ME_01_001" } };
 			h["urawaza/urawazaList"] = UrawazaList;   // Routes.Menu.cs
 		}
 

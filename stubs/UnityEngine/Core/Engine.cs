@@ -177,25 +177,42 @@ namespace UnityEngine
             DestroyTree(g);
             if (g.tr.parentT != null) g.tr.parentT.children.Remove(g.tr);
         }
+        // As in Unity, every OnDestroy of the tree runs while the whole tree can still be reached;
+        // only then are its objects marked destroyed.
         static void DestroyTree(GameObject g)
         {
             if (g.destroyed) return;
-            foreach (var ch in g.tr.children.ToArray()) DestroyTree(ch.go);
-            foreach (var c in g.components.ToArray()) if (!(c is Transform)) DestroyComponent(c, false);
-            g.destroyed = true;
-            g.tr.destroyed = true;
-            objects.Remove(g);
+            var tree = new List<GameObject>();
+            CollectTree(g, tree);
+            foreach (var o in tree)
+                foreach (var c in o.components.ToArray()) if (!(c is Transform)) EndComponent(c, false);
+            foreach (var o in tree)
+            {
+                foreach (var c in o.components.ToArray()) if (!(c is Transform)) c.destroyed = true;
+                o.components.RemoveAll(c => c.destroyed);
+                o.destroyed = true;
+                o.tr.destroyed = true;
+                objects.Remove(o);
+            }
+        }
+        static void CollectTree(GameObject g, List<GameObject> tree)
+        {
+            if (g.destroyed) return;
+            tree.Add(g);
+            foreach (var ch in g.tr.children.ToArray()) CollectTree(ch.go, tree);
+        }
+        static void EndComponent(Component c, bool active)
+        {
+            if (c.destroyed || c is Transform || !(c is MonoBehaviour mb)) return;
+            if (active) Disable(mb);
+            Coroutines.Stop(mb, x => true);
+            Invoker.Cancel(mb, null);
+            if (mb.awoken) Message(mb, Messages.Of(mb.GetType()).OnDestroy);
         }
         static void DestroyComponent(Component c, bool active)
         {
             if (c.destroyed || c is Transform) return;
-            if (c is MonoBehaviour mb)
-            {
-                if (active) Disable(mb);
-                Coroutines.Stop(mb, x => true);
-                Invoker.Cancel(mb, null);
-                if (mb.awoken) Message(mb, Messages.Of(mb.GetType()).OnDestroy);
-            }
+            EndComponent(c, active);
             c.destroyed = true;
             c.go?.components.Remove(c);
         }

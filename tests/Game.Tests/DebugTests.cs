@@ -1,0 +1,206 @@
+// Debug and test scenes (issue 18): testStartup's Develop panel and debug window, the debug console
+// (DebugManager with its command groups), GuardiansDebugManager and the dev test scenes.
+using System.IO;
+using System.Linq;
+using GameServer;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class DebugTests
+	{
+		// The console line of DebugManager (kept across scenes from Startup on): type, then submit.
+		static string[] Console(string line)
+		{
+			return new[] { "type DebugManager.commandInput " + line, "tap DebugManager.OnCommandSubmit" };
+		}
+
+		static string[] Cmds(params object[] parts)
+		{
+			return parts.SelectMany(p => p is string[] a ? a : new[] { (string)p }).ToArray();
+		}
+
+		[Fact]
+		public void PanelReDownloadDeletesTheDownloadsAndFetchesThemAgain()
+		{
+			using var run = new GameRun();
+			run.Play("testStartup", "tap testStartup.StartClicked", "wait 7");
+			var stale = Path.Combine(run.DataDir, "download", "stale.txt");
+			File.WriteAllText(stale, "old");
+
+			var output = run.Play("testStartup", "tap testStartup.ReDownloadClicked", "wait 8");
+
+			Assert.False(File.Exists(stale));
+			var master = Directory.GetFiles(Path.Combine(GameRun.RepoRoot, "data", "master")).First();
+			Assert.True(File.Exists(Path.Combine(run.DataDir, "download", "master", Path.GetFileName(master))));
+			Assert.Equal(2, run.Server.Calls.Count(c => c == "download/downloadList"));
+			Assert.Contains("[tap] testStartup.ReDownloadClicked\n[scene] Fade\n[scene] Startup", output);
+		}
+
+		[Fact]
+		public void PanelCleanupAsksFirstThenResetsTheUserOnlyOrDeletesDocumentsAndDownloads()
+		{
+			using var run = new GameRun();
+			run.RegisterUser(false);
+			var documentsMark = Path.Combine(run.DataDir, "Documents", "mark.txt");
+			var downloadMark = Path.Combine(run.DataDir, "download", "mark.txt");
+			File.WriteAllText(documentsMark, "x");
+			File.WriteAllText(downloadMark, "x");
+
+			// NG closes the confirmation and deletes nothing; the user reset keeps the files.
+			var output = run.Play("testStartup", "tap testStartup.CleanupClicked", "screen",
+				"tap testStartup.ClickCleanupNg", "screen",
+				"tap testStartup.DeleteUserClicked", "tap testStartup.ClickCleanupOk", "wait 8");
+
+			var asked = output.Substring(0, output.IndexOf("[tap] testStartup.ClickCleanupNg"));
+			Assert.Contains("[label] testStartup/cleanObj/cleanLabel: ", asked);
+			var closed = output.Substring(output.IndexOf("[tap] testStartup.ClickCleanupNg"));
+			Assert.DoesNotContain("cleanLabel", closed.Substring(0, closed.IndexOf("[tap] testStartup.DeleteUserClicked")));
+			Assert.Contains("[scene] Startup", closed);
+			Assert.True(File.Exists(documentsMark));
+			Assert.True(File.Exists(downloadMark));
+			// The saved user is gone: the next start is a new install's (Title), and the debug
+			// window, which needs a saved user, stays closed.
+			Assert.Contains("[scene] Title", closed);
+			Assert.DoesNotContain("[scene] Opening", closed);
+			output = run.Play("testStartup", "tap testStartup.DebugClicked", "screen");
+			Assert.DoesNotContain("debugWindow", output);
+			Assert.DoesNotContain("userID:", output);
+
+			output = run.Play("testStartup", "tap testStartup.CleanupClicked", "tap testStartup.ClickCleanupOk", "wait 1");
+
+			Assert.False(File.Exists(documentsMark));
+			Assert.False(File.Exists(downloadMark));
+			Assert.Contains("[scene] Startup", output);
+		}
+
+		[Fact]
+		public void PanelDeletesTheBattleSavesOnly()
+		{
+			using var run = new GameRun();
+			var battle = Path.Combine(run.DataDir, "Documents", "battle");
+			Directory.CreateDirectory(battle);
+			foreach (var name in new[] { "battledata", "questdata", "resultdata", "other" })
+				File.WriteAllText(Path.Combine(battle, name), "saved");
+
+			var output = run.Play("testStartup", "tap testStartup.BattleSaveDataDeleteClicked", "wait 0.2");
+
+			Assert.Equal(new[] { "other" }, Directory.GetFiles(battle).Select(Path.GetFileName).ToArray());
+			Assert.DoesNotContain("[scene] Startup", output);
+			Assert.DoesNotContain("[exception]", output);
+		}
+
+		[Fact]
+		public void DebugWindowSetsAUserFieldAddsCardsAndSkipsTheTutorial()
+		{
+			using var run = new GameRun();
+			ServerUser user = run.RegisterUser(false);
+			int cards = user.Cards.Count;
+
+			var output = run.Play("testStartup", "tap testStartup.DebugClicked", "screen",
+				"type testStartup.inputVal 25", "tap testStartup.OnDebugOk lv_1", "wait 1",
+				"type testStartup.inputId 102", "type testStartup.inputNum 2", "type testStartup.inputLv 5",
+				"type testStartup.inputLimit 1", "tap testStartup.OnDebugOk card_2", "wait 1",
+				"tap testStartup.OnDebugOk tutorial_3", "wait 1",
+				"tap testStartup.StartClicked", "wait 8", "tap Title.OnClickedStart", "wait 6");
+
+			Assert.Contains("[label] testStartup/userID_label: userID:" + user.Id, output);
+			Assert.Contains("[label] testStartup/debugWindow/inputVal/label", output);
+			Assert.Equal(25u, user.Lv);
+			var added = user.Cards.Skip(cards).ToList();
+			Assert.Equal(2, added.Count);
+			Assert.All(added, c => { Assert.Equal(102ul, c.MstCardId); Assert.Equal(5u, c.Lv); Assert.Equal(1u, c.LimitBreakCount); });
+			Assert.Equal(999, user.TutorialProgress);
+			Assert.Equal("11111111111", user.TutorialProgress2);
+			Assert.Equal(2, run.Server.Calls.Count(c => c == "debug/changeParam"));
+			// With the tutorial skipped the next start goes to my page, not back into the tutorial.
+			Assert.Contains("[scene] MenuMypage", output);
+			Assert.DoesNotContain("[scene] Story", output);
+		}
+
+		[Fact]
+		public void DebugWindowNeedsASavedUserAndTakesEntriesAsTheCodeDoes()
+		{
+			using var run = new GameRun();
+			var output = run.Play("testStartup", "tap testStartup.DebugClicked", "screen");
+			Assert.DoesNotContain("debugWindow", output);
+
+			ServerUser user = run.RegisterUser(false);
+			output = run.Play("testStartup", "tap testStartup.DebugClicked",
+				// non-numeric: int.Parse throws before any request
+				"type testStartup.inputVal many", "tap testStartup.OnDebugOk zill_1", "wait 0.5",
+				// empty: sent as 0
+				"type testStartup.inputVal", "tap testStartup.OnDebugOk zill_1", "wait 1",
+				// a card needs its id: nothing is sent without one
+				"tap testStartup.OnDebugOk card_2", "wait 0.5");
+
+			Assert.Contains("[exception] System.FormatException", output);
+			Assert.Equal(1, run.Server.Calls.Count(c => c == "debug/changeParam"));
+			Assert.Equal(0u, user.Zill);
+		}
+
+		[Fact]
+		public void ConsoleRunsTheCommandGroupsFromTypedLines()
+		{
+			using var run = new GameRun();
+			var output = run.Play("testStartup", Cmds("tap testStartup.StartClicked", "wait 7",
+				Console("SysInfo"), Console("fps 30"), Console("quadetor vsync 1"), Console("pstatus"),
+				Console("battleend"), Console("LogBattlePlayer"), Console("LoadLevel"), Console("nosuch 1"),
+				// the FPS toggle of GuardiansDebugManager
+				"key Z", Console("LoadLevel TestSpineM"), "wait 1"));
+
+			foreach (var line in new[] { "SysInfo", "fps 30", "quadetor vsync 1", "pstatus", "battleend", "LogBattlePlayer", "LoadLevel TestSpineM" })
+				Assert.Contains("DebugManager: " + line + "\n", output);
+			Assert.Contains("DebugManager: LoadLevel (not handled)", output);
+			Assert.Contains("DebugManager: nosuch 1 (not handled)", output);
+			Assert.Contains("[scene] TestSpineM\n", output);
+			Assert.Contains("Spine LoadEnd", output);
+			Assert.DoesNotContain("[exception]", output);
+		}
+
+		[Fact]
+		public void TestScenesLoadByNameAndRunOverTheStandIns()
+		{
+			using var run = new GameRun();
+			string[] scenes = { "TestSpine", "TestSpine2", "TestSpine3", "TestNavigation", "TestPackTexture", "TestStateTransition", "SkillCutinPositionEditor" };
+			var output = run.Play("testStartup", Cmds("tap testStartup.StartClicked", "wait 7",
+				scenes.Select(s => Cmds(Console("LoadLevel " + s), "wait 0.5", "key UpArrow", "key RightArrow", "key LeftArrow", "key DownArrow",
+					"tap GUI.Button Attack", "tap GUI.Button Damage", "wait 0.3")).SelectMany(c => c).ToArray(),
+				// Test's OnGUI launcher: back to the start, to a battle, and to the motion check
+				Console("LoadLevel Test"), "wait 0.3", "tap GUI.Button Title", "wait 6",
+				Console("LoadLevel Test"), "wait 0.3", "tap GUI.Button Start", "wait 1",
+				Console("LoadLevel Test"), "wait 0.3", "tap GUI.Button Motion Play", "wait 1"));
+
+			foreach (var scene in scenes)
+				Assert.Contains("[scene] " + scene + "\n", output);
+			var launcher = output.Substring(output.IndexOf("[scene] Test\n"));
+			Assert.Contains("[tap] GUI.Button Title\n[scene] Startup", launcher);
+			Assert.Contains("[scene] Title", launcher);
+			// a battle with no quest started goes back to my page
+			Assert.Contains("[tap] GUI.Button Start\n[scene] Battle", launcher);
+			Assert.Contains("[scene] MenuMypage", launcher.Substring(launcher.IndexOf("[tap] GUI.Button Start")));
+			Assert.Contains("[tap] GUI.Button Motion Play\n[scene] TestMotionCheck", launcher);
+			// (TestMotionCheck's player needs the battle's model views)
+			Assert.DoesNotContain("[exception]", output.Substring(0, output.IndexOf("[scene] TestMotionCheck")));
+		}
+
+		[Fact]
+		public void BattleCarriedClearsAQuestStepWithoutItsBattle()
+		{
+			using var run = new GameRun();
+			ServerUser user = run.RegisterUser(true);
+			var output = run.Play("testStartup", Cmds(GameRun.StartToMyPage, Console("BattleCarried"),
+				"tap MenuMypage.OnQuestSoloClicked", "wait 2", "tap MenuStageItem.OnStageClicked", "wait 2",
+				"tap MenuQuestItem.OnQuestClicked", "wait 2", "tap MenuSupporterItem.OnFriendClicked", "wait 2",
+				Console("BattleCarried"), "wait 3", "screen"));
+
+			// Away from the sortie screen the line is not handled; there it starts the step and
+			// sends a result with every enemy defeated, and the result screen follows at once.
+			Assert.Contains("DebugManager: BattleCarried (not handled)", output);
+			Assert.Equal(new[] { "quest/start", "quest/result" }, run.Server.Calls.Where(c => c.StartsWith("quest/")).ToArray());
+			Assert.Contains(1001ul, user.ClearedSteps);
+			Assert.Contains("[scene] MenuQuestResult", output);
+			Assert.DoesNotContain("[scene] Battle", output);
+		}
+	}
+}

@@ -1,0 +1,210 @@
+// Jobs of the new user's tutorial: the tutorial chain, the opening movie, the story scene.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class TutorialTests
+	{
+		static string[] Then(string[] first, params string[] more) { return first.Concat(more).ToArray(); }
+
+		static int Count(string text, string part) { return Regex.Matches(text, Regex.Escape(part)).Count; }
+
+		static void InOrder(string output, params string[] parts)
+		{
+			int at = 0;
+			foreach (var part in parts)
+			{
+				int found = output.IndexOf(part, at, StringComparison.Ordinal);
+				Assert.True(found >= 0, "missing after index " + at + ": " + part + "\n" + output);
+				at = found + part.Length;
+			}
+		}
+
+		// Every tutorial_progress that the client saves (tutorial/step), in order.
+		static List<int> TrackProgress(GameRun run)
+		{
+			var saved = new List<int>();
+			run.Server.Log = line =>
+			{
+				var m = Regex.Match(line, @"^API tutorial/step .*tutorial_progress=(\d+)");
+				if (m.Success) lock (saved) saved.Add(int.Parse(m.Groups[1].Value));
+			};
+			return saved;
+		}
+
+		// The tutorial's battles end in quest/result, which the client sends as the battle closes:
+		// sent here as it would send them, with the progress the client saves at that point.
+		static void BattleWon(GameRun run, ulong stepId, int progressAfter)
+		{
+			var user = run.Server.State.Users.Values.Single();
+			using var http = new HttpClient();
+			foreach (var api in new[] { "quest/start", "quest/result" })
+			{
+				var form = new FormUrlEncodedContent(new Dictionary<string, string>
+				{
+					["usr_user_id"] = user.Id.ToString(), ["deck_no"] = "1", ["helper_usr_user_id"] = "0",
+					["mst_quest_step_id"] = stepId.ToString(),
+				});
+				http.PostAsync("http://127.0.0.1:" + run.Port + "/" + api, form).Result.EnsureSuccessStatusCode();
+			}
+			user.TutorialProgress = progressAfter;
+		}
+
+		// A registered user comes back: Title's start tap, login, then GetUpdate resumes the tutorial.
+		static readonly string[] StartAgain = { "tap testStartup.StartClicked", "wait 7", "tap Title.OnClickedStart", "wait 3" };
+
+		[Fact]
+		public void TutorialAfterTheFirstBattle_StoryResultGachaAndGuardianMenu()
+		{
+			using var run = new GameRun();
+			run.RegisterUser(pastTutorial: false);
+			BattleWon(run, 1001, 31);   // Story02: the story after the first battle
+			var saved = TrackProgress(run);
+			var output = run.Play("testStartup", Then(StartAgain,
+				"tap Story.OnClickedSkipButton", "wait 8",
+				"screen", "tap MenuQuestResult.OnOkClicked", "wait 3",
+				"screen", "tap Tuto_PopupMassage.OnTouchScreen", "wait 0.5", "tap Tuto_PopupMassage.OnTouchScreen", "wait 1",
+				"tap MenuGachaList.OnTutorialGachaClicked", "wait 2", "tap MenuGachaList.OnTutorialGachaClicked",
+				"tap MenuGachaList.OnOrePressed", "wait 0.5", "tap MenuGachaList.OnLongpressFinished", "wait 1",
+				"tap MenuGachaList.OnFadeFinished", "wait 3", "screen",
+				"tap ProductionNewCard.OnScreenClicked", "wait 1.5", "tap ProductionNewCard.OnScreenClicked", "wait 2",
+				"tap MenuGlobal.OnBackClicked", "wait 2", "screen",
+				"tap Tuto_PopupMassage.OnTouchScreen", "wait 0.5", "tap Tuto_PopupMassage.OnTouchScreen", "wait 1",
+				"tap MenuGlobal.OnGuardianClicked", "wait 2", "screen",
+				"tap Tuto_PopupMassage.OnTouchScreen", "wait 1",
+				"tap MenuGuardianMenuList.OnReinforcementClicked", "wait 2", "screen"));
+
+			var user = run.Server.State.Users.Values.Single();
+			InOrder(output, "[scene] GetUpdate", "[scene] Story", "[scene] MenuQuestResult",
+				"[label] MenuQuestResult/MenuQuestResult/Point/questName: First Battle",
+				"[tap] MenuQuestResult.OnOkClicked", "[scene] MenuGachaList",
+				"[label] UI Root(Popup)/Tuto_PopupMassage(Clone)/title: ",
+				"[tap] MenuGachaList.OnTutorialGachaClicked",
+				"ProductionNewCard(Clone)/getCardTexture/cardFramePrefab(Clone)/guardianName: ",
+				// the drawn guardian's detail, back to the list: the tutorial points at the guardian menu
+				"[scene] MenuGuardianDetail", "[tap] MenuGlobal.OnBackClicked",
+				"[label] UI Root(Popup)/Tuto_PopupMassage(Clone)/message: [000000]Tuto Menu Gacha End 1",
+				"[tap] MenuGlobal.OnGuardianClicked", "[scene] MenuGuardianMenuList",
+				"[label] UI Root(Popup)/Tuto_PopupMassage(Clone)/title: Tuto Menu Reinforcement Start Title",
+				"[tap] MenuGuardianMenuList.OnReinforcementClicked", "[scene] MenuGuardianListReturn",
+				"MenuGuardianReinforcementBaseList/menuCardListObj/wrap/00/Card_0/statusLabel: ");
+			// The result to show came back from the server (the tutorial's resume).
+			Assert.Contains("tutorial/tutorialResponse", run.Server.Calls);
+			// The tutorial's draw, free, on the tutorial's own list.
+			Assert.Contains("tutorial/gachaList", run.Server.Calls);
+			// A second tap on the draw button once the draw is made does not draw again.
+			Assert.Single(run.Server.Calls, c => c == "tutorial/gachaExec");
+			Assert.DoesNotContain("gacha/exec", run.Server.Calls);
+			// Resumed at Story02 (31), then GachaResult (41) and Reinforcement (51), kept by the server.
+			Assert.Equal(new[] { 31, 41, 51 }, saved.Distinct());
+			Assert.Equal(51, user.TutorialProgress);
+		}
+
+		[Fact]
+		public void TutorialQuestSelectAfterReinforcement_StageQuestTutorialHelperAndSortieStartTheNextBattle()
+		{
+			using var run = new GameRun();
+			var user = run.RegisterUser(pastTutorial: false);
+			user.TutorialProgress = 61;   // ReinforcementEnd, as the client saves it after the reinforcement
+			var saved = TrackProgress(run);
+			var output = run.Play("testStartup", Then(StartAgain, "wait 1",
+				"tap MenuStageItem.OnStageClicked", "wait 2",
+				"tap MenuQuestItem.OnQuestClicked", "wait 3", "screen",
+				"tap Tuto_PopupMassage.OnTouchScreen", "wait 0.5", "tap Tuto_PopupMassage.OnTouchScreen", "wait 1",
+				"tap MenuSupporterItem.OnFriendClicked", "wait 2",
+				"tap MenuSortie.OnSortieClicked", "wait 3"));
+
+			// ReturnTutorial moves ReinforcementEnd on to QuestSelect and opens the stage list.
+			InOrder(output, "[scene] GetUpdate", "[scene] MenuStage", "[scene] MenuQuest", "[scene] MenuSupporter",
+				"[label] UI Root(Popup)/Tuto_PopupMassage(Clone)/title: Tuto Menu Support Sellect Title",
+				"[scene] MenuSortie", "[tap] MenuSortie.OnSortieClicked", "[scene] Battle");
+			// The helpers come from the tutorial's own list; the sortie starts the quest and moves the
+			// tutorial on: QuestSelect (not saved) to Story03 (71), then the battle's Battle02_SwitchGuardian01 (81).
+			Assert.Contains("tutorial/tutorialHelperList", run.Server.Calls);
+			Assert.DoesNotContain("follow/helperList", run.Server.Calls);
+			Assert.Contains("quest/start", run.Server.Calls);
+			Assert.Equal(new[] { 61, 71, 81 }, saved.Distinct());
+			Assert.Equal(81, user.TutorialProgress);
+		}
+
+		[Fact]
+		public void TutorialAfterTheLastBattle_FinishesAndGoesThroughOpeningAndLoginToMyPage()
+		{
+			using var run = new GameRun();
+			run.RegisterUser(pastTutorial: false);
+			BattleWon(run, 1004, 181);  // Story08: the story after the last tutorial battle
+			var saved = TrackProgress(run);
+			var output = run.Play("testStartup", Then(StartAgain,
+				"tap Story.OnClickedSkipButton", "wait 8",
+				"tap MenuQuestResult.OnOkClicked", "wait 2", "screen",
+				"tap MenuFirstRewardPopup.OnClickedOk", "wait 3", "screen",
+				"tap Tuto_PopupMassage.OnTouchScreen", "wait 7",
+				"tap LoginBonus.OnClickNext", "wait 1.5", "tap LoginBonus.OnClickNext", "wait 3", "screen"));
+
+			var user = run.Server.State.Users.Values.Single();
+			InOrder(output, "[scene] Story", "[scene] MenuQuestResult",
+				"[label] MenuQuestResult/MenuQuestResult/Point/questName: Free Play",
+				"[tap] MenuFirstRewardPopup.OnClickedOk", "[scene] MenuStage",
+				"[label] UI Root(Popup)/Tuto_PopupMassage(Clone)/title: Tuto Menu Finish Title",
+				"[tap] Tuto_PopupMassage.OnTouchScreen",
+				"[scene] Opening", "[scene] Login", "[scene] GetUpdate", "[scene] LoginBonus", "[scene] MenuMypage");
+			// The first-clear reward of the last quest was given, the tutorial saved as done (999).
+			Assert.Contains("MenuFirstRewardPopup(Clone)/reward/name: Ore", output);
+			Assert.Equal(new[] { 181, 999 }, saved.Distinct());
+			Assert.Equal(999, user.TutorialProgress);
+			Assert.Contains("user/login", run.Server.Calls.Skip(run.Server.Calls.LastIndexOf("tutorial/step")));
+		}
+
+		[Fact]
+		public void OpeningPlaysTheIntroductionForANewUserAndTheOpeningForAReturningOne()
+		{
+			using var run = new GameRun();
+			var output = run.Play("testStartup", Then(GameRun.StartToRegistration, "wait 1"));
+
+			// The new user: GetUpdate hands over to the tutorial, whose intro movie ends at once
+			// (no CRI) and goes on to the first story.
+			InOrder(output, "[scene] Login", "[scene] GetUpdate", "[scene] Opening", "[scene] Story");
+
+			// The same user starting again: Startup sends a saved user through the opening movie to Title.
+			output = run.Play("testStartup", "tap testStartup.StartClicked", "wait 7", "screen");
+			InOrder(output, "[scene] Startup", "[scene] Opening", "[scene] Title");
+			Assert.DoesNotContain("[scene] Story", output);
+			Assert.Contains("[label] Title/id: ", output);
+		}
+
+		[Fact]
+		public void StoryShowsItsLinesAndCharactersSkipsAndItsButtonStartsTheTutorialBattle()
+		{
+			using var run = new GameRun();
+			var saved = TrackProgress(run);
+			var output = run.Play("testStartup", Then(GameRun.StartToRegistration,
+				"tap Story.OnClickedSkipButton", "wait 8", "tree", "screen",
+				"tap StoryButton.OnClickButton", "wait 2"));
+
+			var story = output.Substring(output.IndexOf("[scene] Story", StringComparison.Ordinal));
+			var shown = story.Substring(0, story.IndexOf("[tap] StoryButton.OnClickButton", StringComparison.Ordinal));
+			// The title screen, then the lines on their speakers' sides, the user's name put in.
+			Assert.Contains("[label] Story/StoryFade(Clone)/titleLabel: Prologue", shown);
+			InOrder(shown,
+				"MessageBalloon(Clone)/objLeft/labelLeft: Wake up, Tester! Monsters are coming",
+				"MessageBalloon(Clone)/objRight/labelRight: We need a Guardian",
+				"MessageBalloon(Clone)/objLeft/labelLeft: Take this sword");
+			// Of the two characters that came in, the second left again.
+			Assert.Equal(1, Count(shown, "[tree] Story/tweenShake/StoryCharacter(Clone): StoryCharacter"));
+			// The story waits on its button until it is tapped; then the tutorial battle starts.
+			Assert.Contains("[label] Story/scrollMessageParent/StoryButton(Clone)/m_label: Battle", shown);
+			Assert.DoesNotContain("[scene] Battle", shown);
+			var after = story.Substring(shown.Length);
+			InOrder(after, "[scene] Battle");
+			Assert.Contains("quest/start", run.Server.Calls);
+			// Regist (1) saved at registration, Battle01_BasicOperation (11) as the battle loads.
+			Assert.Equal(new[] { 1, 11 }, saved.Distinct());
+			Assert.Equal(11, run.Server.State.Users.Values.Single().TutorialProgress);
+		}
+	}
+}
