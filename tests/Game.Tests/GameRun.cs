@@ -78,7 +78,7 @@ namespace Game.Tests
 		public ServerUser RegisterUser(bool pastTutorial)
 		{
 			Play("testStartup", StartToRegistration);
-			var user = Server.State.Users.Values.Single();
+			var user = Server.State.Users.Values.Single(u => u.Name == "Tester");
 			if (pastTutorial)
 			{
 				user.TutorialProgress = 999;

@@ -133,5 +133,59 @@ namespace Game.Tests
 			Assert.Contains("user/addMaxCard", run.Server.Calls);
 			Assert.Equal((uint)user.Cards.Count + 4, user.MaxCard);
 		}
+	
+		[Fact]
+		public void BannersOpenTheGachaTheOreShopAndAnEventStory()
+		{
+			using var run = new GameRun();
+			run.RegisterUser(pastTutorial: true);
+			var output = run.Play("testStartup", GameRun.StartToMyPage.Concat(new[] {
+				"tap MenuBannerList.OnClickBanner banner_1", "wait 3", "tap MenuGlobal.OnHomeClicked", "wait 2",
+				"tap MenuBannerList.OnClickBanner banner_2", "wait 3", "tap MenuGlobal.OnHomeClicked", "wait 2",
+				"tap MenuBannerList.OnClickBanner banner_0", "wait 4", "screen" }).ToArray());
+
+			var taps = output.Split("[tap] MenuBannerList.OnClickBanner").Skip(1).ToArray();
+			Assert.Contains("[scene] MenuGachaList", taps[0]);
+			Assert.Contains("[scene] MenuShopCharges", taps[1]);
+			Assert.Contains("[scene] Story", taps[2]);
+			Assert.Contains("event/story", run.Server.Calls);
+		}
+	
+		[Fact]
+		public void AQuestLeftInBattleResumesInBattleAtTheNextStart()
+		{
+			using var run = new GameRun();
+			run.RegisterUser(pastTutorial: true);
+			run.Play("testStartup", GameRun.StartToMyPage.Concat(new[] {
+				"tap MenuMypage.OnQuestSoloClicked", "wait 2", "tap MenuStageItem.OnStageClicked", "wait 2",
+				"tap MenuQuestItem.OnQuestClicked", "wait 2", "tap MenuSupporterItem.OnFriendClicked", "wait 2",
+				"tap MenuSortie.OnSortieClicked", "wait 6" }).ToArray());
+
+			Assert.True(File.Exists(Path.Combine(run.DataDir, "Documents", "battle", "questdata")));
+			var output = run.Play("testStartup", GameRun.StartToMyPage.Append("wait 4").ToArray());
+
+			Assert.Contains("[scene] GetUpdate\n[scene] Battle", output);
+			Assert.Equal(1, run.Server.Calls.Count(c => c == "quest/start"));
+		}
+
+		[Fact]
+		public void AMultiplayerBattleLeftOpenIsGivenUpAtTheNextStart()
+		{
+			using var run = new GameRun();
+			run.RegisterUser(pastTutorial: true);
+			run.Play("testStartup", GameRun.StartToMyPage.Concat(new[] {
+				"tap MenuMypage.OnQuestMaltiClicked", "wait 2", "tap MenuEntrance.OnMultiCreateClicked", "wait 2",
+				"tap MenuStageItem.OnStageClicked", "wait 2", "tap MenuQuestItem.OnQuestClicked", "wait 3",
+				"tap MenuMultiRoom.OnReadyClicked", "wait 5" }).ToArray());
+
+			Assert.True(File.Exists(Path.Combine(run.DataDir, "Documents", "battle", "questdata")));
+			var output = run.Play("testStartup", GameRun.StartToMyPage);
+
+			Assert.Contains("quest/giveUp", run.Server.Calls);
+			var afterUpdate = output.Substring(output.IndexOf("[scene] GetUpdate"));
+			Assert.Contains("[scene] MenuMypage", afterUpdate);
+			Assert.DoesNotContain("[scene] Battle", afterUpdate);
+			Assert.False(File.Exists(Path.Combine(run.DataDir, "Documents", "battle", "questdata")));
+		}
 	}
 }
