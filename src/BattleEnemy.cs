@@ -786,6 +786,7 @@ public class BattleEnemy : BattleChara
 				// stays at 0. The action is then retried on every following frame until the enemy
 				// is Idle and able to act.
 				bool cantAction = ( actionInabilityFlag || CheckActionInability() );
+				if (Time.frameCount % 60 == 0) Debug.Log("DBG enemy " + number + " state " + nowState + " cant " + cantAction + " exec " + stateExecutionMode + " inab " + actionInabilityFlag);
 				if ( !cantAction && nowState == eMode.Idle ) {
 					// Every normal attack adds one turn. The skill fires once the count reaches
 					// skill_turn. skill_turn is -1 when there is no skill, but the null check on
@@ -834,6 +835,7 @@ public class BattleEnemy : BattleChara
 					
 					bool actionInabilityFlag = changeInStateMgr.ActionInabilityCheck();
 					bool cantAction = ( actionInabilityFlag || CheckActionInability() );
+					if (Time.frameCount % 60 == 0) Debug.Log("DBG enemy " + number + " state " + nowState + " cant " + cantAction + " exec " + stateExecutionMode + " inab " + actionInabilityFlag);
 					if ( !cantAction && nowState == eMode.Idle) {
 						int rand = UnityEngine.Random.Range( 0, 100 );
 						

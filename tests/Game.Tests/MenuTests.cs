@@ -301,7 +301,7 @@ namespace Game.Tests
 			using var run = new GameRun();
 			Register(run, 7, 5, 3);
 			string o = Play(run, Cmds(OpenConfig, "screen",
-				"tap MenuConfig.OnClick", "wait 1",
+				"tap MenuConfig.OnClick", "wait 1", "type MenuConfig.Music 0.2", "wait 1",
 				"tap MenuGlobal.OnBackClicked", "wait 2"));
 			Assert.Contains("[scene] MenuConfig", o);
 			Assert.Contains("MenuConfig/musicLabel: 7", o);
@@ -309,14 +309,14 @@ namespace Game.Tests
 			Assert.Contains("MenuConfig/voiceLabel: 3", o);
 			Assert.DoesNotContain("[exception]", o);
 			Assert.Contains("push/registPushFlag", run.Server.Calls);
-			// leaving the screen keeps the volumes and the push flag (now off) in the save
+			// leaving the screen keeps the volumes (music dragged to 2) and the push flag (now off) in the save
 			uint bgm = 0, se = 0, voice = 0, push = 9;
 			FileManager.ReadBinary(Path.Combine(run.DataDir, "Documents", "save"), br =>
 			{
 				br.ReadUInt64(); br.ReadString(); br.ReadString(); br.ReadUInt32();
 				bgm = br.ReadUInt32(); se = br.ReadUInt32(); voice = br.ReadUInt32(); push = br.ReadUInt32();
 			});
-			Assert.Equal((7u, 5u, 3u, 0u), (bgm, se, voice, push));
+			Assert.Equal((2u, 5u, 3u, 0u), (bgm, se, voice, push));
 		}
 
 		[Fact]

@@ -225,6 +225,14 @@ namespace UnityEngine
                 var f = input.GetType().GetField(name, all);
                 if (f != null && f.FieldType == typeof(string)) { f.SetValue(input, text); Out.Line("[type] " + cls + "." + field); return; }
             }
+            // A slider (UISlider beside the field's component) takes a number from 0 to 1, as dragging it would.
+            var slider = (input as Component)?.go?.components.FirstOrDefault(c => c.GetType().GetProperty("value", all)?.PropertyType == typeof(float));
+            if (slider != null && float.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var amount))
+            {
+                slider.GetType().GetProperty("value", all).SetValue(slider, amount);
+                Out.Line("[type] " + cls + "." + field);
+                return;
+            }
             Out.Line("[error] type: " + cls + "." + field + " has no value/text");
         }
 

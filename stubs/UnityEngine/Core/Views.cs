@@ -15,12 +15,13 @@
 //   size PATH:Class.member = N     an array/List of N placeholders (children named member0..memberN-1)
 //   list PATH:Class.member = T1, T2, ...   an array/List whose elements are TARGETs as above (or plain values;
 //                                  for EventDelegate lists such as a UIButton's onClick, PATH:Class.Method)
-//   set/ref PATH:Class.member[i].field = ...  a field of element i of an array/List of a [Serializable] class/struct
+//   set/ref/list PATH:Class.member[i].field = ...  a field of element i of an array/List of a [Serializable] class/struct
 //   set/ref PATH:Class.member.field = ...     a field of a [Serializable] class/struct field
 //                                  (size makes such elements; each element's null references get placeholders under "<member><i>")
 // Anything the file does not say: each null serialized field (public or [SerializeField]) of a UnityEngine.Object type
 // gets a placeholder child named after the field, holding the declared component (recursively, to a depth limit);
-// arrays/Lists not given stay empty; textures, materials, clips, fonts get blank assets.
+// arrays/Lists not given stay empty; textures, materials, clips, fonts get blank assets (a TARGET of such a type is a
+// blank asset of that name); a null serialized field of a [Serializable] class of the game's gets an instance, as Unity makes.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -226,7 +227,15 @@ namespace UnityEngine
             var et = index >= 0 ? ElemType(f.FieldType) : f.FieldType;
             object e = (index >= 0 ? list[index] : f.GetValue(comp)) ?? Activator.CreateInstance(et, true);
             var ef = FindField(et, parts[2]) ?? throw new Exception("no member " + parts[2]);
-            ef.SetValue(e, kw == "ref" ? Target(root, rhs, ef.FieldType) : ParseValue(rhs, ef.FieldType));
+            object ev;
+            if (kw == "list")
+            {
+                var eet = ElemType(ef.FieldType);
+                bool refs = typeof(Object).IsAssignableFrom(eet);
+                ev = MakeList(ef.FieldType, rhs.Split(',').Select(s => s.Trim()).Where(s => s.Length > 0).Select(s => refs ? Target(root, s, eet) : ParseValue(s, eet)).ToList());
+            }
+            else ev = kw == "ref" ? Target(root, rhs, ef.FieldType) : ParseValue(rhs, ef.FieldType);
+            ef.SetValue(e, ev);
             if (index >= 0) list[index] = e; else f.SetValue(comp, e);
         }
 
@@ -320,6 +329,12 @@ namespace UnityEngine
                 var prefab = Resources.LoadPrefab(s.Substring(1));
                 return want == typeof(GameObject) || want.IsAssignableFrom(typeof(GameObject)) ? prefab : (object)prefab.GetComponent(want);
             }
+            // an asset (clip, texture, material ...): a blank one of that name (the art is missing)
+            if (want != typeof(Object) && want != typeof(GameObject) && typeof(Object).IsAssignableFrom(want) && !typeof(Component).IsAssignableFrom(want))
+            {
+                var a = Resources.BlankAsset(want);
+                if (a != null) { a.name = s; return a; }
+            }
             int colon = s.LastIndexOf(':');
             var g = MakePath(root, colon < 0 ? s : s.Substring(0, colon).Trim());
             if (colon >= 0)
@@ -356,7 +371,7 @@ namespace UnityEngine
                 try { cur = f.GetValue(c); } catch { continue; }
                 if (ft.IsArray || (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)))
                 {
-                    if (cur == null && typeof(Object).IsAssignableFrom(ElemType(ft))) f.SetValue(c, MakeList(ft, new List<object>()));
+                    if (cur == null && (typeof(Object).IsAssignableFrom(ElemType(ft)) || Cloner.IsSerialized(f) && IsMadeClass(ElemType(ft)))) f.SetValue(c, MakeList(ft, new List<object>()));
                     else if (cur is IList el && IsPlainSerializable(ElemType(ft), true)) FillElements(c.go, f.Name, el, ElemType(ft), depth);
                     continue;
                 }
@@ -364,11 +379,48 @@ namespace UnityEngine
                 if (cur == null && typeof(UnityEngine.Events.UnityEventBase).IsAssignableFrom(ft) && !ft.IsAbstract && Cloner.IsSerialized(f)) { f.SetValue(c, Activator.CreateInstance(ft)); continue; }
                 // So is an AnimationCurve field: an empty curve.
                 if (cur == null && ft == typeof(AnimationCurve) && Cloner.IsSerialized(f)) { f.SetValue(c, new AnimationCurve()); continue; }
+                // Unity never leaves a serialized field of a [Serializable] plain class null either: it makes one.
+                if (cur == null && Cloner.IsSerialized(f) && IsMadeClass(ft))
+                {
+                    object inst = Activator.CreateInstance(ft, true);
+                    FillPlain(inst, 1);
+                    f.SetValue(c, inst);
+                    continue;
+                }
                 if (!typeof(Object).IsAssignableFrom(ft)) continue;
                 if (cur is Object o && !o.destroyed) continue;
                 if (depth >= MaxDepth && typeof(Component).IsAssignableFrom(ft)) continue;
                 var v = Placeholder(c.go, f.Name, ft, depth + 1);
                 if (v != null) f.SetValue(c, v);
+            }
+        }
+
+        // A [Serializable] plain class of the game's own (not a struct, not a .NET collection) that Unity's serializer makes.
+        static bool IsMadeClass(Type t)
+        {
+            return !t.IsValueType && t.Assembly == typeof(Views).Assembly && IsPlainSerializable(t) && !typeof(Delegate).IsAssignableFrom(t)
+                && !t.IsGenericType && t.GetConstructor(Inst, null, Type.EmptyTypes, null) != null;
+        }
+
+        // The nested [Serializable] plain classes of one that Fill made, and their arrays/Lists (empty), to a depth limit.
+        static void FillPlain(object inst, int depth)
+        {
+            if (depth >= MaxDepth) return;
+            foreach (var f in inst.GetType().GetFields(Inst))
+            {
+                if (!Cloner.IsSerialized(f) || f.GetValue(inst) != null) continue;
+                var ft = f.FieldType;
+                if (ft.IsArray || (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)))
+                {
+                    var et = ElemType(ft);
+                    if (typeof(Object).IsAssignableFrom(et) || IsMadeClass(et) || et.IsPrimitive || et == typeof(string)) f.SetValue(inst, MakeList(ft, new List<object>()));
+                }
+                else if (IsMadeClass(ft))
+                {
+                    object n = Activator.CreateInstance(ft, true);
+                    FillPlain(n, depth + 1);
+                    f.SetValue(inst, n);
+                }
             }
         }
 
