@@ -786,7 +786,6 @@ public class BattleEnemy : BattleChara
 				// stays at 0. The action is then retried on every following frame until the enemy
 				// is Idle and able to act.
 				bool cantAction = ( actionInabilityFlag || CheckActionInability() );
-				if (Time.frameCount % 60 == 0) Debug.Log("DBG enemy " + number + " state " + nowState + " cant " + cantAction + " exec " + stateExecutionMode + " inab " + actionInabilityFlag);
 				if ( !cantAction && nowState == eMode.Idle ) {
 					// Every normal attack adds one turn. The skill fires once the count reaches
 					// skill_turn. skill_turn is -1 when there is no skill, but the null check on
@@ -835,7 +834,6 @@ public class BattleEnemy : BattleChara
 					
 					bool actionInabilityFlag = changeInStateMgr.ActionInabilityCheck();
 					bool cantAction = ( actionInabilityFlag || CheckActionInability() );
-					if (Time.frameCount % 60 == 0) Debug.Log("DBG enemy " + number + " state " + nowState + " cant " + cantAction + " exec " + stateExecutionMode + " inab " + actionInabilityFlag);
 					if ( !cantAction && nowState == eMode.Idle) {
 						int rand = UnityEngine.Random.Range( 0, 100 );
 						
@@ -1379,7 +1377,7 @@ public class BattleEnemy : BattleChara
 			motionCtr.PlayMotion( null, "Attack" );
 
 			Hashtable parameter = new Hashtable();
-			parameter["target"] = nowAction.targetList[0];
+			parameter["targetTrans"] = nowAction.targetList[0].modelRootCtr.baseTrans;
 			actionCtrl.Attack( parameter, callback );
 		}
 	}
@@ -2489,9 +2487,9 @@ public class BattleEnemy : BattleChara
 
 	public bool CheckArrivesAttack( Configuration.eAttackRange attackRange )
 	{
-		if ( attackRange == Configuration.eAttackRange.Middle ) {
-			// Middle range reaches only from the front row, or while moving forward. Long range
-			// always reaches, and Short range never counts here.
+		if ( attackRange == Configuration.eAttackRange.Short || attackRange == Configuration.eAttackRange.Middle ) {
+			// Short and middle range reach only the front row, or one moving forward. Long range
+			// always reaches.
 			if ( placement == ePlacement.Forward || placement == ePlacement.PreForward ) {
 				return true;
 			}

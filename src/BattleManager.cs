@@ -232,6 +232,8 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 			yield return StartCoroutine(Run(enemyManager.InitializeLoad(team.enemy_list, boss), 5f));
 			Try(() => enemyManager.Init());
 			if (isMulti) Try(() => enemyManager.InitializePhoton());
+			// the battle lines, chosen from the quest and its first enemy
+			if (first) Try(BattleVoice.CreateVoiceList);
 
 			if (resumeWave) {
 				Try(() => playerManager.Resume(saved.getValue<object>("player")));

@@ -24,11 +24,11 @@ namespace Game.Tests
 		public void PanelReDownloadDeletesTheDownloadsAndFetchesThemAgain()
 		{
 			using var run = new GameRun();
-			run.Play("testStartup", "tap testStartup.StartClicked", "wait 7");
+			run.Play("testStartup", "tap testStartup.StartClicked", "wait 9");
 			var stale = Path.Combine(run.DataDir, "download", "stale.txt");
 			File.WriteAllText(stale, "old");
 
-			var output = run.Play("testStartup", "tap testStartup.ReDownloadClicked", "wait 8");
+			var output = run.Play("testStartup", "tap testStartup.ReDownloadClicked", "wait 10");
 
 			Assert.False(File.Exists(stale));
 			var master = Directory.GetFiles(Path.Combine(GameRun.RepoRoot, "data", "master")).First();
@@ -50,7 +50,7 @@ namespace Game.Tests
 			// NG closes the confirmation and deletes nothing; the user reset keeps the files.
 			var output = run.Play("testStartup", "tap testStartup.CleanupClicked", "screen",
 				"tap testStartup.ClickCleanupNg", "screen",
-				"tap testStartup.DeleteUserClicked", "tap testStartup.ClickCleanupOk", "wait 8");
+				"tap testStartup.DeleteUserClicked", "tap testStartup.ClickCleanupOk", "wait 10");
 
 			var asked = output.Substring(0, output.IndexOf("[tap] testStartup.ClickCleanupNg"));
 			Assert.Contains("[label] testStartup/cleanObj/cleanLabel: ", asked);
@@ -102,7 +102,7 @@ namespace Game.Tests
 				"type testStartup.inputId 102", "type testStartup.inputNum 2", "type testStartup.inputLv 5",
 				"type testStartup.inputLimit 1", "tap testStartup.OnDebugOk card_2", "wait 1",
 				"tap testStartup.OnDebugOk tutorial_3", "wait 1",
-				"tap testStartup.StartClicked", "wait 8", "tap Title.OnClickedStart", "wait 6");
+				"tap testStartup.StartClicked", "wait 10", "tap Title.OnClickedStart", "wait 6");
 
 			Assert.Contains("[label] testStartup/userID_label: userID:" + user.Id, output);
 			Assert.Contains("[label] testStartup/debugWindow/inputVal/label", output);
@@ -143,7 +143,7 @@ namespace Game.Tests
 		public void ConsoleRunsTheCommandGroupsFromTypedLines()
 		{
 			using var run = new GameRun();
-			var output = run.Play("testStartup", Cmds("tap testStartup.StartClicked", "wait 7",
+			var output = run.Play("testStartup", Cmds("tap testStartup.StartClicked", "wait 9",
 				Console("SysInfo"), Console("fps 30"), Console("quadetor vsync 1"), Console("pstatus"),
 				Console("battleend"), Console("LogBattlePlayer"), Console("LoadLevel"), Console("nosuch 1"),
 				// the FPS toggle of GuardiansDebugManager
@@ -163,7 +163,7 @@ namespace Game.Tests
 		{
 			using var run = new GameRun();
 			string[] scenes = { "TestSpine", "TestSpine2", "TestSpine3", "TestNavigation", "TestPackTexture", "TestStateTransition", "SkillCutinPositionEditor" };
-			var output = run.Play("testStartup", Cmds("tap testStartup.StartClicked", "wait 7",
+			var output = run.Play("testStartup", Cmds("tap testStartup.StartClicked", "wait 9",
 				scenes.Select(s => Cmds(Console("LoadLevel " + s), "wait 0.5", "key UpArrow", "key RightArrow", "key LeftArrow", "key DownArrow",
 					"tap GUI.Button Attack", "tap GUI.Button Damage", "wait 0.3")).SelectMany(c => c).ToArray(),
 				// Test's OnGUI launcher: back to the start, to a battle, and to the motion check

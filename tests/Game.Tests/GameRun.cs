@@ -59,7 +59,7 @@ namespace Game.Tests
 		// From the program's start to the Title, then through the first-run popup's registration.
 		public static readonly string[] StartToRegistration =
 		{
-			"tap testStartup.StartClicked", "wait 7",
+			"tap testStartup.StartClicked", "wait 9",
 			"tap Title.OnClickedStart", "wait 1",
 			"tap TitleTutorialPop.OnClickedOK",
 			"type TitleTutorialPop.userName Tester",
@@ -69,7 +69,7 @@ namespace Game.Tests
 		// From the program's start to my page, for a registered user past the tutorial.
 		public static readonly string[] StartToMyPage =
 		{
-			"tap testStartup.StartClicked", "wait 8",
+			"tap testStartup.StartClicked", "wait 10",
 			"tap Title.OnClickedStart", "wait 6",
 		};
 

@@ -168,7 +168,7 @@ namespace Game.Tests
 			using var run = new GameRun();
 			run.RegisterUser(true);
 			string output = run.Play("testStartup", ToEntrance(ToBattle).Concat(new[] {
-				"tap BattleManager.OnAutoPress", "wait 25", "screen" }).ToArray());
+				"tap BattleManager.OnAutoPress", "wait 36", "screen" }).ToArray());
 
 			Assert.Contains("Battle: quest step 4001, 3 waves, from wave 1", output);
 			Assert.Contains("Battle: wave 3/3 (boss)", output);

@@ -161,7 +161,7 @@ namespace Game.Tests
 			using var run = new GameRun();
 			ServerUser user = run.RegisterUser(true);
 			string output = run.Play("testStartup", Cmds(ToSortie,
-				"tap MenuSortie.OnSortieClicked", "wait 32", "screen",
+				"tap MenuSortie.OnSortieClicked", "wait 8", "tap BattleManager.OnAutoPress", "wait 30", "screen",
 				"tap Story.OnClickedSkipButton", "wait 8"));
 
 			Assert.Contains("Battle: quest step 1001, 3 waves, from wave 1", output);
@@ -183,7 +183,7 @@ namespace Game.Tests
 			ServerUser user = run.RegisterUser(true);
 			uint zill = user.Zill;
 			string output = run.Play("testStartup", Cmds(ToSortie,
-				"tap MenuSortie.OnSortieClicked", "wait 32",
+				"tap MenuSortie.OnSortieClicked", "wait 8", "tap BattleManager.OnAutoPress", "wait 36",
 				"tap Story.OnClickedSkipButton", "wait 8", "screen",
 				"tap MenuQuestResult.OnOkClicked", "wait 3", "screen",
 				"tap MenuFirstRewardPopup.OnClickedOk", "wait 3", "screen",
@@ -192,7 +192,7 @@ namespace Game.Tests
 				"tap PopupAlert.OnClick 1", "wait 3", "screen"));
 
 			Assert.Contains("MenuQuestResult/Point/questName: First Battle", output);
-			Assert.Equal(zill + 500, user.Zill);   // quest 1001's first-clear reward: 500 zill
+			Assert.Equal(zill + 150 + 500, user.Zill);   // the 5 slimes fought, 30 zill each, and quest 1001's first-clear reward: 500 zill
 			Assert.Contains("Follor/memberMenuList/table/memberObj(Clone)_000/userName: Helper 3", output);
 			Assert.Contains(run.Server.State.Npc(2).Id, user.Follows);
 			Assert.Contains("mypage/check", run.Server.Calls);

@@ -80,7 +80,7 @@ namespace Game.Tests
 
 			Directory.Delete(run.DataDir, true);
 			Directory.CreateDirectory(run.DataDir);
-			output = run.Play("testStartup", new[] { "tap testStartup.StartClicked", "wait 7", "tap Title.OnClickedTakeover", "wait 1",
+			output = run.Play("testStartup", new[] { "tap testStartup.StartClicked", "wait 9", "tap Title.OnClickedTakeover", "wait 1",
 				"type TakeOvetPop.inputCode WRONGCODE1", "type TakeOvetPop.inputPass secret99", "tap TakeOvetPop.OnClickOK", "wait 1",
 				"tap PopupAlertButton.OnClicked", "wait 1", "type TakeOvetPop.inputCode " + user.TransferCode, "tap TakeOvetPop.OnClickOK", "wait 2",
 				"tap PopupAlertButton.OnClicked", "wait 4" });

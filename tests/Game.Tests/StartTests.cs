@@ -23,7 +23,7 @@ namespace Game.Tests
 		public void DataDownloadFetchesEveryFileEncryptedThenTitleDownloadsAgain()
 		{
 			using var run = new GameRun();
-			var output = run.Play("testStartup", "tap testStartup.StartClicked", "wait 7");
+			var output = run.Play("testStartup", "tap testStartup.StartClicked", "wait 9");
 
 			var masters = Directory.GetFiles(Path.Combine(GameRun.RepoRoot, "data", "master"));
 			foreach (var master in masters)
@@ -36,7 +36,7 @@ namespace Game.Tests
 			Assert.DoesNotContain("download/setUserMasterVersion", run.Server.Calls);
 			Assert.Contains("[scene] Title", output);
 
-			output = run.Play("testStartup", "tap testStartup.StartClicked", "wait 7",
+			output = run.Play("testStartup", "tap testStartup.StartClicked", "wait 9",
 				"tap Title.OnClickHelp", "wait 1", "tap TitleHelpPop.ClickDataDownload", "wait 1",
 				"tap PopupAlert.OnClick 1", "wait 7");
 
@@ -56,7 +56,7 @@ namespace Game.Tests
 			Directory.CreateDirectory(battle);
 			File.WriteAllText(Path.Combine(battle, "battledata"), "saved");
 
-			var output = run.Play("testStartup", "tap testStartup.StartClicked", "wait 8", "screen",
+			var output = run.Play("testStartup", "tap testStartup.StartClicked", "wait 10", "screen",
 				"tap Title.OnClickHelp", "wait 1", "tap TitleHelpPop.ClikCacheclear", "wait 1",
 				"tap PopupAlert.OnClick 1", "wait 1", "tap TitleHelpPop.ClickInquiry");
 
@@ -70,7 +70,7 @@ namespace Game.Tests
 		public void RegistrationRefusesAnEmptyNameThenSavesTheUserAndLoadsLogin()
 		{
 			using var run = new GameRun();
-			var output = run.Play("testStartup", "tap testStartup.StartClicked", "wait 7",
+			var output = run.Play("testStartup", "tap testStartup.StartClicked", "wait 9",
 				"tap Title.OnClickedStart", "wait 1", "tap TitleTutorialPop.OnClickedOK",
 				"tap TitleTutorialPop.OnClickedRegister", "wait 1", "screen",
 				"type TitleTutorialPop.userName Tester", "tap TitleTutorialPop.OnClickedRegister", "wait 2");

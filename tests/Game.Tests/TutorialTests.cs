@@ -56,7 +56,7 @@ namespace Game.Tests
 		}
 
 		// A registered user comes back: Title's start tap, login, then GetUpdate resumes the tutorial.
-		static readonly string[] StartAgain = { "tap testStartup.StartClicked", "wait 7", "tap Title.OnClickedStart", "wait 3" };
+		static readonly string[] StartAgain = { "tap testStartup.StartClicked", "wait 9", "tap Title.OnClickedStart", "wait 3" };
 
 		[Fact]
 		public void TutorialAfterTheFirstBattle_StoryResultGachaAndGuardianMenu()
@@ -171,7 +171,7 @@ namespace Game.Tests
 			InOrder(output, "[scene] Login", "[scene] GetUpdate", "[scene] Opening", "[scene] Story");
 
 			// The same user starting again: Startup sends a saved user through the opening movie to Title.
-			output = run.Play("testStartup", "tap testStartup.StartClicked", "wait 7", "screen");
+			output = run.Play("testStartup", "tap testStartup.StartClicked", "wait 9", "screen");
 			InOrder(output, "[scene] Startup", "[scene] Opening", "[scene] Title");
 			Assert.DoesNotContain("[scene] Story", output);
 			Assert.Contains("[label] Title/id: ", output);

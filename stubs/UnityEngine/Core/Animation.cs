@@ -134,7 +134,7 @@ namespace UnityEngine
     {
         internal readonly List<AnimationState> states = new List<AnimationState>();
         private readonly Queue<string> queued = new Queue<string>();
-        private AnimationClip defaultClip;
+        [SerializeField] private AnimationClip defaultClip;   // serialized, as Unity keeps an Animation's clip in a copy
 
         public Animation() { Anim.Track(this); }
         public AnimationClip clip { get { return defaultClip; } set { defaultClip = value; if (value != null) State(value.name, value); } }

@@ -10,7 +10,7 @@
 //   tag PATH: UICamera             the object's tag;   layer PATH: 5   its layer
 //   set PATH:Class.member = VALUE  a field or property value: string (rest of line), number, bool, enum name,
 //                                  or "x, y, z" for a vector/colour
-//   ref PATH:Class.member = TARGET a reference: TARGET is PATH (its GameObject), PATH:Class (a component on it,
+//   ref PATH:Class.member = TARGET a reference ("none": left empty, no placeholder): TARGET is PATH (its GameObject), PATH:Class (a component on it,
 //                                  Transform included) or @Resources/Path (a prefab loaded by Resources.Load)
 //   size PATH:Class.member = N     an array/List of N placeholders (children named member0..memberN-1)
 //   list PATH:Class.member = T1, T2, ...   an array/List whose elements are TARGETs as above (or plain values;
@@ -21,7 +21,7 @@
 // Anything the file does not say: each null serialized field (public or [SerializeField]) of a UnityEngine.Object type
 // gets a placeholder child named after the field, holding the declared component (recursively, to a depth limit);
 // arrays/Lists not given stay empty; textures, materials, clips, fonts get blank assets (a TARGET of such a type is a
-// blank asset of that name); a null serialized field of a [Serializable] class of the game's gets an instance, as Unity makes.
+// blank asset of that name; a clip "name@0.3:Function@..." has events at those times); a null serialized field of a [Serializable] class of the game's gets an instance, as Unity makes.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -132,6 +132,9 @@ namespace UnityEngine
             return g.GetComponent(t) ?? Engine.AddComponent(g, t, false);
         }
 
+        // The references that views/ leaves empty ("= none"): component hash and member.
+        static readonly HashSet<string> sNone = new HashSet<string>();
+
         // Root objects of the scene beside its main root ("/Name" paths), while a scene is built.
         static List<GameObject> sOtherRoots;
 
@@ -184,7 +187,11 @@ namespace UnityEngine
             switch (kw)
             {
                 case "set": value = ParseValue(rhs, mt); break;
-                case "ref": value = Target(root, rhs, mt); break;
+                case "ref":
+                    // "none": a reference the scene leaves empty (None in the inspector), so no placeholder fills it
+                    if (rhs == "none") { value = null; sNone.Add(comp.GetHashCode() + ":" + member); }
+                    else value = Target(root, rhs, mt);
+                    break;
                 case "size":
                 {
                     int n = int.Parse(rhs);
@@ -333,6 +340,17 @@ namespace UnityEngine
             if (want != typeof(Object) && want != typeof(GameObject) && typeof(Object).IsAssignableFrom(want) && !typeof(Component).IsAssignableFrom(want))
             {
                 var a = Resources.BlankAsset(want);
+                if (a is AnimationClip clip && s.Contains("@"))
+                {
+                    // "name@0.3:Function@...": a clip with events (the function is sent to the animated object at that time)
+                    var parts = s.Split('@');
+                    s = parts[0];
+                    foreach (var ev in parts.Skip(1))
+                    {
+                        int c = ev.IndexOf(':');
+                        clip.AddEvent(new AnimationEvent { time = float.Parse(ev.Substring(0, c), System.Globalization.CultureInfo.InvariantCulture), functionName = ev.Substring(c + 1) });
+                    }
+                }
                 if (a != null) { a.name = s; return a; }
             }
             int colon = s.LastIndexOf(':');
@@ -389,6 +407,7 @@ namespace UnityEngine
                 }
                 if (!typeof(Object).IsAssignableFrom(ft)) continue;
                 if (cur is Object o && !o.destroyed) continue;
+                if (cur == null && sNone.Contains(c.GetHashCode() + ":" + f.Name)) continue;
                 if (depth >= MaxDepth && typeof(Component).IsAssignableFrom(ft)) continue;
                 var v = Placeholder(c.go, f.Name, ft, depth + 1);
                 if (v != null) f.SetValue(c, v);
