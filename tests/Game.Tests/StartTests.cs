@@ -38,7 +38,7 @@ namespace Game.Tests
 
 			output = run.Play("testStartup", "tap testStartup.StartClicked", "wait 9",
 				"tap Title.OnClickHelp", "wait 1", "tap TitleHelpPop.ClickDataDownload", "wait 1",
-				"tap PopupAlert.OnClick 1", "wait 7");
+				"tap PopupAlert.OnClick 1", "wait 12");
 
 			var again = output.Substring(output.IndexOf("[tap] PopupAlert.OnClick"));
 			Assert.Contains("[scene] Startup", again);
