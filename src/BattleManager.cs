@@ -105,6 +105,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 	private bool isMulti;
 	private bool isTutorial;
 	private BattleTutorial tutorial;
+	private TutorialManager.eDegreeOfProgress tutorialStarted;	// the progress whose lesson was started
 	private bool isLock;
 	private int dimCount;
 	private bool bossBgm;
@@ -278,7 +279,11 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 			}
 			SetButtons(true);
 			battleMode = eMode.Battle;
-			if (tutorial != null) Try(() => tutorial.TutorialStart());
+			// each lesson starts once, on the first wave of its progress (a lesson's wave moves the progress on)
+			if (tutorial != null && (first || TutorialManager.NowProgress() != tutorialStarted)) {
+				tutorialStarted = TutorialManager.NowProgress();
+				Try(() => tutorial.TutorialStart());
+			}
 			if (!resumeWave) BattleSave(false);
 			first = false;
 
@@ -767,6 +772,14 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 	{
 		if (!CanOperate() || menuButton != null && !menuButton.isEnabled) return;
 		PopupBattle.Create(isMulti ? PopupBattle.eQuestType.Multi : PopupBattle.eQuestType.single);
+	}
+
+	// The debug build's cheat button: PopupCheat pauses a single battle till it closes and hands back the
+	// id of its pressed button (what each id did is not in the code).
+	public void OnCheatPress()
+	{
+		if (!CanOperate()) return;
+		PopupCheat.Create(isMulti ? PopupContinue.eQuestType.Multi : PopupContinue.eQuestType.single, (id) => Debug.Log("Battle: cheat " + id));
 	}
 
 	public void OnAutoPress()

@@ -10,7 +10,8 @@ namespace GameServer
 	{
 		// zako_enemy_team_class_id / boss_enemy_team_class_id of mst_quest_step name the mst_enemy row of
 		// each team: two waves of two small enemies, then one boss. Stats come from the enemy row
-		// (hp/atk/def/get_exp/get_zill/get_mana, server-side columns), scaled by the step number.
+		// (hp/atk/def/get_exp/get_zill/get_mana, server-side columns), scaled by the step number; its
+		// drop_rarity_cd (server-side too, 0: none) is the rarity of the treasure box each one drops.
 		static JsonArray Teams(GameServerHost host, JsonObject step, string column, int waves, int perWave, int teamIdBase)
 		{
 			var teams = new JsonArray();
@@ -34,7 +35,7 @@ namespace GameServer
 						["get_zill"] = JsonRead.U32(enemy, "get_zill"),
 						["get_mana"] = JsonRead.U32(enemy, "get_mana"),
 						["get_exp"] = JsonRead.U32(enemy, "get_exp"),
-						["drop_rarity_cd"] = 0,
+						["drop_rarity_cd"] = JsonRead.U32(enemy, "drop_rarity_cd"),
 						["enemy_unique_id"] = host.State.NextEnemyUniqueId++,
 						["position"] = perWave == 1 ? "(2,0)" : spots[i % spots.Length],
 					});
@@ -81,13 +82,16 @@ namespace GameServer
 				bool a = u.Follows.Contains(helper.Id), b = helper.Follows.Contains(u.Id);
 				followCd = a && b ? 3 : a ? 1 : b ? 2 : 0;
 			}
+			// A user still in the tutorial meets the step's tutorial enemies where it names them (server-side
+			// columns): the tutorial battle's lesson needs an enemy that outlasts three attacks.
+			string tutorial = u.TutorialProgress != 999 && step.ContainsKey("tutorial_zako_enemy_team_class_id") ? "tutorial_" : "";
 			var result = new JsonObject
 			{
 				["quest_data"] = new JsonObject
 				{
 					["mst_quest_step_id"] = stepId,
-					["zako_enemy_team"] = Teams(host, step, "zako_enemy_team_class_id", 2, 2, 1),
-					["boss_enemy_team"] = Teams(host, step, "boss_enemy_team_class_id", 1, 1, 10),
+					["zako_enemy_team"] = Teams(host, step, tutorial + "zako_enemy_team_class_id", 2, 2, 1),
+					["boss_enemy_team"] = Teams(host, step, tutorial + "boss_enemy_team_class_id", 1, 1, 10),
 					["rare_enemy_team"] = new JsonArray(),
 				},
 				["card_list"] = cards,
@@ -114,6 +118,16 @@ namespace GameServer
 			var won = JsonNode.Parse(r.Str("quest_result", "{}")) as JsonObject ?? new JsonObject();
 			uint exp = JsonRead.U32(won, "get_exp"), zill = JsonRead.U32(won, "get_zill"), mana = JsonRead.U32(won, "get_mana");
 			uint fp = 10;
+
+			// The battle items used are taken from the user's stock.
+			var used = JsonNode.Parse(r.Str("use_item_list", "[]")) as JsonArray ?? new JsonArray();
+			foreach (JsonObject it in used.OfType<JsonObject>())
+			{
+				ulong itemId = JsonRead.U64(it, "mst_item_id");
+				uint have;
+				u.Items.TryGetValue(itemId, out have);
+				u.Items[itemId] = have - Math.Min(have, JsonRead.U32(it, "count"));
+			}
 
 			// Treasures picked up: each gives one card of the enemy's drop_mst_card_id (a server-side column).
 			var newCards = new JsonArray();
@@ -156,6 +170,8 @@ namespace GameServer
 			u.Zill += zill;
 			u.Mana += mana;
 			u.Fp += fp;
+			// each continue in the battle cost one ore (the client took it from its own count)
+			u.Ore -= Math.Min(u.Ore, JsonRead.U32(won, "continue_count"));
 			uint beforeLv = u.Lv, beforeAp = u.ApMax, beforeCost = u.MaxCost, beforeFriend = u.MaxFriend, beforeAbp = u.Abp;
 			u.Exp += exp;
 			foreach (var row in host.Master.Rows("mst_user_level").OrderBy(x => JsonRead.U32(x, "lv")))
@@ -246,6 +262,8 @@ namespace GameServer
 		static JsonNode QuestGiveUp(ApiRequest r)
 		{
 			ServerUser u = r.User;
+			var played = JsonNode.Parse(r.Str("quest_result", "{}")) as JsonObject ?? new JsonObject();
+			u.Ore -= Math.Min(u.Ore, JsonRead.U32(played, "continue_count"));
 			u.LastQuestStart = null;
 			return new JsonObject();
 		}

@@ -26,17 +26,22 @@ public class UIGrid : UIWidgetContainer
 
     public List<Transform> GetChildList()
     {
-        Transform t = transform;
+        return ChildList(transform, hideInactive, (int)sorting, onCustomSort);
+    }
+
+    // The children in the order a grid or table lays them out (sorting as UIGrid.Sorting's numbers).
+    internal static List<Transform> ChildList(Transform t, bool hideInactive, int sorting, System.Comparison<Transform> custom)
+    {
         var list = new List<Transform>();
         for (int i = 0; i < t.childCount; ++i)
         {
             Transform c = t.GetChild(i);
             if (!hideInactive || c.gameObject.activeSelf) list.Add(c);
         }
-        if (sorting == Sorting.Alphabetic) list.Sort(SortByName);
-        else if (sorting == Sorting.Horizontal) list.Sort(SortHorizontal);
-        else if (sorting == Sorting.Vertical) list.Sort(SortVertical);
-        else if (sorting == Sorting.Custom && onCustomSort != null) list.Sort(onCustomSort);
+        if (sorting == (int)Sorting.Alphabetic) list.Sort(SortByName);
+        else if (sorting == (int)Sorting.Horizontal) list.Sort(SortHorizontal);
+        else if (sorting == (int)Sorting.Vertical) list.Sort(SortVertical);
+        else if (sorting == (int)Sorting.Custom && custom != null) list.Sort(custom);
         return list;
     }
 
@@ -127,18 +132,7 @@ public class UITable : UIWidgetContainer
 
     public List<Transform> GetChildList()
     {
-        Transform t = transform;
-        var list = new List<Transform>();
-        for (int i = 0; i < t.childCount; ++i)
-        {
-            Transform c = t.GetChild(i);
-            if (!hideInactive || c.gameObject.activeSelf) list.Add(c);
-        }
-        if (sorting == Sorting.Alphabetic) list.Sort(UIGrid.SortByName);
-        else if (sorting == Sorting.Horizontal) list.Sort(UIGrid.SortHorizontal);
-        else if (sorting == Sorting.Vertical) list.Sort(UIGrid.SortVertical);
-        else if (sorting == Sorting.Custom && onCustomSort != null) list.Sort(onCustomSort);
-        return list;
+        return UIGrid.ChildList(transform, hideInactive, (int)sorting, onCustomSort);
     }
 
     protected virtual void Start() { Reposition(); }

@@ -125,6 +125,7 @@ public class PhotonView : Photon.MonoBehaviour
     private void ExecuteRpc(string methodName, object[] args)
     {
         args = args ?? new object[0];
+        if (PhotonNetwork.logLevel == PhotonLogLevel.Full) Debug.Log("PUN: RPC " + methodName + " to " + PhotonNetwork.player.name);
         bool found = false;
         foreach (var component in gameObject.GetComponents<UnityEngine.MonoBehaviour>())
         {

@@ -1,6 +1,7 @@
 // Stand-in for the WebMediator web view plugin (WebMediator, WebMediatorMessage): a web view with no display.
-// LoadUrl remembers the url and prints "[webview] url". PollMessage gives null unless a test queued a page
-// message with the TEST-ONLY WebMediator.StandInPostMessage (nothing in stubs or src calls it).
+// LoadUrl remembers the url and prints "[webview] url". PollMessage gives null unless the user tapped a link
+// in the page: the player's input `tap WebMediator.StandInPostMessage /path[?key=value&...]` (on the installed
+// view) queues it.
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -56,9 +57,14 @@ public class WebMediator : MonoBehaviour
 		return messages.Count > 0 ? messages.Dequeue() : null;
 	}
 
-	// Test-only: a page message ("/open_URL", "/buyore"…) that the next PollMessage returns.
-	public static void StandInPostMessage(string path, Hashtable args)
+	// A link tapped in the page ("/buyore", "/gacha/3", "/open_URL?URL=…"): the next PollMessage returns it.
+	public void StandInPostMessage(string link)
 	{
-		messages.Enqueue(new WebMediatorMessage(path, args));
+		var args = new Hashtable();
+		string[] parts = link.Split('?');
+		if (parts.Length > 1)
+			foreach (string pair in parts[1].Split('&'))
+				args[pair.Split('=')[0]] = pair.Substring(pair.IndexOf('=') + 1);
+		messages.Enqueue(new WebMediatorMessage(parts[0], args));
 	}
 }

@@ -8,25 +8,12 @@ namespace Game.Tests
 {
 	public class BattleTests
 	{
-		// From my page to the battle of the first quest of the first stage (3 waves of slimes, the last one the boss's).
-		static readonly string[] ToBattle = Cmds(GameRun.StartToMyPage,
-			"tap MenuMypage.OnQuestSoloClicked", "wait 2",
-			"tap MenuStageItem.OnStageClicked", "wait 2",
-			"tap MenuQuestItem.OnQuestClicked", "wait 2",
-			"tap MenuSupporterItem.OnFriendClicked", "wait 2",
-			"tap MenuSortie.OnSortieClicked", "wait 8");
-
-		static string[] Cmds(params object[] parts)
-		{
-			return parts.SelectMany(p => p is string[] a ? a : new[] { (string)p }).ToArray();
-		}
-
 		[Fact]
 		public void Battle_WithoutInputTheEnemiesAttackAndNothingEnds()
 		{
 			using var run = new GameRun();
-			run.RegisterUser(true);
-			string output = run.Play("testStartup", Cmds(ToBattle, "wait 8", "screen"));
+			run.SavedUser(true);
+			string output = run.Play("testStartup", GameRun.Cmds(GameRun.StartToBattle, "wait 8", "screen"));
 
 			Assert.Contains("Battle: wave 1/3", output);
 			Assert.DoesNotContain("Battle: wave 2/3", output);
@@ -42,9 +29,9 @@ namespace Game.Tests
 		public void Battle_AttackButtonDefeatsASlimeAndItsZillIsCounted()
 		{
 			using var run = new GameRun();
-			run.RegisterUser(true);
+			run.SavedUser(true);
 			var taps = Enumerable.Range(0, 6).SelectMany(i => new[] { "tap BattleManager.OnAttackPress", "wait 1.5" }).ToArray();
-			string output = run.Play("testStartup", Cmds(ToBattle, taps, "screen"));
+			string output = run.Play("testStartup", GameRun.Cmds(GameRun.StartToBattle, taps, "screen"));
 
 			// a slime falls to the attacks and drops its 30 zill, which reach the HUD
 			Assert.Contains("BattleDropNo(Clone)/zillLabel: Quest Result Zill 30", output);
@@ -57,9 +44,9 @@ namespace Game.Tests
 		public void Battle_AutoPlayFightsThroughTheWavesAndTheBossToAWin()
 		{
 			using var run = new GameRun();
-			ServerUser user = run.RegisterUser(true);
+			ServerUser user = run.SavedUser(true);
 			uint zill = user.Zill;
-			string output = run.Play("testStartup", Cmds(ToBattle, "tap BattleManager.OnAutoPress", "wait 42", "screen"));
+			string output = run.Play("testStartup", GameRun.Cmds(GameRun.StartToBattle, "tap BattleManager.OnAutoPress", "wait 42", "screen"));
 
 			Assert.Contains("Battle: wave 2/3", output);
 			Assert.Contains("Battle: wave 3/3 (boss)", output);

@@ -15,11 +15,6 @@ namespace Game.Tests
 			return new[] { "type DebugManager.commandInput " + line, "tap DebugManager.OnCommandSubmit" };
 		}
 
-		static string[] Cmds(params object[] parts)
-		{
-			return parts.SelectMany(p => p is string[] a ? a : new[] { (string)p }).ToArray();
-		}
-
 		[Fact]
 		public void PanelReDownloadDeletesTheDownloadsAndFetchesThemAgain()
 		{
@@ -143,7 +138,7 @@ namespace Game.Tests
 		public void ConsoleRunsTheCommandGroupsFromTypedLines()
 		{
 			using var run = new GameRun();
-			var output = run.Play("testStartup", Cmds("tap testStartup.StartClicked", "wait 9",
+			var output = run.Play("testStartup", GameRun.Cmds("tap testStartup.StartClicked", "wait 9",
 				Console("SysInfo"), Console("fps 30"), Console("quadetor vsync 1"), Console("pstatus"),
 				Console("battleend"), Console("LogBattlePlayer"), Console("LoadLevel"), Console("nosuch 1"),
 				// the FPS toggle of GuardiansDebugManager
@@ -163,8 +158,8 @@ namespace Game.Tests
 		{
 			using var run = new GameRun();
 			string[] scenes = { "TestSpine", "TestSpine2", "TestSpine3", "TestNavigation", "TestPackTexture", "TestStateTransition", "SkillCutinPositionEditor" };
-			var output = run.Play("testStartup", Cmds("tap testStartup.StartClicked", "wait 9",
-				scenes.Select(s => Cmds(Console("LoadLevel " + s), "wait 0.5", "key UpArrow", "key RightArrow", "key LeftArrow", "key DownArrow",
+			var output = run.Play("testStartup", GameRun.Cmds("tap testStartup.StartClicked", "wait 9",
+				scenes.Select(s => GameRun.Cmds(Console("LoadLevel " + s), "wait 0.5", "key UpArrow", "key RightArrow", "key LeftArrow", "key DownArrow",
 					"tap GUI.Button Attack", "tap GUI.Button Damage", "wait 0.3")).SelectMany(c => c).ToArray(),
 				// Test's OnGUI launcher: back to the start, to a battle, and to the motion check
 				Console("LoadLevel Test"), "wait 0.3", "tap GUI.Button Title", "wait 6",
@@ -189,7 +184,7 @@ namespace Game.Tests
 		{
 			using var run = new GameRun();
 			ServerUser user = run.RegisterUser(true);
-			var output = run.Play("testStartup", Cmds(GameRun.StartToMyPage, Console("BattleCarried"),
+			var output = run.Play("testStartup", GameRun.Cmds(GameRun.StartToMyPage, Console("BattleCarried"),
 				"tap MenuMypage.OnQuestSoloClicked", "wait 2", "tap MenuStageItem.OnStageClicked", "wait 2",
 				"tap MenuQuestItem.OnQuestClicked", "wait 2", "tap MenuSupporterItem.OnFriendClicked", "wait 2",
 				Console("BattleCarried"), "wait 3", "screen"));
@@ -201,6 +196,30 @@ namespace Game.Tests
 			Assert.Contains(1001ul, user.ClearedSteps);
 			Assert.Contains("[scene] MenuQuestResult", output);
 			Assert.DoesNotContain("[scene] Battle", output);
+		}
+
+		[Fact]
+		public void CheatPopupPausesTheBattleAndHandsBackItsButtonsIdByName()
+		{
+			using var run = new GameRun();
+			run.SavedUser(true);
+			var output = run.Play("testStartup", GameRun.Cmds(GameRun.StartToSortie, "tap MenuSortie.OnSortieClicked", "wait 10",
+				"tap BattleManager.OnCheatPress", "wait 1", "screen", "wait 3", "screen", "tree",
+				"tap PopupCheat.OnClicked Button_1", "wait 1", "tree", "wait 3", "screen"));
+
+			// The slimes' attacks have begun; while the popup is open they stop and the player's HP
+			// holds; after the button (its id read from the name) the popup closes and they go on.
+			var hp = output.Split("[screen]").TakeLast(3).Select(part => part.Split('\n')
+				.Last(l => l.StartsWith("[label]") && l.Contains("myPlayerStatusBar/hp_gauge/label: ")).Split(": ")[1].Split(" / ")).ToArray();
+			var open = output.Substring(output.IndexOf("[tap] BattleManager.OnCheatPress"));
+			var closed = output.Substring(output.IndexOf("[tap] PopupCheat.OnClicked"));
+			Assert.NotEqual(hp[0][1], hp[0][0]);
+			Assert.Equal(hp[0][0], hp[1][0]);
+			Assert.True(int.Parse(hp[2][0]) < int.Parse(hp[1][0]), string.Join(", ", hp.Select(h => h[0])));
+			Assert.Contains("[tree] UI Root(Popup)/PopupCheat(Clone)/root/Button_1: UIButton", open.Substring(0, open.IndexOf("[tap] PopupCheat.OnClicked")));
+			Assert.Contains("buttonId1\nBattle: cheat 1\n", closed);
+			Assert.DoesNotContain("PopupCheat", closed.Substring(closed.IndexOf("[tree]")));
+			Assert.DoesNotContain("[exception]", output);
 		}
 	}
 }

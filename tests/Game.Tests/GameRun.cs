@@ -48,7 +48,7 @@ namespace Game.Tests
 			foreach (var command in commands)
 				process.StandardInput.WriteLine(command);
 			process.StandardInput.Close();
-			if (!process.WaitForExit(240000))
+			if (!process.WaitForExit(290000))
 			{
 				process.Kill(true);
 				throw new TimeoutException("player did not stop:\n" + stdout.Result);
@@ -72,6 +72,40 @@ namespace Game.Tests
 			"tap testStartup.StartClicked", "wait 10",
 			"tap Title.OnClickedStart", "wait 6",
 		};
+
+		// From my page to the sortie of the first quest of the first stage, with the last helper listed.
+		public static readonly string[] StartToSortie = Cmds(StartToMyPage,
+			"tap MenuMypage.OnQuestSoloClicked", "wait 2",
+			"tap MenuStageItem.OnStageClicked", "wait 2",
+			"tap MenuQuestItem.OnQuestClicked", "wait 2",
+			"tap MenuSupporterItem.OnFriendClicked", "wait 2");
+
+		// ... then into its battle (3 waves of slimes, the last one the boss's).
+		public static readonly string[] StartToBattle = Cmds(StartToSortie, "tap MenuSortie.OnSortieClicked", "wait 8");
+
+		// Commands and arrays of commands, in order, as one array.
+		public static string[] Cmds(params object[] parts)
+		{
+			return parts.SelectMany(p => p is string[] a ? a : new[] { (string)p }).ToArray();
+		}
+
+		// A user past the tutorial, saved on the device as the game saves it (volumes as the config
+		// screen keeps them); loggedInToday skips the day's login bonus.
+		public ServerUser SavedUser(bool loggedInToday, uint bgm = 10, uint se = 10, uint voice = 10)
+		{
+			ServerUser u = Server.State.CreateUser("Tester");
+			u.TutorialProgress = 999;
+			u.TutorialProgress2 = "11111111111";
+			if (loggedInToday) u.LastLogin = DateTime.Now;
+			string doc = Path.Combine(DataDir, "Documents");
+			Directory.CreateDirectory(doc);
+			FileManager.WriteBinary(Path.Combine(doc, "save"), bw =>
+			{
+				bw.Write(u.Id); bw.Write(u.Name); bw.Write(u.LoginHash); bw.Write(0u);
+				bw.Write(bgm); bw.Write(se); bw.Write(voice); bw.Write(1u); bw.Write(u.InvitationCode);
+			});
+			return u;
+		}
 
 		// Registers a user through the Title, as a new player does; with pastTutorial the server
 		// marks its tutorial done, as the debug window's skip does. Returns the server's user.

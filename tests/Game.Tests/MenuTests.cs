@@ -15,23 +15,6 @@ namespace Game.Tests
 		readonly ITestOutputHelper output;
 		public MenuTests(ITestOutputHelper output) { this.output = output; }
 
-		// A registered user past the tutorial, saved on the device as the game saves it (volumes as
-		// the config screen keeps them).
-		static ServerUser Register(GameRun run, uint bgm = 10, uint se = 10, uint voice = 10)
-		{
-			ServerUser u = run.Server.State.CreateUser("Tester");
-			u.TutorialProgress = 999;
-			u.TutorialProgress2 = "11111111111";
-			string doc = Path.Combine(run.DataDir, "Documents");
-			Directory.CreateDirectory(doc);
-			FileManager.WriteBinary(Path.Combine(doc, "save"), bw =>
-			{
-				bw.Write(u.Id); bw.Write(u.Name); bw.Write(u.LoginHash); bw.Write(0u);
-				bw.Write(bgm); bw.Write(se); bw.Write(voice); bw.Write(1u); bw.Write(u.InvitationCode);
-			});
-			return u;
-		}
-
 		// The volumes (BGM, SE, voice) that mst_urawaza_setting asks for this month: the secret code.
 		static (uint, uint, uint) UrawazaVolumes()
 		{
@@ -62,18 +45,11 @@ namespace Game.Tests
 		static readonly string[] OpenStory = { "tap MenuGlobal.OnMenuClicked", "wait 1", "tap MenuPopupMenu.OnButtonClicked Btn_5", "wait 2" };
 		static readonly string[] OpenHelp = { "tap MenuGlobal.OnMenuClicked", "wait 1", "tap MenuPopupMenu.OnButtonClicked Btn_12", "wait 2" };
 
-		static string[] Cmds(params object[] parts)
-		{
-			var l = new List<string>();
-			foreach (var p in parts) { if (p is string s) l.Add(s); else l.AddRange((string[])p); }
-			return l.ToArray();
-		}
-
 		[Fact]
 		public void PresentBox_ReceiveOneProtectDeleteAndReceiveAll()
 		{
 			using var run = new GameRun();
-			ServerUser u = Register(run);
+			ServerUser u = run.SavedUser(false);
 			uint ore = u.Ore;
 			uint potions = u.Items.TryGetValue(201, out var n) ? n : 0;
 			string o = Play(run,
@@ -113,11 +89,11 @@ namespace Game.Tests
 		public void Friends_ListsSearchByCodeFollowAndUnfollow()
 		{
 			using var run = new GameRun();
-			ServerUser u = Register(run);
+			ServerUser u = run.SavedUser(false);
 			ServerUser bob = run.Server.State.CreateUser("Bob");
 			bob.InvitationCode = 12345678;
 			bob.Follows.Add(u.Id);
-			string o = Play(run, Cmds(OpenFriend, "screen",
+			string o = Play(run, GameRun.Cmds(OpenFriend, "screen",
 				"tap MenuFriend.OnFollowerButtonClicked", "wait 2", "screen",
 				"tap MenuGlobal.OnBackClicked", "wait 1.5",
 				// an unknown code is refused
@@ -153,8 +129,8 @@ namespace Game.Tests
 		public void Status_ShowsTheProfileAndChangesCommentAndName()
 		{
 			using var run = new GameRun();
-			ServerUser u = Register(run);
-			string o = Play(run, Cmds(OpenStatus, "screen",
+			ServerUser u = run.SavedUser(false);
+			string o = Play(run, GameRun.Cmds(OpenStatus, "screen",
 				"type MenuStatusStatus.comment Hello there",
 				"tap MenuStatusStatus.OnCommentSet", "wait 1",
 				"tap PopupAlert.OnClick 0",
@@ -177,8 +153,8 @@ namespace Game.Tests
 		public void Status_AnEmptyNameIsRefused()
 		{
 			using var run = new GameRun();
-			ServerUser u = Register(run);
-			string o = Play(run, Cmds(OpenStatus,
+			ServerUser u = run.SavedUser(false);
+			string o = Play(run, GameRun.Cmds(OpenStatus,
 				"tap MenuStatusStatus.OnChangeNameClicked", "wait 1",
 				"type MenuStatusNameChangePop.input", "wait 0.2", "screen",
 				"tap MenuStatusNameChangePop.OnClickedRegister", "wait 1", "screen"));
@@ -192,8 +168,8 @@ namespace Game.Tests
 		public void Help_OpensEachPageAtItsPathAndShares()
 		{
 			using var run = new GameRun();
-			Register(run);
-			string o = Play(run, Cmds(OpenHelp, "screen",
+			run.SavedUser(false);
+			string o = Play(run, GameRun.Cmds(OpenHelp, "screen",
 				"tap MenuGZ_Help.OnHowToPlayButtonClicked", "wait 0.5", "tap UtilWebView.Delete", "wait 0.5",
 				"tap MenuGZ_Help.OnUserPolicyButtonClicked", "wait 0.5", "tap UtilWebView.Delete", "wait 0.5",
 				"tap MenuGZ_Help.OnCopyrightButtonClicked", "wait 0.5", "tap UtilWebView.Delete", "wait 0.5",
@@ -213,7 +189,7 @@ namespace Game.Tests
 		public void Ability_FromLevel12SpendsPoints()
 		{
 			using var run = new GameRun();
-			ServerUser u = Register(run);
+			ServerUser u = run.SavedUser(false);
 			u.Lv = 12;
 			string o = Play(run,
 				"tap MenuMypage.OnCharactor", "wait 2", "screen",
@@ -237,7 +213,7 @@ namespace Game.Tests
 		public void Ability_ClosedBelowLevel12()
 		{
 			using var run = new GameRun();
-			ServerUser u = Register(run);
+			ServerUser u = run.SavedUser(false);
 			u.Lv = 11;
 			string o = Play(run, "tap MenuMypage.OnCharactor", "wait 2", "screen");
 			Assert.Contains("[scene] MenuMypage", o);
@@ -248,11 +224,11 @@ namespace Game.Tests
 		public void Campaign_CodeAndInviteCodeGivePresents()
 		{
 			using var run = new GameRun();
-			ServerUser u = Register(run);
+			ServerUser u = run.SavedUser(false);
 			ServerUser bob = run.Server.State.CreateUser("Bob");
 			bob.InvitationCode = 12345678;
 			int before = u.Presents.Count;
-			string o = Play(run, Cmds(OpenCampaign, "screen",
+			string o = Play(run, GameRun.Cmds(OpenCampaign, "screen",
 				"tap MenuCampaign.OnClickCampaign", "wait 0.5",
 				"type MenuPopupCampaign.inputText SPRING2026",
 				"tap MenuPopupCampaign.OnClickSend", "wait 1", "screen",
@@ -276,9 +252,9 @@ namespace Game.Tests
 		public void Campaign_UnknownCodeAndRegulationAreRefused()
 		{
 			using var run = new GameRun();
-			ServerUser u = Register(run);
+			ServerUser u = run.SavedUser(false);
 			int before = u.Presents.Count;
-			string o = Play(run, Cmds(OpenCampaign,
+			string o = Play(run, GameRun.Cmds(OpenCampaign,
 				"tap MenuCampaign.OnClickCampaign", "wait 0.5",
 				"type MenuPopupCampaign.inputText NOSUCHCODE",
 				"tap MenuPopupCampaign.OnClickSend", "wait 1", "screen"));
@@ -288,9 +264,9 @@ namespace Game.Tests
 
 			// with login's regulation_cd 1 the friend menu hides its invite button
 			using var run2 = new GameRun();
-			ServerUser v = Register(run2);
+			ServerUser v = run2.SavedUser(false);
 			v.RegulationCd = 1;
-			string o2 = Play(run2, Cmds(OpenFriend, "screen"));
+			string o2 = Play(run2, GameRun.Cmds(OpenFriend, "screen"));
 			Assert.Contains("[scene] MenuFriend", o2);
 			Assert.DoesNotContain("inviteButton/label: Invite friends", o2);
 		}
@@ -299,8 +275,8 @@ namespace Game.Tests
 		public void Config_ShowsSavedVolumesAndTogglesPush()
 		{
 			using var run = new GameRun();
-			Register(run, 7, 5, 3);
-			string o = Play(run, Cmds(OpenConfig, "screen",
+			run.SavedUser(false, 7, 5, 3);
+			string o = Play(run, GameRun.Cmds(OpenConfig, "screen",
 				"tap MenuConfig.OnClick", "wait 1", "type MenuConfig.Music 0.2", "wait 1",
 				"tap MenuGlobal.OnBackClicked", "wait 2"));
 			Assert.Contains("[scene] MenuConfig", o);
@@ -323,10 +299,10 @@ namespace Game.Tests
 		public void StoryArchive_ChaptersOfClearedStagesAndAnEpisodeReturns()
 		{
 			using var run = new GameRun();
-			ServerUser u = Register(run);
+			ServerUser u = run.SavedUser(false);
 			// the whole first world cleared: its first stage's quests hold the stories
 			foreach (ulong step in new ulong[] { 1001, 1002, 1003, 1004, 1011, 1012 }) u.ClearedSteps.Add(step);
-			string o = Play(run, Cmds(OpenStory, "screen",
+			string o = Play(run, GameRun.Cmds(OpenStory, "screen",
 				"tap EpisodeGroup.OnEpisodeStepClicked 000", "wait 2",
 				"tap Story.OnClickedSkipButton", "wait 9", "screen"));
 			Assert.Contains("MenuStoriesArchive/chapLabel: Green Plains", o);
@@ -342,9 +318,9 @@ namespace Game.Tests
 		public void StoryArchive_NothingBeforeAWorldIsCleared()
 		{
 			using var run = new GameRun();
-			ServerUser u = Register(run);
+			ServerUser u = run.SavedUser(false);
 			u.ClearedSteps.Add(1001);
-			string o = Play(run, Cmds(OpenStory, "screen"));
+			string o = Play(run, GameRun.Cmds(OpenStory, "screen"));
 			Assert.Contains("[scene] MenuStoryArchive", o);
 			Assert.DoesNotContain("chapLabel: Green Plains", o);
 			Assert.DoesNotContain("Story Episode", o);
@@ -355,7 +331,7 @@ namespace Game.Tests
 		{
 			using var run = new GameRun();
 			var (bgm, se, voice) = UrawazaVolumes();
-			Register(run, bgm, se, voice);
+			run.SavedUser(false, bgm, se, voice);
 			string o = Play(run,
 				"tap MenuGlobal.OnMenuClicked", "wait 1", "screen",
 				"tap MenuPopupMenu.OnButtonClicked Btn_11", "wait 2", "screen",
@@ -389,7 +365,7 @@ namespace Game.Tests
 		{
 			using var run = new GameRun();
 			var (bgm, se, voice) = UrawazaVolumes();
-			Register(run, bgm, se, (voice % 9) + 1);
+			run.SavedUser(false, bgm, se, (voice % 9) + 1);
 			// a text fetched 8 days ago (kept until a day ago)
 			string file = Path.Combine(run.DataDir, "temp", "Text", "secret_note.txt");
 			Directory.CreateDirectory(Path.GetDirectoryName(file));
@@ -408,7 +384,7 @@ namespace Game.Tests
 		public void Notifications_TokenRegisteredAtLoginAndCommunityOpens()
 		{
 			using var run = new GameRun();
-			ServerUser u = Register(run);
+			ServerUser u = run.SavedUser(false);
 			string o = Play(run, "tap MenuGlobal.OnMenuClicked", "wait 1", "tap MenuPopupMenu.OnButtonClicked Btn_6", "wait 1");
 			// the local pushes are set and the device's push token goes to the server after login
 			Assert.Contains("+++++ SendPushRegistPushTokenFromLogin", o);

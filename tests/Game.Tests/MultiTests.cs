@@ -166,9 +166,14 @@ namespace Game.Tests
 		public void CoopBattle_RunsFromStartToTheResult()
 		{
 			using var run = new GameRun();
-			run.RegisterUser(true);
+			ServerUser user = run.RegisterUser(true);
+			// attacks fill the skill gauge and clear wave 1; in wave 2 the magic burst (its gauge filled by the
+			// enemies' hits) and a tap on the selected card's skill (twice: a hit may hold the player) send the unison combo
 			string output = run.Play("testStartup", ToEntrance(ToBattle).Concat(new[] {
-				"tap BattleManager.OnAutoPress", "wait 36", "screen" }).ToArray());
+				"wait 3", "tap BattleManager.OnAttackPress", "wait 1", "tap BattleManager.OnAttackPress", "wait 1",
+				"tap BattleManager.OnAttackPress", "wait 1", "tap BattleManager.OnAttackPress", "wait 14",
+				"tap BattleViolation.ClickViolationStart", "wait 0.5", "tap BattleCard.OnTap BattleCard(Clone)0", "wait 0.5",
+				"tap BattleCard.OnTap BattleCard(Clone)0", "wait 1", "tap BattleManager.OnAutoPress", "wait 32", "screen" }).ToArray());
 
 			Assert.Contains("Battle: quest step 4001, 3 waves, from wave 1", output);
 			Assert.Contains("Battle: wave 3/3 (boss)", output);
@@ -178,6 +183,11 @@ namespace Game.Tests
 			Assert.Contains("/MenuQuestResult/Point/questName: Team Festival", output);
 			// the battle's multiplayer side: the Photon room was in use up to the end
 			Assert.Contains("PUN: OnDisconnectedFromPhoton", output);
+			// BattleManagerPhoton's RPCs: the unison combo (to all) reaches its sender, the skill (to the others) does not
+			string skill = output.Substring(output.IndexOf("[tap] BattleCard.OnTap"));
+			Assert.Contains("PUN: RPC RecvUnisonCombo to " + user.Id, skill);
+			Assert.DoesNotContain("PUN: RPC RecvPlayerSkill", output);
+			Assert.DoesNotContain("has no method", output);
 		}
 
 		[Fact]

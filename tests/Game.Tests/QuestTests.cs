@@ -16,14 +16,9 @@ namespace Game.Tests
 		};
 
 		// From my page to the sortie of the first quest of the first stage, with the last helper listed.
-		static readonly string[] ToSortie = Cmds(GameRun.StartToMyPage, ToQuestList,
+		static readonly string[] ToSortie = GameRun.Cmds(GameRun.StartToMyPage, ToQuestList,
 			"tap MenuQuestItem.OnQuestClicked", "wait 2",
 			"tap MenuSupporterItem.OnFriendClicked", "wait 2");
-
-		static string[] Cmds(params object[] parts)
-		{
-			return parts.SelectMany(p => p is string[] a ? a : new[] { (string)p }).ToArray();
-		}
 
 		[Fact]
 		public void QuestSelect_FromMyPageThroughHelperAndSortieToBattle()
@@ -35,7 +30,7 @@ namespace Game.Tests
 			run.Server.State.Npc(2);
 			user.Follows.Add(followed.Id);
 
-			string output = run.Play("testStartup", Cmds(GameRun.StartToMyPage, ToQuestList,
+			string output = run.Play("testStartup", GameRun.Cmds(GameRun.StartToMyPage, ToQuestList,
 				"tap MenuQuestItem.OnQuestClicked", "wait 2", "screen",
 				"tap MenuSupporterItem.OnFriendClicked", "wait 2", "screen",
 				"tap MenuSortie.OnSortieClicked", "wait 4"));
@@ -56,7 +51,7 @@ namespace Game.Tests
 		{
 			using var run = new GameRun();
 			run.RegisterUser(true);
-			string output = run.Play("testStartup", Cmds(GameRun.StartToMyPage,
+			string output = run.Play("testStartup", GameRun.Cmds(GameRun.StartToMyPage,
 				"tap MenuMypage.OnQuestSoloClicked", "wait 2",
 				"tap MenuStage.ClickEvent", "wait 2", "screen"));
 
@@ -72,7 +67,7 @@ namespace Game.Tests
 			ServerUser user = run.RegisterUser(true);
 			user.ApNow = 3;   // the event quest costs 10 AP
 			uint ore = user.Ore;
-			string output = run.Play("testStartup", Cmds(GameRun.StartToMyPage,
+			string output = run.Play("testStartup", GameRun.Cmds(GameRun.StartToMyPage,
 				"tap MenuMypage.OnQuestSoloClicked", "wait 2",
 				"tap MenuStage.ClickEvent", "wait 2",
 				"tap MenuStageItem.OnStageClicked", "wait 2",
@@ -95,7 +90,7 @@ namespace Game.Tests
 			ServerUser user = run.RegisterUser(true);
 			user.ApMax = 5;   // the event quest costs 10 AP: no recovery can pay it
 			user.ApNow = 5;
-			string output = run.Play("testStartup", Cmds(GameRun.StartToMyPage,
+			string output = run.Play("testStartup", GameRun.Cmds(GameRun.StartToMyPage,
 				"tap MenuMypage.OnQuestSoloClicked", "wait 2",
 				"tap MenuStage.ClickEvent", "wait 2",
 				"tap MenuStageItem.OnStageClicked", "wait 2",
@@ -112,7 +107,7 @@ namespace Game.Tests
 			using var run = new GameRun();
 			ServerUser user = run.RegisterUser(true);
 			user.MaxCard = (uint)user.Cards.Count - 1;
-			string output = run.Play("testStartup", Cmds(GameRun.StartToMyPage,
+			string output = run.Play("testStartup", GameRun.Cmds(GameRun.StartToMyPage,
 				"tap MenuMypage.OnQuestSoloClicked", "wait 1", "screen"));
 
 			Assert.Contains("Guardian Possession Over", output);
@@ -124,7 +119,7 @@ namespace Game.Tests
 		{
 			using var run = new GameRun();
 			run.RegisterUser(true);
-			string output = run.Play("testStartup", Cmds(GameRun.StartToMyPage, ToQuestList,
+			string output = run.Play("testStartup", GameRun.Cmds(GameRun.StartToMyPage, ToQuestList,
 				"tap MenuQuestItem.OnQuestInfoClicked", "wait 3", "screen", "tree"));
 
 			Assert.Contains("PopupQuestInfo(Clone)/m_QuestTitleLabel: First Battle", output);
@@ -141,7 +136,7 @@ namespace Game.Tests
 		{
 			using var run = new GameRun();
 			run.RegisterUser(true);
-			string output = run.Play("testStartup", Cmds(ToSortie,
+			string output = run.Play("testStartup", GameRun.Cmds(ToSortie,
 				"tap MenuSortie.OnItemSelect", "wait 2", "screen",
 				"tap MenuItemData.OnClicked", "wait 1",
 				"tap MenuGlobal.OnBackClicked", "wait 2", "screen"));
@@ -151,7 +146,7 @@ namespace Game.Tests
 			Assert.Contains("MenuSortie/itemSelect/itemTra0/item_0/itemName: Power Tonic", output);
 
 			// The choice is kept in the local file: the next visit to the sortie shows it again.
-			string again = run.Play("testStartup", Cmds(ToSortie, "screen"));
+			string again = run.Play("testStartup", GameRun.Cmds(ToSortie, "screen"));
 			Assert.Contains("MenuSortie/itemSelect/itemTra0/item_0/itemName: Power Tonic", again);
 		}
 
@@ -160,7 +155,7 @@ namespace Game.Tests
 		{
 			using var run = new GameRun();
 			ServerUser user = run.RegisterUser(true);
-			string output = run.Play("testStartup", Cmds(ToSortie,
+			string output = run.Play("testStartup", GameRun.Cmds(ToSortie,
 				"tap MenuSortie.OnSortieClicked", "wait 8", "tap BattleManager.OnAutoPress", "wait 30", "screen",
 				"tap Story.OnClickedSkipButton", "wait 8"));
 
@@ -182,7 +177,7 @@ namespace Game.Tests
 			using var run = new GameRun();
 			ServerUser user = run.RegisterUser(true);
 			uint zill = user.Zill;
-			string output = run.Play("testStartup", Cmds(ToSortie,
+			string output = run.Play("testStartup", GameRun.Cmds(ToSortie,
 				"tap MenuSortie.OnSortieClicked", "wait 8", "tap BattleManager.OnAutoPress", "wait 36",
 				"tap Story.OnClickedSkipButton", "wait 8", "screen",
 				"tap MenuQuestResult.OnOkClicked", "wait 3", "screen",

@@ -120,6 +120,26 @@ namespace Game.Tests
 			Assert.True(scenes.Count(l => l == "[scene] MenuMypage") >= 3);
 		}
 
+		// My page checks for a new day against the time of this run's login, kept only in memory: a
+		// run that reaches my page without the Title's login (the debug console's LoadLevel) meets the
+		// check, and the server, whose saved last login is yesterday, answers with the day's reset.
+		[Fact]
+		public void TheDayChangeOnMyPageSendsTheUserThroughTheLoginBonusAgain()
+		{
+			using var run = new GameRun();
+			var user = run.RegisterUser(pastTutorial: true);
+			user.LastLogin = DateTime.Now.AddDays(-1);
+			var output = run.Play("testStartup", "tap testStartup.StartClicked", "wait 9",
+				"type DebugManager.commandInput LoadLevel GetUpdate", "tap DebugManager.OnCommandSubmit", "wait 4",
+				"tap LoginBonus.OnClickNext", "wait 1", "tap LoginBonus.OnClickNext", "wait 3", "screen",
+				"tap PopupAlertButton.OnClicked", "wait 4");
+
+			var page = output.Substring(output.IndexOf("[scene] MenuMypage"));
+			Assert.Contains("/message: 日付が変わりました。", page.Substring(0, page.IndexOf("[tap] PopupAlertButton.OnClicked")));
+			Assert.Contains("[tap] PopupAlertButton.OnClicked\n[scene] GetUpdate\n[scene] LoginBonus", page);
+			Assert.Equal(new[] { "user/loginBonus", "user/login", "user/loginBonus" }, run.Server.Calls.Where(c => c.StartsWith("user/login")).TakeLast(3).ToArray());
+		}
+
 		[Fact]
 		public void AFullCardBoxStopsTheQuestUntilTheBoxIsExtended()
 		{
@@ -140,6 +160,8 @@ namespace Game.Tests
 			using var run = new GameRun();
 			run.RegisterUser(pastTutorial: true);
 			var output = run.Play("testStartup", GameRun.StartToMyPage.Concat(new[] {
+				// a link tapped in the news page
+				"tap MenuMypage.OnInfomationButton", "wait 1", "tap WebMediator.StandInPostMessage /kingdom", "wait 2", "tap MenuGlobal.OnHomeClicked", "wait 2",
 				"tap MenuBannerList.OnClickBanner banner_1", "wait 3", "tap MenuGlobal.OnHomeClicked", "wait 2",
 				"tap MenuBannerList.OnClickBanner banner_2", "wait 3", "tap MenuGlobal.OnHomeClicked", "wait 2",
 				"tap MenuBannerList.OnClickBanner banner_0", "wait 4", "screen" }).ToArray());
@@ -149,6 +171,8 @@ namespace Game.Tests
 			Assert.Contains("[scene] MenuShopCharges", taps[1]);
 			Assert.Contains("[scene] Story", taps[2]);
 			Assert.Contains("event/story", run.Server.Calls);
+			var link = output.Substring(output.IndexOf("[tap] WebMediator.StandInPostMessage"));
+			Assert.Contains("[scene] MenuKingdom", link.Substring(0, link.IndexOf("[tap] MenuGlobal.OnHomeClicked")));
 		}
 	
 		[Fact]

@@ -58,6 +58,78 @@ namespace Game.Tests
 		// A registered user comes back: Title's start tap, login, then GetUpdate resumes the tutorial.
 		static readonly string[] StartAgain = { "tap testStartup.StartClicked", "wait 9", "tap Title.OnClickedStart", "wait 3" };
 
+		// The tutorial battle's lesson (BattleTutorial.Battle01_BasicOperation): two messages, the
+		// lesson chosen, three attacks one at a time, four messages, the skill's three, the skill on
+		// the first card, its last message; then the battle is fought out with the attack button.
+		static readonly string[] FirstBattle = Then(new[] {
+			"tap Tuto_PopupMassage.OnTouchScreen", "wait 0.5", "tap Tuto_PopupMassage.OnTouchScreen", "wait 1",
+			"tap Tuto_PopupBattleStart.OnOK", "wait 1", "tap Tuto_PopupMassage.OnTouchScreen", "wait 1",
+			"tap BattleManager.OnAttackPress", "wait 2", "tap BattleManager.OnAttackPress", "wait 2",
+			"tap BattleManager.OnAttackPress", "wait 2", "screen",
+			"tap Tuto_PopupMassage.OnTouchScreen", "wait 0.5", "tap Tuto_PopupMassage.OnTouchScreen", "wait 0.5",
+			"tap Tuto_PopupMassage.OnTouchScreen", "wait 0.5", "tap Tuto_PopupMassage.OnTouchScreen", "wait 1",
+			"tap Tuto_PopupMassage.OnTouchScreen", "wait 0.5", "tap Tuto_PopupMassage.OnTouchScreen", "wait 0.5",
+			"tap Tuto_PopupMassage.OnTouchScreen", "wait 1",
+			"tap BattleCard.OnTap cardSoloParentTrans0/BattleCard(Clone)0", "wait 4", "screen",
+			"tap Tuto_PopupMassage.OnTouchScreen", "wait 1" },
+			Enumerable.Range(0, 36).SelectMany(i => new[] { "tap BattleManager.OnAttackPress", "wait 1" }).ToArray());
+
+		[Fact]
+		public void WholeTutorial_FromRegistrationThroughTheLessonBattleGachaAndReinforcementToQuestSelect()
+		{
+			using var run = new GameRun();
+			var saved = TrackProgress(run);
+			var output = run.Play("testStartup", Then(Then(GameRun.StartToRegistration,
+				"tap Story.OnClickedSkipButton", "wait 8", "tap StoryButton.OnClickButton", "wait 6"), Then(FirstBattle,
+				"wait 1", "tap Story.OnClickedSkipButton", "wait 8", "screen",
+				"tap MenuQuestResult.OnOkClicked", "wait 3",
+				"tap Tuto_PopupMassage.OnTouchScreen", "wait 0.5", "tap Tuto_PopupMassage.OnTouchScreen", "wait 1",
+				"tap MenuGachaList.OnTutorialGachaClicked", "wait 2",
+				"tap MenuGachaList.OnOrePressed", "wait 0.5", "tap MenuGachaList.OnLongpressFinished", "wait 1",
+				"tap MenuGachaList.OnFadeFinished", "wait 3",
+				"tap ProductionNewCard.OnScreenClicked", "wait 1.5", "tap ProductionNewCard.OnScreenClicked", "wait 2",
+				"tap MenuGlobal.OnBackClicked", "wait 2",
+				"tap Tuto_PopupMassage.OnTouchScreen", "wait 0.5", "tap Tuto_PopupMassage.OnTouchScreen", "wait 1",
+				"tap MenuGlobal.OnGuardianClicked", "wait 2",
+				"tap Tuto_PopupMassage.OnTouchScreen", "wait 1",
+				// the reinforcement: the drawn guardian as the base, the battle's Training Doll as material
+				"tap MenuGuardianMenuList.OnReinforcementClicked", "wait 2",
+				"tap MenuCardData.OnClicked 00/Card_0", "wait 2",
+				"tap SubWindowMaterialData.OnListclicked", "wait 2",
+				"tap MenuCardData.OnClicked 00/Card_0", "wait 1", "screen",
+				"tap SubParamReinforceGroup.OnRightButtonClicked", "wait 2",
+				"tap SubParamReinforceGroup.OnRightButtonClicked", "wait 1", "touch", "wait 2", "screen",
+				"tap Tuto_PopupMassage.OnTouchScreen", "wait 0.5", "tap Tuto_PopupMassage.OnTouchScreen", "wait 2",
+				// the menu opened for the quest button: on to the stage list
+				"tap MenuPopupMenu.OnButtonClicked Btn_10", "wait 2", "screen")));
+
+			var user = run.Server.State.Users.Values.Single();
+			InOrder(output, "[scene] GetUpdate", "[scene] Opening", "[scene] Story", "[scene] Battle",
+				"Battle: quest step 1001, 3 waves, from wave 1 (tutorial)", "[tap] Tuto_PopupBattleStart.OnOK",
+				// three single attacks, time stopping after each, then the lesson goes on to the skill
+				"[label] UI Root(Popup)/Tuto_PopupMassage(Clone)/message: [000000]Tuto Battle Message Attack02",
+				"[tap] BattleCard.OnTap", "SkillCutIn(Clone)/skillname: ",
+				"[label] UI Root(Popup)/Tuto_PopupMassage(Clone)/message: [000000]Tuto Battle Message Skill04",
+				"Battle: wave 2/3", "Battle: wave 3/3 (boss)", "Battle: won, sending quest/result",
+				"[scene] Story", "[scene] MenuQuestResult",
+				"[label] MenuQuestResult/MenuQuestResult/Point/questName: First Battle",
+				"[tap] MenuQuestResult.OnOkClicked", "[scene] MenuGachaList", "[tap] MenuGachaList.OnTutorialGachaClicked",
+				"[scene] MenuGuardianDetail", "[tap] MenuGlobal.OnBackClicked",
+				"[scene] MenuGuardianMenuList", "[scene] MenuGuardianListReturn",
+				"MenuGuardianReinforcementMaterialList/frontPanel/ReinforceGroup(Clone)/tsGetExp/EXP: 100",
+				"[tap] SubParamReinforceGroup.OnRightButtonClicked",
+				"[label] UI Root(Popup)/Tuto_PopupMassage(Clone)/message: [000000]Tuto Menu Reinforcement End 1",
+				"[tap] MenuPopupMenu.OnButtonClicked", "[scene] MenuStage");
+			// Only the player's input: the client started and ended the battle, drew and reinforced itself.
+			Assert.Equal(new[] { "quest/start", "quest/result", "tutorial/gachaExec", "composite/levelUp" },
+				run.Server.Calls.Where(c => c.StartsWith("quest/") || c.EndsWith("gachaExec") || c == "composite/levelUp"));
+			// Regist (1), Battle01_BasicOperation (11), Battle01_FreePlay (21) after the lesson's wave, Story02 (31) as
+			// the battle ends, GachaResult (41), Reinforcement (51), ReinforcementEnd (61) after the reinforcement,
+			// kept by the server (QuestSelect, 62, is not saved).
+			Assert.Equal(new[] { 1, 11, 21, 31, 41, 51, 61 }, saved.Distinct());
+			Assert.Equal(61, user.TutorialProgress);
+		}
+
 		[Fact]
 		public void TutorialAfterTheFirstBattle_StoryResultGachaAndGuardianMenu()
 		{

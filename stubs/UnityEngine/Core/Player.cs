@@ -1,5 +1,5 @@
 // The player (own code): the stand-in for the Unity player's main loop, driven by input commands on stdin.
-//   tap Class.Method [name] | tap GUI.Button text | touch | key KeyCode (down for one frame) | type Class.field text | wait S | screen | tree (debug: all objects) | quit
+//   tap Class.Method [name] [true|false] | tap GUI.Button text | touch | key KeyCode (down for one frame) | type Class.field text | wait S | screen | tree (debug: all objects) | quit
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -153,6 +153,17 @@ namespace UnityEngine
             if (mb == null) { Out.Line("[error] tap: no active " + cls); return; }
             var m = Messages.Find(mb.GetType(), method, name != null ? 1 : 0) ?? Messages.Find(mb.GetType(), method, 0);
             if (m == null) { Out.Line("[error] tap: no method " + cls + "." + method); return; }
+            // For a handler of a bool (OnPress), a trailing true/false presses (holds down) or lets go.
+            bool? press = null;
+            var p0 = m.GetParameters();
+            if (name != null && p0.Length > 0 && p0[0].ParameterType == typeof(bool) && (name == "true" || name == "false" || name.EndsWith(" true") || name.EndsWith(" false")))
+            {
+                press = name.EndsWith("true");
+                int sp = name.LastIndexOf(' ');
+                name = sp < 0 ? null : name.Substring(0, sp);
+                mb = Active(cls, name);
+                m = Messages.Find(mb.GetType(), method, 1);
+            }
             // A real button called name, in the handler's own object, that the code has disabled does not answer a tap.
             var shown = name == null ? null : Engine.objects.ToArray().Where(g => !g.destroyed && g.activeInHierarchy && (g.name == name || PathOf(g).EndsWith("/" + name))
                     && (PathOf(g) + "/").StartsWith(PathOf(mb.go) + "/"))
@@ -179,7 +190,8 @@ namespace UnityEngine
                 if (ps.Length > 0)
                 {
                     a = new object[ps.Length];
-                    if (ps[0].ParameterType == typeof(GameObject)) a[0] = button;
+                    if (ps[0].ParameterType == typeof(bool) && press.HasValue) a[0] = press.Value;
+                    else if (ps[0].ParameterType == typeof(GameObject)) a[0] = button;
                     else if (ps[0].ParameterType == typeof(string)) a[0] = name;
                     else if (btn != null && ps[0].ParameterType.IsInstanceOfType(btn)) a[0] = btn;
                     else if (ps[0].ParameterType == typeof(int) && int.TryParse(name, out var n)) a[0] = n;   // an EventDelegate's int argument (PopupAlert.OnClick 1)

@@ -1,0 +1,86 @@
+// Battle jobs (issues 8 and 12, job 4): the player's actions beyond the plain attack in a single-player
+// quest battle: guard, chained attacks, a skill, a battle item and a treasure box.
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using GameServer;
+using Xunit;
+
+namespace Game.Tests
+{
+	public class BattleActionTests
+	{
+		static string Last(string text, string label)
+		{
+			string line = text.Split('\n').Last(l => l.StartsWith("[label]") && l.Contains(label));
+			return line.Substring(line.LastIndexOf(": ") + 2);
+		}
+
+		[Fact]
+		public void Actions_GuardChainedAttacksAndASkill()
+		{
+			using var run = new GameRun();
+			run.SavedUser(true);
+			var attacks = Enumerable.Range(0, 10).SelectMany(i => new[] { "tap BattleManager.OnAttackPress", "wait 0.3" }).ToArray();
+			string output = run.Play("testStartup", GameRun.Cmds(GameRun.StartToBattle, "wait 1",
+				"tap BattleManager.OnGuardPress", "wait 1", "screen", "tap BattleManager.OnGuardRelease",
+				attacks, "screen", "wait 8", "screen",
+				"tap BattleCard.OnTap BattleCard(Clone)0", "wait 0.5", "screen",
+				"tap ButtonLongPressCheck.OnPress BattleCard(Clone)1/btLongPress true", "wait 0.5", "screen",
+				"tap ButtonLongPressCheck.OnPress BattleCard(Clone)1/btLongPress false", "screen"));
+			string[] screens = output.Split("[screen]");
+
+			// the guard takes its energy from the equipped card
+			Assert.True(int.Parse(Last(screens[1], "BattleCard(Clone)0/energyGauge/label: ").Split(" / ")[0]) >= 10, screens[1]);
+			// attacks tapped in their rhythm chain into combos: the chain banner counts them
+			Assert.Matches(new Regex(@"BattleCutInRushNum\(Clone\)/Text: [2-9]\d* chain"), screens[2]);
+			// a tap on the equipped card, once the attacks filled three skill points, casts its skill:
+			// the cut-in names it and its three points are spent
+			int before = int.Parse(Last(screens[3], "rushSystem/skillGauge/label: ").Split(" / ")[0]);
+			Assert.True(before >= 300, screens[3]);
+			Assert.Contains("[tap] BattleCard.OnTap", output);
+			Assert.Contains("SkillCutIn(Clone)/skillname: Flame Slash", screens[4]);
+			Assert.Equal(before - 300, int.Parse(Last(screens[4], "rushSystem/skillGauge/label: ").Split(" / ")[0]));
+			// a long press on a card opens the skill window with its skill; letting go closes it
+			Assert.Contains("Battle/skillWindow/skillNameLabel: Tidal Guard", screens[5]);
+			Assert.Contains("Battle/skillWindow/skillDescLabel: Tidal Guard hits the enemy.", screens[5]);
+			Assert.DoesNotContain("skillWindow/", screens[6]);
+			Assert.DoesNotContain("[exception]", output);
+		}
+
+		[Fact]
+		public void Items_UsedInBattleGoWithTheResultAndATreasureBoxIsCounted()
+		{
+			using var run = new GameRun();
+			ServerUser user = run.SavedUser(true);
+			// the quest's enemies fall at one blow, and its small ones carry a treasure box
+			var step = run.Server.Master.Row("mst_quest_step", 1001);
+			var slime = run.Server.Master.Row("mst_enemy", JsonRead.U64(step, "zako_enemy_team_class_id"));
+			slime["hp"] = 1;
+			slime["drop_rarity_cd"] = 1;
+			run.Server.Master.Row("mst_enemy", JsonRead.U64(step, "boss_enemy_team_class_id"))["hp"] = 1;
+			uint tonics = user.Items[202];
+			string output = run.Play("testStartup", GameRun.Cmds(GameRun.StartToSortie,
+				"tap MenuSortie.OnItemSelect", "wait 2", "tap MenuItemData.OnClicked", "wait 1", "tap MenuGlobal.OnBackClicked", "wait 2",
+				"tap MenuSortie.OnSortieClicked", "wait 8",
+				"tap BattleManager.OnItemPress", "wait 0.3", "tap BattleItem.OnClicked item_0", "wait 0.3", "screen",
+				"tap BattleItem.OnClicked item_0", "wait 0.5", "tap BattleManager.OnItemPress", "wait 0.3", "screen",
+				"tap BattleManager.OnItemPress", "tap BattleManager.OnAutoPress", "wait 6", "screen",
+				"wait 18"));
+			string[] screens = output.Split("[screen]");
+
+			// the first tap on the item shows what it is, the second uses it: one of the three is gone
+			Assert.Contains("Battle/itemList/descText: Power Tonic", screens[1]);
+			Assert.Contains("Battle/itemList/item_0/itemNum: Item Count Sign3", screens[1]);
+			Assert.Contains("Battle/itemList/item_0/itemNum: Item Count Sign2", screens[2]);
+			// the boxes the slimes dropped are opened at the wave's end and counted
+			Assert.True(int.Parse(Last(screens[3], "Battle/treasureLabel: ")) >= 1, screens[3]);
+			// the used item goes with quest/result, and the server takes it from the stock
+			Assert.Contains("Battle: won, sending quest/result", output);
+			Assert.Contains("quest/result", run.Server.Calls);
+			Assert.Equal(tonics - 1, user.Items[202]);
+			Assert.DoesNotContain("[exception]", output);
+		}
+	}
+}
