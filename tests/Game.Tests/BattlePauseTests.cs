@@ -49,10 +49,10 @@ namespace Game.Tests
 			// slimes strong enough to beat the player at a blow
 			run.Server.Master.Row("mst_enemy", 1)["atk"] = 3000;
 			string output = run.Play("testStartup", GameRun.Cmds(GameRun.StartToBattle,
-				"wait 2", "screen",
-				"tap PopupContinue.OnClicked Button_1", "wait 0.5", "screen", "wait 6", "screen",
-				"tap PopupContinue.OnClicked Button_0", "wait 1", "screen",
-				"tap PopupRetire.OnClicked Button_0", "wait 4", "screen"));
+				"wait 4", "screen",
+				"tap PopupContinue.OnClicked Button_1", "wait 0.5", "screen", "wait 10", "screen",
+				"tap PopupContinue.OnClicked Button_0", "wait 2", "screen",
+				"tap PopupRetire.OnClicked Button_0", "wait 6", "screen"));
 
 			// down: the continue offer costs one of the 10 ore; taken, the player stands again at full HP
 			Assert.Contains("PopupContinue(Clone)/oreLabel: Popup Battle Continue Ore: 10 / 9", output);

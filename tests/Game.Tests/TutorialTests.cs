@@ -75,12 +75,12 @@ namespace Game.Tests
 			Enumerable.Range(0, 36).SelectMany(i => new[] { "tap BattleManager.OnAttackPress", "wait 1" }).ToArray());
 
 		[Fact]
-		public void WholeTutorial_FromRegistrationThroughTheLessonBattleGachaAndReinforcementToQuestSelect()
+		public void WholeTutorial_FromRegistrationThroughTwoBattlesTheGachaReinforcementAndFollowToTheNextQuestSelect()
 		{
 			using var run = new GameRun();
 			var saved = TrackProgress(run);
-			var output = run.Play("testStartup", Then(Then(GameRun.StartToRegistration,
-				"tap Story.OnClickedSkipButton", "wait 8", "tap StoryButton.OnClickButton", "wait 6"), Then(FirstBattle,
+			var output = run.Play("testStartup", GameRun.Cmds(GameRun.StartToRegistration,
+				"tap Story.OnClickedSkipButton", "wait 8", "tap StoryButton.OnClickButton", "wait 6", FirstBattle,
 				"wait 1", "tap Story.OnClickedSkipButton", "wait 8", "screen",
 				"tap MenuQuestResult.OnOkClicked", "wait 3",
 				"tap Tuto_PopupMassage.OnTouchScreen", "wait 0.5", "tap Tuto_PopupMassage.OnTouchScreen", "wait 1",
@@ -101,7 +101,29 @@ namespace Game.Tests
 				"tap SubParamReinforceGroup.OnRightButtonClicked", "wait 1", "touch", "wait 2", "screen",
 				"tap Tuto_PopupMassage.OnTouchScreen", "wait 0.5", "tap Tuto_PopupMassage.OnTouchScreen", "wait 2",
 				// the menu opened for the quest button: on to the stage list
-				"tap MenuPopupMenu.OnButtonClicked Btn_10", "wait 2", "screen")));
+				"tap MenuPopupMenu.OnButtonClicked Btn_10", "wait 2", "screen",
+				// quest select: the second quest (the list is built last quest first), the tutorial's helper, the sortie
+				"tap MenuStageItem.OnStageClicked", "wait 2",
+				"tap MenuQuestItem.OnQuestClicked itemObj(Clone)_002", "wait 3", "screen",
+				"tap Tuto_PopupMassage.OnTouchScreen", "wait 0.5", "tap Tuto_PopupMassage.OnTouchScreen", "wait 1",
+				"tap MenuSupporterItem.OnFriendClicked", "wait 2",
+				"tap MenuSortie.OnSortieClicked", "wait 3",
+				// Story03, then the second battle's lesson: two messages on the guardian switch, one on the cards to switch to
+				"tap Story.OnClickedSkipButton", "wait 13",
+				"tap Tuto_PopupBattleStart.OnOK", "wait 1",
+				"tap Tuto_PopupMassage.OnTouchScreen", "wait 0.5", "tap Tuto_PopupMassage.OnTouchScreen", "wait 1",
+				"screen", "tap Tuto_PopupMassage.OnTouchScreen", "wait 1",
+				Enumerable.Range(0, 36).SelectMany(i => new[] { "tap BattleManager.OnAttackPress", "wait 1.5" }).ToArray(),
+				// Story04 (it ends by itself), the result: points and the rank-up, the cards, the materials,
+				// the first-clear reward, then the helper followed as the tutorial asks
+				"wait 12", "screen", "tap PopupAlert.OnClick 1", "wait 0.5",
+				"tap MenuQuestResult.OnOkClicked", "wait 3", "touch", "wait 1", "touch", "wait 1", "screen",
+				"tap MenuQuestResult.OnOkClicked", "wait 3", "touch", "wait 1", "touch", "wait 1", "screen",
+				"tap MenuQuestResult.OnOkClicked", "wait 3", "screen",
+				"tap MenuFirstRewardPopup.OnClickedOk", "wait 3", "screen",
+				"tap Tuto_PopupMassage.OnTouchScreen", "wait 0.5", "tap Tuto_PopupMassage.OnTouchScreen", "wait 1",
+				"tap MenuSupporterItem.OnFriendClicked", "wait 1", "tap MenuFriendConfirmationPopup.OnClick btn_1", "wait 2",
+				"screen", "tap PopupAlert.OnClick 1", "wait 3", "screen"));
 
 			var user = run.Server.State.Users.Values.Single();
 			InOrder(output, "[scene] GetUpdate", "[scene] Opening", "[scene] Story", "[scene] Battle",
@@ -119,15 +141,33 @@ namespace Game.Tests
 				"MenuGuardianReinforcementMaterialList/frontPanel/ReinforceGroup(Clone)/tsGetExp/EXP: 100",
 				"[tap] SubParamReinforceGroup.OnRightButtonClicked",
 				"[label] UI Root(Popup)/Tuto_PopupMassage(Clone)/message: [000000]Tuto Menu Reinforcement End 1",
-				"[tap] MenuPopupMenu.OnButtonClicked", "[scene] MenuStage");
+				"[tap] MenuPopupMenu.OnButtonClicked", "[scene] MenuStage",
+				// quest select: the tutorial's helper list, then the sortie; Story03 and the second battle's lesson
+				"[scene] MenuQuest", "[scene] MenuSupporter",
+				"[label] UI Root(Popup)/Tuto_PopupMassage(Clone)/title: Tuto Menu Support Sellect Title",
+				"[scene] MenuSortie", "[tap] MenuSortie.OnSortieClicked", "[scene] Story", "[scene] Battle",
+				"Battle: quest step 1002, 3 waves, from wave 1 (tutorial)",
+				"[label] UI Root(Popup)/Tuto_PopupMassage(Clone)/message: [000000]Tuto Battle Message Switch Guardian03",
+				"Battle: wave 3/3 (boss)", "Battle: won, sending quest/result", "[scene] Story", "[scene] MenuQuestResult",
+				"[label] MenuQuestResult/MenuQuestResult/Point/questName: Switching Guardians",
+				"[label] UI Root(Popup)/PopupAlert(Clone)/title: Quest Result RANKUP Title",
+				"AcquisitionCard/GachaResultOpen(Clone)/titleLabel: Quest Result Get Guardian",
+				"AcquisitionMaterial/GachaResultOpen(Clone)/titleLabel: Quest Result Get Material",
+				"MenuFirstRewardPopup(Clone)/reward/name: Healing Potion",
+				"[label] UI Root(Popup)/Tuto_PopupMassage(Clone)/title: Tuto Menu Support Forrow Title",
+				"[label] UI Root(Popup)/PopupAlert(Clone)/title: Friend Follow Completion",
+				"[tap] PopupAlert.OnClick", "[scene] MenuStage");
 			// Only the player's input: the client started and ended the battle, drew and reinforced itself.
-			Assert.Equal(new[] { "quest/start", "quest/result", "tutorial/gachaExec", "composite/levelUp" },
-				run.Server.Calls.Where(c => c.StartsWith("quest/") || c.EndsWith("gachaExec") || c == "composite/levelUp"));
+			Assert.Equal(new[] { "quest/start", "quest/result", "tutorial/gachaExec", "composite/levelUp", "quest/start", "quest/result", "follow/follow" },
+				run.Server.Calls.Where(c => c.StartsWith("quest/") || c.EndsWith("gachaExec") || c == "composite/levelUp" || c == "follow/follow"));
+			Assert.Contains("tutorial/tutorialHelperList", run.Server.Calls);
+			Assert.DoesNotContain("follow/helperList", run.Server.Calls);
 			// Regist (1), Battle01_BasicOperation (11), Battle01_FreePlay (21) after the lesson's wave, Story02 (31) as
 			// the battle ends, GachaResult (41), Reinforcement (51), ReinforcementEnd (61) after the reinforcement,
-			// kept by the server (QuestSelect, 62, is not saved).
-			Assert.Equal(new[] { 1, 11, 21, 31, 41, 51, 61 }, saved.Distinct());
-			Assert.Equal(61, user.TutorialProgress);
+			// QuestSelect (62, not saved), Story03 (71) at the sortie, Battle02_SwitchGuardian01 (81), Story04 (91) as
+			// the second battle ends, QuestSelect2 (101) after its result, kept by the server.
+			Assert.Equal(new[] { 1, 11, 21, 31, 41, 51, 61, 71, 81, 91, 101 }, saved.Distinct());
+			Assert.Equal(101, user.TutorialProgress);
 		}
 
 		[Fact]
