@@ -756,7 +756,8 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 		itemList.gameObject.SetActive(open);
 		if (tutorial != null) {
 			tutorial.ItemList();
-			if (open) tutorial.ItemListTweenEnd();
+			// the list's opening tween (0.2 s) ends after the tutorial has started waiting for it
+			if (open) tutorial.Invoke("ItemListTweenEnd", 0.2f);
 		}
 	}
 

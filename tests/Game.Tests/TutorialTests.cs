@@ -245,29 +245,89 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TutorialAfterTheLastBattle_FinishesAndGoesThroughOpeningAndLoginToMyPage()
+		public void TutorialFromTheThirdQuest_ItemAndVTLessonsTheLastBattleAndFinishToMyPage()
 		{
 			using var run = new GameRun();
-			run.RegisterUser(pastTutorial: false);
-			BattleWon(run, 1004, 181);  // Story08: the story after the last tutorial battle
+			var user = run.RegisterUser(pastTutorial: false);
+			// where the whole tutorial's run ends: two quests cleared, the helper followed, QuestSelect2 (101)
+			user.TutorialProgress = 101;
+			user.ClearedSteps.UnionWith(new ulong[] { 1001, 1002 });
 			var saved = TrackProgress(run);
-			var output = run.Play("testStartup", Then(StartAgain,
-				"tap Story.OnClickedSkipButton", "wait 8",
-				"tap MenuQuestResult.OnOkClicked", "wait 2", "screen",
-				"tap MenuFirstRewardPopup.OnClickedOk", "wait 3", "screen",
+			var output = run.Play("testStartup", GameRun.Cmds(StartAgain, "wait 1", "screen",
+				"tap MenuStageItem.OnStageClicked", "wait 2", "screen",
+				"tap MenuQuestItem.OnQuestClicked itemObj(Clone)_001", "wait 3", "screen",
+				"tap MenuSupporterItem.OnFriendClicked", "wait 2", "screen",
+				"tap MenuSortie.OnSortieClicked", "wait 3", "screen",
+				"tap Story.OnClickedSkipButton", "wait 13", "screen",
+				"tap Tuto_PopupBattleStart.OnOK", "wait 3", "screen",
+				"tap Tuto_PopupMassage.OnTouchScreen", "wait 0.5", "tap Tuto_PopupMassage.OnTouchScreen", "wait 1", "screen",
+				"tap BattleManager.OnItemPress", "wait 1", "screen",
+				"tap BattleItem.OnClicked item_0", "wait 1", "screen", "tap BattleItem.OnClicked item_0", "wait 1", "screen",
+				"tap Tuto_PopupMassage.OnTouchScreen", "wait 0.5", "tap Tuto_PopupMassage.OnTouchScreen", "wait 1", "screen",
+				Enumerable.Range(0, 12).SelectMany(i => new[] { "tap BattleManager.OnAttackPress", "wait 1" }).ToArray(), "screen",
+				"tap Tuto_PopupBattleStart.OnOK", "wait 1",
+				Enumerable.Range(0, 5).SelectMany(i => new[] { "tap Tuto_PopupMassage.OnTouchScreen", "wait 0.5" }).ToArray(), "screen",
+				"tap BattleViolation.ClickViolationStart", "wait 1", "screen",
+				Enumerable.Range(0, 5).SelectMany(i => new[] { "tap Tuto_PopupMassage.OnTouchScreen", "wait 0.5" }).ToArray(), "screen",
+				Enumerable.Range(0, 21).SelectMany(i => new[] { "tap BattleManager.OnAttackPress", "wait 1" }).ToArray(),
+				// Story06 (it ends by itself), the result: the rank-up, the materials, the first-clear reward, the helper
+				"wait 12", "screen",
+				"tap MenuQuestResult.OnOkClicked", "wait 3", "touch", "wait 1", "touch", "wait 1", "screen", "tap PopupAlert.OnClick 1", "wait 0.5",
+				"tap MenuQuestResult.OnOkClicked", "wait 3", "screen",
+				"tap MenuFirstRewardPopup.OnClickedOk", "wait 2", "screen",
+				"tap MenuQuestResult.OnOkClicked", "wait 3", "screen",
+				// QuestSelect3: the fourth quest, the helper, the sortie; Story07 and the last battle, fought out
+				"tap MenuStageItem.OnStageClicked", "wait 2",
+				"tap MenuQuestItem.OnQuestClicked itemObj(Clone)_000", "wait 3",
+				"tap MenuSupporterItem.OnFriendClicked", "wait 2",
+				"tap MenuSortie.OnSortieClicked", "wait 3",
+				"tap Story.OnClickedSkipButton", "wait 9", "screen",
+				Enumerable.Range(0, 38).SelectMany(i => new[] { "tap BattleManager.OnAttackPress", "wait 1" }).ToArray(),
+				// Story08, the result: the cards, the materials, the first-clear reward, the helper; the tutorial's end
+				"wait 2", "tap Story.OnClickedSkipButton", "wait 8", "screen",
+				"tap MenuQuestResult.OnOkClicked", "wait 3", "touch", "wait 1", "touch", "wait 1", "tap PopupAlert.OnClick 1", "wait 0.5",
+				"tap MenuQuestResult.OnOkClicked", "wait 3", "touch", "wait 1", "touch", "wait 1",
+				"tap MenuQuestResult.OnOkClicked", "wait 3", "screen",
+				"tap MenuFirstRewardPopup.OnClickedOk", "wait 2", "tap MenuQuestResult.OnOkClicked", "wait 3", "screen",
 				"tap Tuto_PopupMassage.OnTouchScreen", "wait 7",
 				"tap LoginBonus.OnClickNext", "wait 1.5", "tap LoginBonus.OnClickNext", "wait 3", "screen"));
 
-			var user = run.Server.State.Users.Values.Single();
-			InOrder(output, "[scene] Story", "[scene] MenuQuestResult",
+			InOrder(output, "[scene] GetUpdate", "[scene] MenuStage", "[scene] MenuQuest",
+				"itemObj(Clone)_001/missionName: Using Items", "[scene] MenuSupporter", "[scene] MenuSortie",
+				"[scene] Story", "Story/StoryFade(Clone)/storyLabel: Using items.", "[scene] Battle",
+				"Battle: quest step 1003, 3 waves, from wave 1 (tutorial)",
+				// the item lesson: the enemy's hit, the item list, the potion chosen then used, its last messages
+				"[label] UI Root(Popup)/Tuto_PopupMassage(Clone)/message: [000000]Tuto Battle Message Item01",
+				"[tap] BattleManager.OnItemPress", "[tap] BattleItem.OnClicked", "[label] Battle/itemList/descText: Healing Potion",
+				"[tap] BattleItem.OnClicked", "hp_gauge/label: 1957 / 1957",
+				"[label] UI Root(Popup)/Tuto_PopupMassage(Clone)/message: [000000]Tuto Battle Message Item03",
+				// the VT lesson on the next wave: chosen, its messages, the VT started, its last messages
+				"Battle: wave 2/3", "[label] UI Root(Popup)/Tuto_PopupBattleStart(Clone)/message: (Tuto Battle Description VT)",
+				"[tap] BattleViolation.ClickViolationStart",
+				"[label] UI Root(Popup)/Tuto_PopupMassage(Clone)/message: [000000]Tuto Battle Message VT06",
+				"Battle: wave 3/3 (boss)", "Battle: won, sending quest/result", "[scene] Story", "[scene] MenuQuestResult",
+				"[label] MenuQuestResult/MenuQuestResult/Point/questName: Using Items",
+				"MenuFirstRewardPopup(Clone)/reward/name: Soul",
+				// QuestSelect3: the last quest, Story07, the last battle fought out, Story08 and its result
+				"[scene] MenuStage", "[scene] MenuQuest", "[scene] MenuSupporter", "[scene] MenuSortie",
+				"[scene] Story", "[scene] Battle",
+				"Battle: quest step 1004, 3 waves, from wave 1 (tutorial)", "Battle: wave 3/3 (boss)",
+				"Battle: won, sending quest/result", "[scene] Story", "[scene] MenuQuestResult",
 				"[label] MenuQuestResult/MenuQuestResult/Point/questName: Free Play",
-				"[tap] MenuFirstRewardPopup.OnClickedOk", "[scene] MenuStage",
-				"[label] UI Root(Popup)/Tuto_PopupMassage(Clone)/title: Tuto Menu Finish Title",
+				"MenuFirstRewardPopup(Clone)/reward/name: Ore", "[tap] MenuFirstRewardPopup.OnClickedOk",
+				// FinishTutorial: its message, then Opening, Login and my page
+				"[scene] MenuStage", "[label] UI Root(Popup)/Tuto_PopupMassage(Clone)/title: Tuto Menu Finish Title",
 				"[tap] Tuto_PopupMassage.OnTouchScreen",
-				"[scene] Opening", "[scene] Login", "[scene] GetUpdate", "[scene] LoginBonus", "[scene] MenuMypage");
-			// The first-clear reward of the last quest was given, the tutorial saved as done (999).
-			Assert.Contains("MenuFirstRewardPopup(Clone)/reward/name: Ore", output);
-			Assert.Equal(new[] { 181, 999 }, saved.Distinct());
+				"[scene] Opening", "[scene] Login", "[scene] GetUpdate", "[scene] LoginBonus", "[scene] MenuMypage",
+				"[screen] scenes: LoginBonus, MenuGlobal, MenuMypage",
+				"MenuMypage/mypageDeckDraw/deckTeamArray0/cardFramePrefab(Clone)/guardianName: Ash the Swordsman");
+			// Only the player's input: the client started and ended both battles.
+			Assert.Equal(new[] { "quest/start", "quest/result", "quest/start", "quest/result" },
+				run.Server.Calls.Where(c => c.StartsWith("quest/")));
+			Assert.Superset(new HashSet<ulong> { 1003, 1004 }, user.ClearedSteps);
+			// The resumed progress (101), Story05 (111), Battle03_Item (121), Battle03_VT (131), Story06 (141), QuestSelect3 (151), Story07 (161),
+			// Battle04_FreePlay (171), Story08 (181), then the tutorial saved as done (999), kept by the server.
+			Assert.Equal(new[] { 101, 111, 121, 131, 141, 151, 161, 171, 181, 999 }, saved.Distinct());
 			Assert.Equal(999, user.TutorialProgress);
 			Assert.Contains("user/login", run.Server.Calls.Skip(run.Server.Calls.LastIndexOf("tutorial/step")));
 		}
