@@ -1,4 +1,3 @@
-// Stand-in for the game's enum ActionType (own code, written from the game's callers).
 /// <summary>
 /// mst_card.action_cd values. Kizuna (bond) cards are the skill-strengthening material, code 12 as
 /// Configuration.eCardActionCd.SkillStren.

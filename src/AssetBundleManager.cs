@@ -1,4 +1,3 @@
-// Stand-in for the game's AssetBundleManager resource kinds (own code, written from the game's callers).
 public class AssetBundleManager
 {
 	/// <summary>Kind of a resource loaded through ResourcesLoad.</summary>

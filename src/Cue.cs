@@ -1,4 +1,3 @@
-// Stand-in for the game's urawaza cue ids Cue (own code, written from the game's callers).
 public class Cue
 {
 	/// <summary>SE ids; each value is the number in its name.</summary>

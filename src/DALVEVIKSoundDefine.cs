@@ -1,4 +1,3 @@
-// Stand-in for the game's CRI cue ids DALVEVIKSoundDefine (own code, written from the game's callers).
 public class DALVEVIKSoundDefine
 {
 	/// <summary>Menu cue ids of the player menu sheet. The values are not known; numbered in order.</summary>

@@ -1,4 +1,3 @@
-// Stand-in for the game's untyped DataBase.getValue (own code, written from the game's callers).
 /// <summary>
 /// db.getValue("key") without a type argument: the raw decoded value, for callers that hand it
 /// on to another DataBase (Init(object) / constructor).

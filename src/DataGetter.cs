@@ -1,4 +1,3 @@
-// Stand-in for the game's JSON value reader DataGetter (own code, written from the game's callers).
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,4 +1,3 @@
-// Stand-in for the game's date helper DateConvert (own code, written from the game's callers).
 using System;
 
 public static class DateConvert

@@ -1,4 +1,3 @@
-// Stand-in for the game's debug console command base DebugCommandBase (own code, written from the game's callers).
 /// <summary>
 /// One group of console commands. DebugManager hands every typed line, split into words, to
 /// OnMessage; a group returns true when it handled the line.

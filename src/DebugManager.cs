@@ -1,4 +1,3 @@
-// Stand-in for the game's debug console host DebugManager (own code, written from the game's callers).
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;

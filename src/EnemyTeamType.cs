@@ -1,4 +1,3 @@
-// Stand-in for the game's enum EnemyTeamType (own code, written from the game's callers).
 /// <summary>Kind of an enemy team of a quest step; set by the client, not read from the server.</summary>
 public enum EnemyTeamType
 {

@@ -1,4 +1,3 @@
-// Stand-in for the game's binary file reader FileBinaryReader (own code, written from the game's callers).
 using System;
 using System.IO;
 using System.Text;

@@ -1,4 +1,3 @@
-// Stand-in for the game's enum GuardianListPattern (own code, written from the game's callers).
 /// <summary>
 /// Mode of the guardian list screen. Stored boxed in the menu data and read back through int, so
 /// the underlying type stays int.

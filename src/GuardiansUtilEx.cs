@@ -1,4 +1,3 @@
-// Stand-in for the game's extension forms of GuardiansUtil helpers (own code, written from the game's callers).
 using System.Collections.Generic;
 
 /// <summary>

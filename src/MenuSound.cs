@@ -1,4 +1,3 @@
-// Stand-in for the game's menu sound ids MenuSound (own code, written from the game's callers).
 public class MenuSound
 {
 	/// <summary>Menu SE and BGM ids. The values are not known; numbered in order.</summary>

@@ -1,6 +1,5 @@
-// Stand-in for the game's namespaces that src names only in `using` lines (own code, written from the game's callers).
-// They hold nothing the present code uses (RaldeZa holds SE, in SE.cs); declaring them lets the
-// using lines resolve.
+// Namespaces that src names only in `using` lines. They hold nothing the present code uses
+// (RaldeZa holds SE, in SE.cs); declaring them lets the using lines resolve.
 namespace Master { }
 namespace Gz.Masterdata { }
 namespace LC.Client.AssetBundle { }

@@ -1,4 +1,3 @@
-// Stand-in for the game's enum QuestFinishCode (own code, written from the game's callers).
 /// <summary>finish_cd of quest/giveUp. A plain give-up is 3 (a boss stage sends 4, see GetUpdate).</summary>
 public enum QuestFinishCode
 {

@@ -1,4 +1,3 @@
-// Stand-in for the game's SE id holder ResourceID (own code, written from the game's callers).
 /// <summary>SE ids; each value is the number in its name.</summary>
 public static class ResourceID
 {

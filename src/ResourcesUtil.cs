@@ -1,4 +1,3 @@
-// Stand-in for the game's Resources helper ResourcesUtil (own code, written from the game's callers).
 using System.IO;
 using UnityEngine;
 

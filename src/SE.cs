@@ -1,4 +1,3 @@
-// Stand-in for the game's SE id holder SE (own code, written from the game's callers).
 namespace RaldeZa
 {
 	/// <summary>SE ids; each value is the number in its name ("se_0005" …).</summary>

@@ -1,4 +1,3 @@
-// Stand-in for the game's SE id holder SEID (own code, written from the game's callers).
 /// <summary>SE ids passed straight to SoundManager.PlaySE. The values are not known; numbered in order.</summary>
 public static class SEID
 {

@@ -1,4 +1,3 @@
-// Stand-in for the game's scene-singleton base class (own code, written from the game's callers).
 using UnityEngine;
 
 /// <summary>

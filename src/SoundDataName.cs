@@ -1,4 +1,3 @@
-// Stand-in for the game's sound name holder SoundDataName (own code, written from the game's callers).
 public class SoundDataName
 {
 	/// <summary>SE ids; each value is the number in its name.</summary>

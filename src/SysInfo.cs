@@ -1,4 +1,3 @@
-// Stand-in for the game's device-info wrapper SysInfo (own code, written from the game's callers).
 using UnityEngine;
 
 /// <summary>

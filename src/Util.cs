@@ -1,4 +1,3 @@
-// Stand-in for the game's general helper class Util (own code, written from the game's callers).
 using System;
 using System.IO;
 using System.Security.Cryptography;

@@ -1,6 +1,6 @@
-// Stand-in for the game's named label colours UtilColor (own code, written from the game's callers).
 using UnityEngine;
 
+/// <summary>Named label colours.</summary>
 public static class UtilColor
 {
 	public static readonly Color32 White = new Color32(255, 255, 255, 255);

@@ -1,4 +1,3 @@
-// Stand-in for the game's 2D math helpers UtilMath (own code, written from the game's callers).
 using UnityEngine;
 
 public static class UtilMath

@@ -1,4 +1,3 @@
-// Stand-in for the game's guardian-detail SE ids eSeNo (own code, written from the game's callers).
 /// <summary>Guardian detail SE ids. The values are not known; numbered in order.</summary>
 public enum eSeNo
 {

@@ -1,4 +1,3 @@
-// Stand-in for the game's follow codes Priratix.Friends (own code, written from the game's callers).
 namespace Priratix
 {
 	/// <summary>
