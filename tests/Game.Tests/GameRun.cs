@@ -8,7 +8,8 @@ using System.Runtime.CompilerServices;
 using GameServer;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
+// Each test has its own server, data folder and player, which mostly waits in real time: test classes run side by side.
+[assembly: CollectionBehavior(MaxParallelThreads = 8)]
 
 namespace Game.Tests
 {
@@ -48,7 +49,7 @@ namespace Game.Tests
 			foreach (var command in commands)
 				process.StandardInput.WriteLine(command);
 			process.StandardInput.Close();
-			if (!process.WaitForExit(290000))
+			if (!process.WaitForExit(480000))
 			{
 				process.Kill(true);
 				throw new TimeoutException("player did not stop:\n" + stdout.Result);

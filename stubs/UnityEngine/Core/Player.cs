@@ -18,6 +18,12 @@ namespace UnityEngine
         static volatile bool inputClosed;
         internal static volatile bool quitRequested;
         static float waitUntil = -1f;
+        // A tap or type whose class has not shown yet is held until it shows (at most HoldSeconds), as a person
+        // waits for the screen; a class that has shown and gone is not waited for.
+        const float HoldSeconds = 30f;
+        static readonly HashSet<string> shownClasses = new HashSet<string>();
+        static string held;
+        static float heldUntil;
 
         public static int Main(string[] args)
         {
@@ -98,7 +104,8 @@ namespace UnityEngine
                 if (Time.unscaledTime < waitUntil) return true;
                 waitUntil = -1f;
             }
-            if (!commands.TryTake(out var line))
+            string line = held;
+            if (line == null && !commands.TryTake(out line))
                 return !(inputClosed && commands.Count == 0);
             line = line.Trim();
             if (line.Length == 0 || line.StartsWith("#")) return true;
@@ -114,8 +121,19 @@ namespace UnityEngine
                         break;
                     case "touch": Input.pressRequested = true; Out.Line("[touch]"); break;
                     case "key": Input.keyRequests.Add((KeyCode)Enum.Parse(typeof(KeyCode), rest, true)); Out.Line("[key] " + rest); break;
-                    case "tap": Tap(rest); break;
-                    case "type": TypeText(rest); break;
+                    case "tap":
+                    case "type":
+                        string cls = rest.Split(' ')[0];
+                        cls = cls.Contains('.') ? cls.Substring(0, cls.LastIndexOf('.')) : cls;
+                        if (cls != "GUI" && Active(cls) != null) shownClasses.Add(cls);
+                        else if (cls != "GUI" && !shownClasses.Contains(cls))
+                        {
+                            if (held == null) { held = line; heldUntil = Time.unscaledTime + HoldSeconds; }
+                            if (Time.unscaledTime < heldUntil) return true;
+                        }
+                        held = null;
+                        if (cmd == "tap") Tap(rest); else TypeText(rest);
+                        break;
                     case "screen": Screen_(); break;
                     case "tree": Tree(); break;
                     default: Out.Line("[error] unknown command: " + line); break;
