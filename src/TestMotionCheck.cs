@@ -33,6 +33,8 @@ public class TestMotionCheck : MonoBehaviour
 	// Use this for initialization
 	void Start()
 	{
+		// The battle player reads the started quest's abilities; here an empty quest (no abilities).
+		Global.quest_start = new Api_quest_start();
 		StartCoroutine(BattleDataFactory.Instance.CreateBattlePlayer("testPlayer", 1, null, null, player => { myPlayer = player; myPlayer.model.transform.localPosition = Vector3.zero; }));
 	}
 

@@ -154,29 +154,30 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TestScenesLoadByNameAndRunOverTheStandIns()
+		public void TestScenesRunAsTheFirstSceneOverTheStandIns()
 		{
 			using var run = new GameRun();
-			string[] scenes = { "TestSpine", "TestSpine2", "TestSpine3", "TestNavigation", "TestPackTexture", "TestStateTransition", "SkillCutinPositionEditor" };
-			var output = run.Play("testStartup", GameRun.Cmds("tap testStartup.StartClicked", "wait 9",
-				scenes.Select(s => GameRun.Cmds(Console("LoadLevel " + s), "wait 0.5", "key UpArrow", "key RightArrow", "key LeftArrow", "key DownArrow",
-					"tap GUI.Button Attack", "tap GUI.Button Damage", "wait 0.3")).SelectMany(c => c).ToArray(),
-				// Test's OnGUI launcher: back to the start, to a battle, and to the motion check
-				Console("LoadLevel Test"), "wait 0.3", "tap GUI.Button Title", "wait 6",
-				Console("LoadLevel Test"), "wait 0.3", "tap GUI.Button Start", "wait 1",
-				Console("LoadLevel Test"), "wait 0.3", "tap GUI.Button Motion Play", "wait 1"));
+			// Test's OnGUI launcher as the first scene: back to the start (whose download the scenes
+			// below load from), to a battle, and to the motion check
+			var title = run.Play("Test", "tap GUI.Button Title", "wait 10");
+			var battle = run.Play("Test", "tap GUI.Button Start", "wait 3", "screen");
+			var motion = run.Play("Test", "tap GUI.Button Motion Play", "wait 1");
+			string[] scenes = { "TestSpine", "TestSpine2", "TestSpineM", "TestSpine3", "TestNavigation", "TestPackTexture", "TestStateTransition", "SkillCutinPositionEditor", "TestMotionCheck" };
+			var outputs = scenes.Select(s => run.Play(s, "wait 1", "key UpArrow", "key RightArrow", "key LeftArrow", "key DownArrow",
+				"tap GUI.Button Attack", "tap GUI.Button Damage", "tap GUI.Button Sword", "wait 1", "tree")).ToArray();
 
-			foreach (var scene in scenes)
-				Assert.Contains("[scene] " + scene + "\n", output);
-			var launcher = output.Substring(output.IndexOf("[scene] Test\n"));
-			Assert.Contains("[tap] GUI.Button Title\n[scene] Startup", launcher);
-			Assert.Contains("[scene] Title", launcher);
-			// a battle with no quest started goes back to my page
-			Assert.Contains("[tap] GUI.Button Start\n[scene] Battle", launcher);
-			Assert.Contains("[scene] MenuMypage", launcher.Substring(launcher.IndexOf("[tap] GUI.Button Start")));
-			Assert.Contains("[tap] GUI.Button Motion Play\n[scene] TestMotionCheck", launcher);
-			// (TestMotionCheck's player needs the battle's model views)
-			Assert.DoesNotContain("[exception]", output.Substring(0, output.IndexOf("[scene] TestMotionCheck")));
+			Assert.Contains("[tap] GUI.Button Title\n[scene] Startup", title);
+			Assert.Contains("[scene] Title", title);
+			// a battle with no quest started goes back to my page, shown without a logged-in user's data
+			Assert.Contains("[tap] GUI.Button Start\n[scene] Battle", battle);
+			Assert.Contains("[label] MenuMypage/MenuGlobal/labelHeader: Menu Title Bar", battle);
+			Assert.Contains("[tap] GUI.Button Motion Play\n[scene] TestMotionCheck", motion);
+			for (int i = 0; i < scenes.Length; i++)
+				Assert.StartsWith("[scene] " + scenes[i] + "\n", outputs[i]);
+			Assert.Contains("Spine LoadEnd", outputs[2]);
+			// the motion check's player is built and takes the sword
+			Assert.Contains("/BattlePlayer(Clone)/ch_1(Clone)/Root/Waist/RightWrist/wp_01001(Clone)", outputs[8]);
+			Assert.All(outputs.Append(title).Append(battle).Append(motion), o => Assert.DoesNotContain("[exception]", o));
 		}
 
 		[Fact]
