@@ -69,6 +69,8 @@ namespace GameServer
 			var todays = new JsonArray();
 			string[] titles = { "Daily Bonus", "Event Bonus" };
 			uint count = Math.Max(u.LoginCount, 1u);
+			bool give = u.BonusDay != today;   // today's rows are given once
+			u.BonusDay = today;
 			for (int id = 1; id <= 2; id++)
 			{
 				masters.Add(new JsonObject
@@ -80,17 +82,21 @@ namespace GameServer
 				{
 					var row = new JsonObject
 					{
-						["mst_login_bonus_id"] = id, ["login_bonus_count"] = day, ["present_cd"] = 9, ["present_id"] = 0,
+						["mst_login_bonus_id"] = id, ["login_bonus_count"] = day, ["present_cd"] = 9, ["present_id"] = 0, ["present_count"] = day * 100,
 						["special_flag"] = day == 7 ? 1 : 0, ["login_item_name"] = (day * 100) + " FP", ["message"] = titles[id - 1] + ": day " + day,
 					};
 					all.Add(row);
-					if (day == (count - 1) % 7 + 1) todays.Add(row.DeepClone());
+					if (day != (count - 1) % 7 + 1) continue;
+					todays.Add(row.DeepClone());
+					if (give) GivePresent(r.Host, u, JsonRead.U32(row, "present_cd"), JsonRead.U64(row, "present_id"), JsonRead.U32(row, "present_count"));
 				}
 			}
 			return new JsonObject { ["login_bonus_list"] = todays, ["all_login_bonus_list"] = all, ["mst_login_bonus"] = masters };
 		}
 
-		// The offers: 1 friend-point summon (200 fp), 2 premium summon (5 ore, 50 for ten).
+		// The offers: 1 friend-point summon (200 fp a draw, as many as the user's points pay, up to ten), 2 premium summon (5 ore, 50 for ten).
+		static int FriendDraws(ServerUser u) { return (int)Math.Min(10u, u.Fp / 200); }
+
 		static JsonArray Gachas(ApiRequest r)
 		{
 			string img = r.BaseUrl + "/download/common/banner/gacha_";
@@ -98,7 +104,7 @@ namespace GameServer
 				new JsonObject
 				{
 					["mst_gacha_id"] = 1, ["currency_count"] = 200, ["currency_count_n"] = 2000, ["gacha_name"] = "Friend Summon",
-					["gacha_desc"] = "Summon with friend points.", ["gacha_count_n"] = 10, ["main_img"] = img + "1.png",
+					["gacha_desc"] = "Summon with friend points.", ["gacha_count_n"] = FriendDraws(r.User), ["main_img"] = img + "1.png",
 					["left_btn_txt_big"] = "1 summon", ["right_btn_txt_big"] = "10 summons", ["left_btn_txt_small"] = "200 FP", ["right_btn_txt_small"] = "2000 FP",
 					["sort_no"] = 2,
 				},
@@ -125,14 +131,14 @@ namespace GameServer
 			bool tutorial = r.Api.StartsWith("tutorial/");
 			ulong gachaId = r.ULong("mst_gacha_id", 2);
 			bool ten = r.Int("continuity_flag") != 0;
-			int count = ten ? 10 : 1;
+			int count = !ten ? 1 : gachaId == 1 ? FriendDraws(u) : 10;
 			uint freeOre = 0, paidOre = 0;
 			if (!tutorial)
 			{
-				uint cost = gachaId == 1 ? (ten ? 2000u : 200u) : (ten ? 50u : 5u);
+				uint cost = gachaId == 1 ? 200u * (uint)count : (ten ? 50u : 5u);
 				if (gachaId == 1)
 				{
-					if (u.Fp < cost) throw new ApiException(300, "Not enough friend points.");
+					if (count == 0 || u.Fp < cost) throw new ApiException(300, "Not enough friend points.");
 					u.Fp -= cost;
 				}
 				else

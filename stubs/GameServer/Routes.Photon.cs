@@ -99,6 +99,10 @@ namespace GameServer
 		{
 			ServerUser u = r.User;
 			ServerTeam t = OwnTeam(r);
+			// the host pays the quest's BP (the room shows the cost to the host alone)
+			uint bp = u.Id == t.HostId ? JsonRead.U32(r.Host.Master.Row("mst_quest_step", t.StepId), "use_bp") : 0;
+			if (u.BpNow < bp) throw new ApiException(403, "Not enough BP.");
+			u.BpNow -= bp;
 			r.Form["mst_quest_step_id"] = t.StepId.ToString();
 			r.Form["helper_usr_user_id"] = "0";
 			var o = (JsonObject)QuestStart(r);

@@ -152,13 +152,14 @@ namespace GameServer
 					}
 				}
 			}
-			foreach (var kv in p)
+			foreach (var kv in p.Where(kv => kv.Value is JsonValue))
 			{
 				uint v = JsonRead.U32(p, kv.Key);
 				switch (kv.Key)
 				{
-					case "lv": u.Lv = v; break;
-					case "exp": u.Exp = v; break;
+					// a level starts at its total_exp of mst_user_level; an exp sets the highest level it reaches
+					case "lv": u.Lv = v; u.Exp = JsonRead.U32(r.Host.Master.Rows("mst_user_level").FirstOrDefault(x => JsonRead.U32(x, "lv") == v), "total_exp"); break;
+					case "exp": u.Exp = v; u.Lv = r.Host.Master.Rows("mst_user_level").Where(x => JsonRead.U32(x, "total_exp") <= v).Select(x => JsonRead.U32(x, "lv")).Max(); break;
 					case "ore": u.Ore = v; break;
 					case "zill": u.Zill = v; break;
 					case "mana": u.Mana = v; break;

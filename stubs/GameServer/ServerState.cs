@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.Json.Nodes;
 
 namespace GameServer
 {
@@ -74,8 +75,12 @@ namespace GameServer
 		public uint PushFlag = 1;    // push/registPushFlag: 1 on, 0 off
 		public uint Ore = 10, Zill = 5000, Mana = 5000, Fp = 500, Abp = 3;
 		public uint ApNow = 20, ApMax = 20, BpNow = 3, BpMax = 3, MpNow = 10, MpMax = 10;
+		// AP and BP come back one point each base time (seconds) while below the maximum; the heal times are the next point's.
+		public const int ApBaseTime = 300, BpBaseTime = 1800;
+		public DateTime ApHealTime = DateTime.Now.AddSeconds(ApBaseTime), BpHealTime = DateTime.Now.AddSeconds(BpBaseTime);
 		public DateTime LastLogin = DateTime.MinValue;
 		public uint LoginCount, TotalLoginCount;
+		public DateTime BonusDay = DateTime.MinValue;   // the day whose login bonus user/loginBonus gave
 		public List<UserCard> Cards = new List<UserCard>();
 		public List<UserDeck> Decks = new List<UserDeck>();
 		public Dictionary<ulong, uint> Items = new Dictionary<ulong, uint>();
@@ -95,6 +100,25 @@ namespace GameServer
 		public System.Text.Json.Nodes.JsonNode LastQuestResult;
 		public ulong CurrentQuestStepId;
 		public ulong CurrentHelperId;   // the helper of the quest in play (offered for following at its result)
+
+		// Gives the AP and BP points due by now; at the maximum the next point counts from now.
+		public void Heal()
+		{
+			Heal(ref ApNow, ApMax, ref ApHealTime, ApBaseTime);
+			Heal(ref BpNow, BpMax, ref BpHealTime, BpBaseTime);
+		}
+
+		static void Heal(ref uint now, uint max, ref DateTime next, int seconds)
+		{
+			DateTime t = DateTime.Now;
+			if (now < max && next <= t)
+			{
+				uint due = (uint)((t - next).TotalSeconds / seconds) + 1;
+				now = Math.Min(max, now + due);
+				next = next.AddSeconds(due * seconds);
+			}
+			if (now >= max) next = t.AddSeconds(seconds);
+		}
 
 		public UserCard Card(ulong id) { return Cards.FirstOrDefault(c => c.Id == id); }
 		public UserDeck Deck(uint no) { return Decks.FirstOrDefault(d => d.DeckNo == no); }
@@ -124,7 +148,8 @@ namespace GameServer
 		public ServerUser FindUser(ulong id)
 		{
 			ServerUser u;
-			if (Users.TryGetValue(id, out u)) return u;
+			// every call of a user's finds it here, with the AP and BP due by now
+			if (Users.TryGetValue(id, out u)) { u.Heal(); return u; }
 			return Npcs.FirstOrDefault(n => n.Id == id);
 		}
 
@@ -188,10 +213,18 @@ namespace GameServer
 
 		public UserCard AddCard(ServerUser u, ulong mstCardId, uint lv = 1)
 		{
-			var c = new UserCard { Id = NextCardId++, MstCardId = mstCardId, Lv = lv };
+			var c = new UserCard { Id = NextCardId++, MstCardId = mstCardId, Lv = lv, Exp = CardExp(mstCardId, lv) };
 			u.Cards.Add(c);
 			u.Book.Add(mstCardId);
 			return c;
+		}
+
+		// The exp a card's level starts at: its row of mst_card_level (the card's rarity and growth).
+		public uint CardExp(ulong mstCardId, uint lv)
+		{
+			JsonObject mst = host.Master.Row("mst_card", mstCardId);
+			return JsonRead.U32(host.Master.Rows("mst_card_level").FirstOrDefault(x => JsonRead.U32(x, "lv") == lv
+				&& JsonRead.U32(x, "rarity") == JsonRead.U32(mst, "rarity") && JsonRead.U32(x, "growth_speed_cd") == JsonRead.U32(mst, "growth_speed_cd")), "exp");
 		}
 
 		public void AddItem(ServerUser u, ulong mstItemId, uint count)
@@ -219,7 +252,7 @@ namespace GameServer
 				if (cards.Count > 0)
 				{
 					var row = cards[(n + 3) % cards.Count];
-					npc.Cards.Add(new UserCard { Id = NextCardId++, MstCardId = JsonRead.U64(row, "mst_card_id"), Lv = 10, IsNew = false });
+					npc.Cards.Add(new UserCard { Id = NextCardId++, MstCardId = JsonRead.U64(row, "mst_card_id"), Lv = 10, Exp = CardExp(JsonRead.U64(row, "mst_card_id"), 10), IsNew = false });
 				}
 				Npcs.Add(npc);
 			}

@@ -97,14 +97,17 @@ namespace Game.Tests
 				"type testStartup.inputId 102", "type testStartup.inputNum 2", "type testStartup.inputLv 5",
 				"type testStartup.inputLimit 1", "tap testStartup.OnDebugOk card_2", "wait 1",
 				"tap testStartup.OnDebugOk tutorial_3", "wait 1",
-				"tap testStartup.StartClicked", "wait 10", "tap Title.OnClickedStart", "wait 6");
+				"tap testStartup.StartClicked", "wait 10", "tap Title.OnClickedStart", "wait 6", "screen");
 
 			Assert.Contains("[label] testStartup/userID_label: userID:" + user.Id, output);
+			Assert.DoesNotContain("code: 500", output);
 			Assert.Contains("[label] testStartup/debugWindow/inputVal/label", output);
 			Assert.Equal(25u, user.Lv);
+			// each level stored with the exp it starts at: my page's bar is empty, not overflowing
+			Assert.Contains("MenuGlobal/expBar/label: 0 / 2450", output);
 			var added = user.Cards.Skip(cards).ToList();
 			Assert.Equal(2, added.Count);
-			Assert.All(added, c => { Assert.Equal(102ul, c.MstCardId); Assert.Equal(5u, c.Lv); Assert.Equal(1u, c.LimitBreakCount); });
+			Assert.All(added, c => { Assert.Equal(102ul, c.MstCardId); Assert.Equal(5u, c.Lv); Assert.Equal(320u, c.Exp); Assert.Equal(1u, c.LimitBreakCount); });
 			Assert.Equal(999, user.TutorialProgress);
 			Assert.Equal("11111111111", user.TutorialProgress2);
 			Assert.Equal(2, run.Server.Calls.Count(c => c == "debug/changeParam"));

@@ -113,6 +113,31 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void Gacha_FriendSummon_DrawsWhatTheFriendPointsPay_ThenWarns()
+		{
+			using var run = new GameRun();
+			ServerUser u = run.RegisterUser(true);
+			int cards = u.Cards.Count;
+			string o = Play(run, new[]
+			{
+				"tap MenuGlobal.OnSummonsClicked", "wait 2", "tap MenuGachaList.OnClickedTab tab_0", "wait 0.5", "screen",
+				"tap MenuGachaList.OnFriendPointGachaClicked", "wait 1", "tap MenuGachaConfirmation.OnGachaEcexClicked", "wait 1.5",
+			}.Concat(LongPress).Concat(new[]
+			{
+				"wait 3", "touch", "wait 1", "tap MenuGlobal.OnBackClicked", "wait 2",
+				"tap MenuGachaList.OnClickedTab tab_0", "wait 0.5", "tap MenuGachaList.OnFriendPointGachaClicked", "wait 1", "screen",
+			}).ToArray());
+
+			// 500 FP pay two draws of 200; the 100 left pay none, and the confirmation says so.
+			Assert.Contains("FriendGachaButton/labelFriendButtonBig: 2連召喚", o);
+			Assert.Contains("FriendGachaButton/labelFriendButtonSmall: 400pt(所持500pt)", o);
+			Assert.Equal(1, Count(run, "gacha/exec"));
+			Assert.Equal(cards + 2, u.Cards.Count);
+			Assert.Equal(100u, u.Fp);
+			Assert.Contains("MenuGachaConfirmation(Clone)/labelWarning: Gacha Warning Not Friend Pt", o);
+		}
+
+		[Fact]
 		public void Gacha_TooFewOre_IsRefusedWithTheWayToTheShop()
 		{
 			using var run = new GameRun();

@@ -140,15 +140,17 @@ namespace Game.Tests
 		public void Room_ReadyCommitsTheTeam_AndStartLoadsTheBattle()
 		{
 			using var run = new GameRun();
-			run.RegisterUser(true);
+			ServerUser user = run.RegisterUser(true);
 			string output = run.Play("testStartup", ToEntrance(CreateRoom).Concat(new[] {
-				"tap MenuMultiRoom.OnReadyClicked", "wait 3" }).ToArray());
+				"screen", "tap MenuMultiRoom.OnReadyClicked", "wait 3" }).ToArray());
 
 			ServerTeam team = run.Server.State.Teams.Single();
 			Assert.Equal(14u, team.Status);          // committed: on the quest
 			Assert.Equal(new[] { team.HostId }, team.Members);
 			int commit = run.Server.Calls.IndexOf("photon/commit");
 			Assert.True(commit >= 0 && run.Server.Calls.IndexOf("photon/start") > commit);
+			Assert.Contains("/bpLabel: BP 3 > 2", output);
+			Assert.Equal(2u, user.BpNow);            // the host paid the quest's BP
 			Assert.Contains("PUN: OnPhotonCustomRoomPropertiesChanged", output);   // the room's status: Quest
 			Assert.Contains("[scene] Battle", output);
 		}

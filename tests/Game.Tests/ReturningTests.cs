@@ -33,7 +33,8 @@ namespace Game.Tests
 		public void LoginBonusShowsEachCampaignInTurnThenMyPage()
 		{
 			using var run = new GameRun();
-			NewDay(run);
+			var user = NewDay(run);
+			uint fp = user.Fp;
 			var output = run.Play("testStartup", GameRun.StartToMyPage.Concat(new[] { "screen", "tap LoginBonus.OnClickNext", "wait 1", "screen", "tap LoginBonus.OnClickNext", "wait 3" }).ToArray());
 
 			var first = output.Substring(output.IndexOf("[screen]"));
@@ -42,6 +43,25 @@ namespace Game.Tests
 			Assert.Contains("Event Bonus: day 2", second.Substring(0, second.LastIndexOf("[tap]")));
 			Assert.Contains("[scene] MenuMypage", second.Substring(second.LastIndexOf("[tap]")));
 			Assert.Contains("user/loginBonus", run.Server.Calls);
+			// day 2 of each campaign gives its 200 FP
+			Assert.Equal(fp + 400, user.Fp);
+		}
+
+		[Fact]
+		public void MyPageCountsApAndBpAsTheServerHealsThem()
+		{
+			using var run = new GameRun();
+			var user = run.RegisterUser(pastTutorial: true);
+			// AP 7, its next point some minutes away; BP 0, with two points due by now
+			user.ApNow = 7;
+			user.BpNow = 0;
+			user.BpHealTime = DateTime.Now.AddSeconds(-ServerUser.BpBaseTime - 1);
+			var output = run.Play("testStartup", GameRun.StartToMyPage.Concat(new[] { "wait 2", "screen" }).ToArray());
+
+			Assert.Contains("/healCost/labelAP: 7/20", output);
+			Assert.Contains("/healCost/labelApRemainingTime: [bfbfbf]00:04:", output);
+			Assert.Contains("/healCost/labelBP: 2/3", output);
+			Assert.Equal(2u, user.BpNow);
 		}
 
 		[Fact]
