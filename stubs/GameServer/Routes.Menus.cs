@@ -228,16 +228,24 @@ namespace GameServer
 			UserCard c = OwnCard(u, r.ULong("base_user_card_id"));
 			JsonObject before = Shapes.Card(host, u, c);
 			var ids = Ids(r.Str("usr_user_card_ids")).Where(id => id != c.Id).ToList();
-			uint exp = 0, cost = 0;
+			uint exp = 0, cost = 0, breaks = 0;
+			JsonObject baseMst = host.Master.Row("mst_card", c.MstCardId);
 			foreach (ulong id in ids)
 			{
-				JsonObject m = host.Master.Row("mst_card", OwnCard(u, id).MstCardId);
-				exp += JsonRead.U32(m, "material_exp");
+				UserCard material = OwnCard(u, id);
+				JsonObject m = host.Master.Row("mst_card", material.MstCardId);
+				// as the client shows it: the material's exp times its level, x1.2 for the base card's element
+				double work = JsonRead.U32(m, "material_exp") * (double)material.Lv;
+				if (JsonRead.U32(m, "element_cd") == JsonRead.U32(baseMst, "element_cd")) work *= 1.2;
+				exp += (uint)Math.Ceiling(work);
 				cost += 100 * c.Lv;   // as the client shows it: the base card's level x 100 a material
+				if (material.MstCardId == c.MstCardId) breaks++;
 			}
 			if (u.Mana < cost) throw new ApiException(302, "Not enough soul.");
 			u.Mana -= cost;
 			RemoveCards(u, ids);
+			// each material of the same guardian breaks the base card's limit once (4 at most)
+			if (JsonRead.U32(baseMst, "limit_break_flag") != 0) c.LimitBreakCount = Math.Min(4u, c.LimitBreakCount + breaks);
 			c.Exp += exp;
 			ApplyExp(host, c);
 			var o = With(host, u, "card_list", "item_list");

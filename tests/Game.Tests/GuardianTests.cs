@@ -143,24 +143,26 @@ namespace Game.Tests
 			Assert.All(u.Cards, c => Assert.Equal(0ul, c.JewelId));
 		}
 
-		// Reinforce Ash with Nia (rarity 4) and a doll: the cost and the coming level are shown, the rare
-		// material asks first, then composite/levelUp (the tap skips the effect) shows the new level;
-		// then the Limit Crystals break Ash's limit (card/limitBreakItem).
+		// Reinforce Ash with Nia (rarity 4) and another Ash at level 2: the cost and the coming level are shown,
+		// the rare material asks first, then composite/levelUp (the tap skips the effect) gives the exp shown
+		// (the level counts, the same element x1.2) and the second Ash breaks the limit; then the Limit
+		// Crystals break Ash's limit again (card/limitBreakItem).
 		[Fact]
 		public void ReinforceThenLimitBreak()
 		{
 			using var run = new GameRun();
 			ServerUser u = Owner(run);
 			run.Server.State.AddCard(u, 107);
+			run.Server.State.AddCard(u, 101, 2);
 			string o = run.Play("testStartup", Commands(
 				"tap MenuGuardianMenuList.OnReinforcementClicked", "wait 2",
 				"tap MenuGuardianListReturn.OnSortFilterClicked", "wait 1",
 				"tap MenuGuardianSortFilter.OnSortButtonClicked Sort_9",
 				"tap MenuGuardianSortFilter.OnLogicStart", "wait 1",
 				"tap MenuCardData.OnClicked 00/Card_0", "wait 2",
-				// the materials (the base left out): 102 103 104 107 120 / 120
+				// the materials (the base left out): 101 102 103 104 107 / 120 120
 				"tap SubWindowMaterialData.OnListclicked", "wait 2",
-				"tap MenuCardData.OnClicked 00/Card_3",
+				"tap MenuCardData.OnClicked 00/Card_0",
 				"tap MenuCardData.OnClicked 00/Card_4", "wait 1", "screen",
 				"tap SubParamReinforceGroup.OnRightButtonClicked", "wait 2",
 				"tap SubParamReinforceGroup.OnRightButtonClicked", "wait 1", "screen",
@@ -170,18 +172,19 @@ namespace Game.Tests
 			string[] steps = o.Split("[tap] ");
 			string chosen = o.Substring(0, o.IndexOf("[tap] RarityWarningPopup.OnOkClicked"));
 			Assert.Contains("ReinforceGroup(Clone)/necessaryManaLabel: 200", chosen);
-			Assert.Contains("ReinforceGroup(Clone)/tsLv/LvAfter: 6", chosen);
-			Assert.Contains("ReinforceGroup(Clone)/tsGetExp/EXP: 500", chosen);
+			Assert.Contains("ReinforceGroup(Clone)/tsLv/LvAfter: 7", chosen);
+			Assert.Contains("ReinforceGroup(Clone)/tsGetExp/EXP: 880", chosen);
 			Assert.Contains("RarityWarningPopup(Clone)/message: Guardian Power Up Rarity Check", o);
 			string result = steps.First(x => x.StartsWith("RarityWarningPopup.OnOkClicked"));
-			Assert.Contains("ReinforceGroup(Clone)/tsLv/LvBefore: 6", result);
+			Assert.Contains("ReinforceGroup(Clone)/tsLv/LvBefore: 7", result);
+			Assert.Contains("LvBG/MaxLv: /35", result);
 			Assert.Contains("ReinforceGroup(Clone)/possessionManaLabel: [ffffff]4,800[-]", result);
 			UserCard ash = u.Cards.Single(c => c.MstCardId == 101);
-			Assert.Equal(6u, ash.Lv);
-			Assert.Equal(500u, ash.Exp);
+			Assert.Equal(7u, ash.Lv);
+			Assert.Equal(880u, ash.Exp);
 			Assert.DoesNotContain(u.Cards, c => c.MstCardId == 107);
 			Assert.Equal(new[] { "composite/levelUp", "card/limitBreakItem" }, run.Server.Calls.Where(c => c.StartsWith("composite/") || c.StartsWith("card/")));
-			Assert.Equal(1u, ash.LimitBreakCount);
+			Assert.Equal(2u, ash.LimitBreakCount);
 			Assert.Equal(0u, u.Items[301]);
 			Assert.Contains("materialData/possessionItem: 0Common Num", steps.Last());
 		}
