@@ -39,7 +39,7 @@ namespace GameServer
 				["campaign_list"] = new JsonArray(),
 				["jewel_list"] = Shapes.Jewels(u),
 				["profile_list"] = profiles,
-				["event_list"] = new JsonArray(),
+				["event_list"] = new JsonArray(u.EventStoriesRead.Select(id => (JsonNode)new JsonObject { ["mst_event_id"] = id, ["join_flag"] = 1, ["story_read_flag"] = 1 }).ToArray()),
 			};
 		}
 

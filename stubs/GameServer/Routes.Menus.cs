@@ -45,7 +45,7 @@ namespace GameServer
 			h["campaign/receive"] = CampaignReceive;   // Routes.Menu.cs
 			h["invite/regist"] = InviteRegist;
 			h["quest/info"] = QuestInfo;
-			h["event/story"] = r => new JsonObject { ["event_data"] = new JsonObject { ["start_scenario_id"] = "ME_01_001" } };
+			h["event/story"] = EventStory;
 			h["urawaza/urawazaList"] = UrawazaList;   // Routes.Menu.cs
 		}
 
@@ -669,6 +669,20 @@ namespace GameServer
 				["mst_item_id"] = new JsonArray(),
 				["mst_material_id"] = mats,
 			};
+		}
+
+		// The events: each one's opening story (the home banner links event 1).
+		static readonly Dictionary<ulong, string> EventStories = new Dictionary<ulong, string> { [1] = "ME_01_001" };
+
+		// The story of the event sent; the user has seen it from now on (my page's event_list).
+		static JsonNode EventStory(ApiRequest r)
+		{
+			ServerUser u = r.User;
+			ulong id = r.ULong("mst_event_id");
+			string story;
+			if (!EventStories.TryGetValue(id, out story)) throw new ApiException(400, "This event is not available.");
+			u.EventStoriesRead.Add(id);
+			return new JsonObject { ["event_data"] = new JsonObject { ["start_scenario_id"] = story } };
 		}
 	}
 }

@@ -87,6 +87,7 @@ namespace GameServer
 		public HashSet<ulong> Follows = new HashSet<ulong>();
 		public HashSet<ulong> ClearedSteps = new HashSet<ulong>();
 		public HashSet<ulong> Book = new HashSet<ulong>();      // every mst_card_id ever owned
+		public HashSet<ulong> EventStoriesRead = new HashSet<ulong>();   // the events whose story event/story has given
 		public DateTime LastFactoryReceive = DateTime.MinValue;
 		public bool TwitterCureUsed;
 		public HashSet<string> PaidOrders = new HashSet<string>();   // store order ids whose ore purchase/buy has added

@@ -164,13 +164,18 @@ namespace Game.Tests
 				"tap MenuMypage.OnInfomationButton", "wait 1", "tap WebMediator.StandInPostMessage /kingdom", "wait 2", "tap MenuGlobal.OnHomeClicked", "wait 2",
 				"tap MenuBannerList.OnClickBanner banner_1", "wait 3", "tap MenuGlobal.OnHomeClicked", "wait 2",
 				"tap MenuBannerList.OnClickBanner banner_2", "wait 3", "tap MenuGlobal.OnHomeClicked", "wait 2",
-				"tap MenuBannerList.OnClickBanner banner_0", "wait 4", "screen" }).ToArray());
+				"tap MenuBannerList.OnClickBanner banner_0", "wait 4", "screen",
+				"tap Story.OnClickedSkipButton", "wait 9", "tap MenuBannerList.OnClickBanner banner_0", "wait 3" }).ToArray());
 
 			var taps = output.Split("[tap] MenuBannerList.OnClickBanner").Skip(1).ToArray();
 			Assert.Contains("[scene] MenuGachaList", taps[0]);
 			Assert.Contains("[scene] MenuShopCharges", taps[1]);
 			Assert.Contains("[scene] Story", taps[2]);
-			Assert.Contains("event/story", run.Server.Calls);
+			Assert.Contains("Story/StoryFade(Clone)/titleLabel: Chapter 1", taps[2]);   // event 1's story, ME_01_001
+			// the story seen, my page's event_list has it: the banner opens the event's page instead
+			Assert.DoesNotContain("[scene] Story", taps[3]);
+			Assert.Contains("[webview] http://127.0.0.1:" + run.Port + "/event/home/1_story", taps[3]);
+			Assert.Single(run.Server.Calls, "event/story");
 			var link = output.Substring(output.IndexOf("[tap] WebMediator.StandInPostMessage"));
 			Assert.Contains("[scene] MenuKingdom", link.Substring(0, link.IndexOf("[tap] MenuGlobal.OnHomeClicked")));
 		}
