@@ -32,7 +32,7 @@ namespace GameServer
 		public int Int(string key, int def = 0) { return (int)Long(key, def); }
 		public ulong ULong(string key, ulong def = 0) { ulong v; return ulong.TryParse(Str(key), out v) ? v : def; }
 
-		// The calling user, from usr_user_id (the ulh login hash is not checked, as h is not). An id this
+		// The calling user, from usr_user_id (the ulh login hash is checked at user/login, h is not). An id this
 		// server has never seen (a client saved against an earlier run) is taken on as a returning player.
 		public ServerUser User
 		{

@@ -73,6 +73,8 @@ namespace GameServer
 		static JsonNode Login(ApiRequest r)
 		{
 			ServerUser u = r.User;
+			// A take-over gave the user a new login hash: the device holding the old one is refused.
+			if (r.Str("ulh") != u.LoginHash) throw new ApiException(1002, "This account is in use on another device.");
 			DateTime now = DateTime.Now;
 			bool newDay = u.LastLogin.Date != now.Date;
 			if (newDay)

@@ -94,11 +94,13 @@ namespace Game.Tests
 			Assert.Contains("[scene] Login", output);
 			Assert.Contains("[scene] GetUpdate\n[scene] Opening", output);
 
-			run.Server.State.Users.Values.Single().TutorialProgress = 999;
-			run.Server.Handlers["user/login"] = request => throw new ApiException(1, "login refused");
-			output = run.Play("testStartup", GameRun.StartToMyPage.Append("tap PopupAlertButton.OnClicked").Append("wait 2").ToArray());
+			ServerUser user = run.Server.State.Users.Values.Single();
+			user.TutorialProgress = 999;
+			user.LoginHash = run.Server.State.NewHash();   // as a take-over to another device does
+			output = run.Play("testStartup", GameRun.StartToMyPage.Append("screen").Append("tap PopupAlertButton.OnClicked").Append("wait 2").ToArray());
 
 			var afterLogin = output.Substring(output.LastIndexOf("[scene] Login"));
+			Assert.Contains("This account is in use on another device.", afterLogin);
 			Assert.Contains("[scene] Title", afterLogin);
 			Assert.DoesNotContain("[scene] GetUpdate", afterLogin);
 		}
