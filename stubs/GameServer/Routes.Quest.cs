@@ -129,7 +129,8 @@ namespace GameServer
 				u.Items[itemId] = have - Math.Min(have, JsonRead.U32(it, "count"));
 			}
 
-			// Treasures picked up: each gives one card of the enemy's drop_mst_card_id (a server-side column).
+			// Treasures picked up (enemy_unique_ids of the quest/start): each gives one card of the drop_mst_card_id
+			// (a server-side column) of the enemy that dropped it; each enemy defeated gives its drop_mst_material_id.
 			var newCards = new JsonArray();
 			var items = new JsonArray();
 			var materials = new JsonArray();
@@ -139,17 +140,25 @@ namespace GameServer
 			{
 				foreach (JsonObject d in defeated.OfType<JsonObject>())
 				{
-					JsonObject enemy = host.Master.Row("mst_enemy", JsonRead.U64(d, "mst_enemy_id"));
-					ulong dropCard = JsonRead.U64(enemy, "drop_mst_card_id");
-					ulong dropMaterial = JsonRead.U64(enemy, "drop_mst_material_id");
-					if (dropCard != 0 && host.Master.Row("mst_card", dropCard) != null && newCards.Count < treasures.Count)
+					ulong dropMaterial = JsonRead.U64(host.Master.Row("mst_enemy", JsonRead.U64(d, "mst_enemy_id")), "drop_mst_material_id");
+					uint count = JsonRead.U32(d, "defeat_count");
+					if (dropMaterial != 0 && count != 0)
+					{
+						host.State.AddMaterial(u, dropMaterial, count);
+						var same = materials.OfType<JsonObject>().FirstOrDefault(m => JsonRead.U64(m, "mst_material_id") == dropMaterial);
+						if (same != null) same["count"] = JsonRead.U32(same, "count") + count;
+						else materials.Add(new JsonObject { ["mst_material_id"] = dropMaterial, ["count"] = count });
+					}
+				}
+				var teams = u.LastQuestStart?["quest_data"] as JsonObject ?? new JsonObject();
+				var enemies = teams.Select(kv => kv.Value).OfType<JsonArray>().SelectMany(t => t.OfType<JsonObject>()).SelectMany(t => t["enemy_list"].AsArray().OfType<JsonObject>()).ToList();
+				foreach (JsonNode box in treasures)
+				{
+					JsonObject dropper = enemies.FirstOrDefault(e => JsonRead.U64(e, "enemy_unique_id") == box.GetValue<ulong>());
+					ulong dropCard = JsonRead.U64(host.Master.Row("mst_enemy", JsonRead.U64(dropper, "mst_enemy_id")), "drop_mst_card_id");
+					if (dropCard != 0 && host.Master.Row("mst_card", dropCard) != null)
 					{
 						newCards.Add(Shapes.Card(host, u, host.State.AddCard(u, dropCard)));
-					}
-					if (dropMaterial != 0)
-					{
-						host.State.AddMaterial(u, dropMaterial, 1);
-						materials.Add(new JsonObject { ["mst_material_id"] = dropMaterial, ["count"] = 1 });
 					}
 				}
 			}

@@ -60,7 +60,8 @@ namespace Game.Tests
 			slime["hp"] = 1;
 			slime["drop_rarity_cd"] = 1;
 			run.Server.Master.Row("mst_enemy", JsonRead.U64(step, "boss_enemy_team_class_id"))["hp"] = 1;
-			uint tonics = user.Items[202];
+			uint tonics = user.Items[202], wood = user.Materials[1];
+			int dolls = user.Cards.Count(c => c.MstCardId == 120);
 			string output = run.Play("testStartup", GameRun.Cmds(GameRun.StartToSortie,
 				"tap MenuSortie.OnItemSelect", "wait 2", "tap MenuItemData.OnClicked", "wait 1", "tap MenuGlobal.OnBackClicked", "wait 2",
 				"tap MenuSortie.OnSortieClicked", "wait 8",
@@ -80,6 +81,9 @@ namespace Game.Tests
 			Assert.Contains("Battle: won, sending quest/result", output);
 			Assert.Contains("quest/result", run.Server.Calls);
 			Assert.Equal(tonics - 1, user.Items[202]);
+			// each slime's box gives the slime's card, a Training Doll; each of the five enemies defeated its Wood
+			Assert.Equal(dolls + 4, user.Cards.Count(c => c.MstCardId == 120));
+			Assert.Equal(wood + 5, user.Materials[1]);
 			Assert.DoesNotContain("[exception]", output);
 		}
 	}

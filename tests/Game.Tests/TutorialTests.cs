@@ -114,10 +114,9 @@ namespace Game.Tests
 				"tap Tuto_PopupMassage.OnTouchScreen", "wait 0.5", "tap Tuto_PopupMassage.OnTouchScreen", "wait 1",
 				"screen", "tap Tuto_PopupMassage.OnTouchScreen", "wait 1",
 				Enumerable.Range(0, 36).SelectMany(i => new[] { "tap BattleManager.OnAttackPress", "wait 1.5" }).ToArray(),
-				// Story04 (it ends by itself), the result: points and the rank-up, the cards, the materials,
-				// the first-clear reward, then the helper followed as the tutorial asks
+				// Story04 (it ends by itself), the result: points and the rank-up, the materials (the wolf's box
+				// holds no card), the first-clear reward, then the helper followed as the tutorial asks
 				"wait 12", "screen", "tap PopupAlert.OnClick 1", "wait 0.5",
-				"tap MenuQuestResult.OnOkClicked", "wait 3", "touch", "wait 1", "touch", "wait 1", "screen",
 				"tap MenuQuestResult.OnOkClicked", "wait 3", "touch", "wait 1", "touch", "wait 1", "screen",
 				"tap MenuQuestResult.OnOkClicked", "wait 3", "screen",
 				"tap MenuFirstRewardPopup.OnClickedOk", "wait 3", "screen",
@@ -151,7 +150,6 @@ namespace Game.Tests
 				"Battle: wave 3/3 (boss)", "Battle: won, sending quest/result", "[scene] Story", "[scene] MenuQuestResult",
 				"[label] MenuQuestResult/MenuQuestResult/Point/questName: Switching Guardians",
 				"[label] UI Root(Popup)/PopupAlert(Clone)/title: Quest Result RANKUP Title",
-				"AcquisitionCard/GachaResultOpen(Clone)/titleLabel: Quest Result Get Guardian",
 				"AcquisitionMaterial/GachaResultOpen(Clone)/titleLabel: Quest Result Get Material",
 				"MenuFirstRewardPopup(Clone)/reward/name: Healing Potion",
 				"[label] UI Root(Popup)/Tuto_PopupMassage(Clone)/title: Tuto Menu Support Forrow Title",
