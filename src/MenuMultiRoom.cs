@@ -336,7 +336,8 @@ public class MenuMultiRoom : MenuBehaviour
         List<Data_item> items = new List<Data_item>();
 
         // There are always exactly five item slots; a slot stays empty when nothing was saved,
-        // when it is "0", when the item does not allow multi, or when item_cd is not 1.
+        // when it is "0", when the item is no longer held, when the item does not allow multi, or
+        // when item_cd is not 1.
         for (int cnt = 0; cnt < 5; cnt++)
         {
             if (save_item_id == null)
@@ -353,7 +354,7 @@ public class MenuMultiRoom : MenuBehaviour
             
             Data_item item = menuRoot.global.mypage.item_list.SingleOrDefault((ite) => ite.mst_item_id.ToString() == save_item_id[cnt]);
 
-            if (item.mst.single_multi_cd != 0 && item.mst.single_multi_cd != 2)
+            if (item == null || item.mst.single_multi_cd != 0 && item.mst.single_multi_cd != 2)
             {
                 items.Add(null);
                 continue;

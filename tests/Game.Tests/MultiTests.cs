@@ -113,7 +113,7 @@ namespace Game.Tests
 		public void Room_ShowsTheMemberAndDeck_SetsItems_AndShowsTheSentStamp()
 		{
 			using var run = new GameRun();
-			run.RegisterUser(true);
+			ServerUser user = run.RegisterUser(true);
 			string leader = "Ash the Swordsman";
 			string output = run.Play("testStartup", ToEntrance(CreateRoom).Concat(new[] {
 				"screen",
@@ -134,6 +134,13 @@ namespace Game.Tests
 			// the stamp picked is sent (to the others, by RPC) and shown on the sender's own row
 			Assert.DoesNotContain("[tree] UI Root(Stamp)/StampSelect(Clone)", output);   // the picker closed
 			Assert.Contains("/MenuMultiRoom/menuTable/memberObj(Clone)_000/MenuMultiRoomStamp(Clone): MenuMultiRoomStamp", output);
+
+			// the item used up (the server lists it no more): the next room leaves its slot empty and shows its member
+			user.Items[202] = 0;
+			output = run.Play("testStartup", ToEntrance(CreateRoom).Concat(new[] { "screen" }).ToArray());
+			Assert.Contains("memberObj(Clone)_000/labelCard: " + leader, output);
+			Assert.DoesNotContain("itemName: Power Tonic", output);
+			Assert.DoesNotContain("[exception]", output);
 		}
 
 		[Fact]
