@@ -130,7 +130,7 @@ namespace GameServer
 			}
 
 			// Treasures picked up (enemy_unique_ids of the quest/start): each gives one card of the drop_mst_card_id
-			// (a server-side column) of the enemy that dropped it; each enemy defeated gives its drop_mst_material_id.
+			// (a server-side column) of the enemy that dropped it; with them, each enemy defeated gives its drop_mst_material_id.
 			var newCards = new JsonArray();
 			var items = new JsonArray();
 			var materials = new JsonArray();
