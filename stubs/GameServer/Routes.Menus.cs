@@ -45,7 +45,7 @@ namespace GameServer
 			h["campaign/receive"] = CampaignReceive;   // Routes.Menu.cs
 			h["invite/regist"] = InviteRegist;
 			h["quest/info"] = QuestInfo;
-			h["event/story"] = r => new JsonObject { ["event_data"] = new JsonObject { ["start_scenario_id"] = "ME_01_001" } };
+			h["event/story"] = EventStory;
 			h["urawaza/urawazaList"] = UrawazaList;   // Routes.Menu.cs
 		}
 
@@ -228,16 +228,24 @@ namespace GameServer
 			UserCard c = OwnCard(u, r.ULong("base_user_card_id"));
 			JsonObject before = Shapes.Card(host, u, c);
 			var ids = Ids(r.Str("usr_user_card_ids")).Where(id => id != c.Id).ToList();
-			uint exp = 0, cost = 0;
+			uint exp = 0, cost = 0, breaks = 0;
+			JsonObject baseMst = host.Master.Row("mst_card", c.MstCardId);
 			foreach (ulong id in ids)
 			{
-				JsonObject m = host.Master.Row("mst_card", OwnCard(u, id).MstCardId);
-				exp += JsonRead.U32(m, "material_exp");
+				UserCard material = OwnCard(u, id);
+				JsonObject m = host.Master.Row("mst_card", material.MstCardId);
+				// as the client shows it: the material's exp times its level, x1.2 for the base card's element
+				double work = JsonRead.U32(m, "material_exp") * (double)material.Lv;
+				if (JsonRead.U32(m, "element_cd") == JsonRead.U32(baseMst, "element_cd")) work *= 1.2;
+				exp += (uint)Math.Ceiling(work);
 				cost += 100 * c.Lv;   // as the client shows it: the base card's level x 100 a material
+				if (material.MstCardId == c.MstCardId) breaks++;
 			}
 			if (u.Mana < cost) throw new ApiException(302, "Not enough soul.");
 			u.Mana -= cost;
 			RemoveCards(u, ids);
+			// each material of the same guardian breaks the base card's limit once (4 at most)
+			if (JsonRead.U32(baseMst, "limit_break_flag") != 0) c.LimitBreakCount = Math.Min(4u, c.LimitBreakCount + breaks);
 			c.Exp += exp;
 			ApplyExp(host, c);
 			var o = With(host, u, "card_list", "item_list");
@@ -661,6 +669,20 @@ namespace GameServer
 				["mst_item_id"] = new JsonArray(),
 				["mst_material_id"] = mats,
 			};
+		}
+
+		// The events: each one's opening story (the home banner links event 1).
+		static readonly Dictionary<ulong, string> EventStories = new Dictionary<ulong, string> { [1] = "ME_01_001" };
+
+		// The story of the event sent; the user has seen it from now on (my page's event_list).
+		static JsonNode EventStory(ApiRequest r)
+		{
+			ServerUser u = r.User;
+			ulong id = r.ULong("mst_event_id");
+			string story;
+			if (!EventStories.TryGetValue(id, out story)) throw new ApiException(400, "This event is not available.");
+			u.EventStoriesRead.Add(id);
+			return new JsonObject { ["event_data"] = new JsonObject { ["start_scenario_id"] = story } };
 		}
 	}
 }
