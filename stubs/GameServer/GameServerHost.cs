@@ -54,9 +54,8 @@ namespace GameServer
 		public string DataDir { get; private set; }
 		// Sent as the envelope's master_version; a client holding another version is sent every file.
 		public uint MasterVersion { get; set; }
-		// Maintenance a test may raise (with the result the Maintenance scene reads: text, maintenance_banner_list).
+		// Maintenance, raised and ended by a test or a line typed on the server's standard input (Program.cs).
 		public uint Maintenance { get; set; }
-		public JsonObject MaintenanceResult { get; set; }
 		public int Port { get; private set; }
 		public Action<string> Log { get; set; }
 		public readonly Dictionary<string, ApiHandler> Handlers = new Dictionary<string, ApiHandler>();
@@ -188,7 +187,16 @@ namespace GameServer
 				ApiHandler handler;
 				if (Maintenance != 0)
 				{
-					result = MaintenanceResult != null ? MaintenanceResult.DeepClone() : new JsonObject { ["text"] = "Under maintenance.", ["maintenance_banner_list"] = new JsonArray() };
+					// the Maintenance scene's text and banners (it needs one: it centres the first)
+					result = new JsonObject
+					{
+						["text"] = "Under maintenance.",
+						["maintenance_banner_list"] = new JsonArray(new JsonObject
+						{
+							["link_url"] = req.BaseUrl + "/event/home/1_story", ["image_url"] = req.BaseUrl + "/download/common/banner/gacha_1.png", ["tapjoy_name"] = "maintenance",
+							["start_date"] = Shapes.Date(DateTime.Now.AddDays(-1)), ["end_date"] = Shapes.Date(DateTime.Now.AddDays(1)),
+						}),
+					};
 				}
 				else if (!Handlers.TryGetValue(req.Api, out handler))
 				{

@@ -202,7 +202,13 @@ namespace Game.Tests
 		{
 			using var run = new GameRun();
 			ServerUser u = Player(run);
-			u.Materials[6] = 1;                               // one crystal: enough for one jewel
+			// one crystal, enough for one jewel, won in play: the Old Forest's first quest, whose Stone Golem drops
+			// it (its first clear gives two Limit Crystals too)
+			run.Play("testStartup", GameRun.Cmds(GameRun.StartToMyPage, "tap MenuMypage.OnQuestSoloClicked", "wait 2",
+				"tap MenuStageItem.OnStageClicked itemObj(Clone)_000", "wait 2", "tap MenuQuestItem.OnQuestClicked itemObj(Clone)_001", "wait 2",
+				"tap MenuSupporterItem.OnFriendClicked", "wait 2", "tap MenuSortie.OnSortieClicked", "wait 8", "tap BattleManager.OnAutoPress", "wait 50"));
+			Assert.Equal(1u, Count(u.Materials, 6));
+			Assert.Equal(2u, Count(u.Items, 301));
 
 			string o = run.Play("testStartup", ToKingdom(
 				"tap MenuKingdom.OnJewelCreateClicked", "wait 2",

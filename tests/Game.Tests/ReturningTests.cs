@@ -50,13 +50,13 @@ namespace Game.Tests
 			using var run = new GameRun();
 			run.RegisterUser(pastTutorial: true);
 			run.Server.Maintenance = 1;
-			run.Server.MaintenanceResult = new System.Text.Json.Nodes.JsonObject { ["text"] = "Back at noon.", ["maintenance_banner_list"] = new System.Text.Json.Nodes.JsonArray() };
 			run.Server.Log = line => { if (line.StartsWith("API mypage/check")) run.Server.Maintenance = 0; };
 			var output = run.Play("testStartup", "tap testStartup.StartClicked", "wait 4", "tap PopupAlertButton.OnClicked", "wait 2", "screen",
 				"tap Maintenance.OnClickedUpdata", "wait 3");
 
 			var shown = output.Substring(output.IndexOf("[scene] Maintenance"));
-			Assert.Contains("Back at noon.", shown.Substring(0, shown.IndexOf("[tap] Maintenance")));
+			Assert.Contains("Maintenance/label: Under maintenance.", shown.Substring(0, shown.IndexOf("[tap] Maintenance")));
+			Assert.DoesNotContain("[exception]", shown);
 			Assert.Contains("[scene] Title", shown.Substring(shown.IndexOf("[tap] Maintenance")));
 
 			run.Server.Log = line => { if (line.StartsWith("API gacha/gachaList")) run.Server.MasterVersion = 2; };
