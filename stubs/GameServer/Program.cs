@@ -51,7 +51,7 @@ namespace GameServer
 			try
 			{
 				if (!InputIsOwn()) return;
-				if (terminal) signal(21, (IntPtr)1);   // SIGTTIN, SIG_IGN
+				if (terminal) signal(21, (IntPtr)1);   // SIGTTIN: SIG_IGN
 				using var input = new StreamReader(new FileStream(new SafeFileHandle((IntPtr)0, false), FileAccess.Read, 1));
 				while (true)
 				{
