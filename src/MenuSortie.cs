@@ -439,9 +439,7 @@ public class MenuSortie : MenuBehaviour
 			for (int j = 0; j < Data_deck.CARD_SUB_NUM; ++j)
 			{
 				ulong subId = 0;
-				// Only positions below sub[i].Length - 1 are read, so the last entry of each sub
-				// array is never sent.
-				if (sub[i] != null && j < sub[i].Length - 1) {
+				if (sub[i] != null && j < sub[i].Length) {
 					subId = sub[i][j].usr_user_card_id;
 				}
 				subList.Add(subId);

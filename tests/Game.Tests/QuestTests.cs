@@ -29,6 +29,9 @@ namespace Game.Tests
 			ServerUser followed = run.Server.State.Npc(1);
 			run.Server.State.Npc(2);
 			user.Follows.Add(followed.Id);
+			UserCard sub = run.Server.State.AddCard(user, 120);   // a second sword: the sword slot's one sub card
+			string start = null;
+			run.Server.Log = line => { if (line.StartsWith("API quest/start")) start = line; };
 
 			string output = run.Play("testStartup", GameRun.Cmds(GameRun.StartToMyPage, ToQuestList,
 				"tap MenuQuestItem.OnQuestClicked", "wait 2", "screen",
@@ -44,6 +47,7 @@ namespace Game.Tests
 			Assert.Contains("[scene] Battle", output);
 			Assert.Equal(new[] { "follow/helperList", "quest/start" }, run.Server.Calls.Where(c => c.StartsWith("follow/") || c.StartsWith("quest/")).ToArray());
 			Assert.Equal(1001ul, user.CurrentQuestStepId);
+			Assert.Contains("sub_usr_user_card_ids=[[" + sub.Id + ",0,0,0,0],", start);
 		}
 
 		[Fact]
