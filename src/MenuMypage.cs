@@ -357,7 +357,7 @@ public class MenuMypage : MenuBehaviour
 						PopupAlert.CreateOk(string.Empty, "日付が変わりました。", (int id) => {
 							Fade.Out();
 							if (SingletonMonoBehaviour<MenuUIRoot>.isInstance) {
-								SingletonMonoBehaviour<MenuUIRoot>.Instance.Exit ();
+								SingletonMonoBehaviour<MenuUIRoot>.Instance.Exit (0f);
 							}
 							App.LoadLevel("GetUpdate");	
 						});

@@ -132,11 +132,13 @@ namespace Game.Tests
 			var output = run.Play("testStartup", "tap testStartup.StartClicked", "wait 9",
 				"type DebugManager.commandInput LoadLevel GetUpdate", "tap DebugManager.OnCommandSubmit", "wait 4",
 				"tap LoginBonus.OnClickNext", "wait 1", "tap LoginBonus.OnClickNext", "wait 3", "screen",
-				"tap PopupAlertButton.OnClicked", "wait 4");
+				"tap PopupAlertButton.OnClicked", "wait 4",
+				"tap LoginBonus.OnClickNext", "wait 1", "tap LoginBonus.OnClickNext", "wait 3");
 
 			var page = output.Substring(output.IndexOf("[scene] MenuMypage"));
 			Assert.Contains("/message: 日付が変わりました。", page.Substring(0, page.IndexOf("[tap] PopupAlertButton.OnClicked")));
 			Assert.Contains("[tap] PopupAlertButton.OnClicked\n[scene] GetUpdate\n[scene] LoginBonus", page);
+			Assert.Contains("[scene] MenuMypage", page.Substring(page.IndexOf("[scene] LoginBonus")));   // my page again, after the bonus
 			Assert.Equal(new[] { "user/loginBonus", "user/login", "user/loginBonus" }, run.Server.Calls.Where(c => c.StartsWith("user/login")).TakeLast(3).ToArray());
 		}
 
