@@ -520,28 +520,24 @@ public class MenuKingdomCommon : MenuBehaviour
 			sbText.Append("\n\n");
 			switch(factory.factory_cd)
 			{
-				// 薬草畑 マテリアル
-			case 1:
-				break;
-				// 鉱山 マテリアル
-			case 2:
-				break;
-				// 森林 マテリアル
-			case 3:
-				break;
-				// 水源 マテリアル
-			case 4:
-				break;
 				// 調合場
-			case 5:
+			case 1:
 				sbResult.Append(UtilText.GetText("Kingdom_Reconstruction_Comp_Compounding", "調合できるアイテムが増えました。"));
 				sbResult.Append("\n");
 				break;
 				// 精製場
-			case 6:
+			case 2:
 				sbResult.Append(UtilText.GetText("Kingdom_Reconstruction_Comp_Purification", "精製できるジュエルが増えました。"));
 				sbResult.Append("\n");
 				break;
+				// 薬草畑 マテリアル
+			case 3:
+				// 鉱山 マテリアル
+			case 4:
+				// 森林 マテリアル
+			case 5:
+				// 水源 マテリアル
+			case 6:
 			default:
 				// All material factories share one line of result text, so it is added only once
 				// however many of them completed.

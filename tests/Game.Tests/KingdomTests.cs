@@ -104,6 +104,8 @@ namespace Game.Tests
 			ServerUser u = Player(run);
 			Factory(u, 1).StatusCd = 1;                       // the workshop's rebuilding is done
 			Factory(u, 1).BuildCompDate = DateTime.Now.AddMinutes(-1);
+			Factory(u, 6).StatusCd = 1;                       // and the river's
+			Factory(u, 6).BuildCompDate = DateTime.Now.AddMinutes(-1);
 
 			string o = run.Play("testStartup", ToKingdom(
 				"wait 1", "screen",
@@ -111,6 +113,7 @@ namespace Game.Tests
 
 			Assert.Contains("kingdom/buildComplete", run.Server.Calls);
 			Assert.Contains("MenuBuildCompletePopup(Clone)/labelText: Kingdom Reconstruction Comp: Workshop Common Lv2 / 1 / 2", o);
+			Assert.Contains("\\n\\nKingdom Reconstruction Comp Compounding\\nKingdom Reconstruction Comp Material", o);   // the workshop's line, then the material sites' one
 			Assert.Contains("factories/compounding/factoryName: Workshop Common Lv2", o);
 			// once the notice is closed, the NPC tells of it
 			Assert.Contains("npcCharacter/npcMessageLabel: The b", o.Substring(o.LastIndexOf("[screen]")));
