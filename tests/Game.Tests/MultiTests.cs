@@ -91,11 +91,12 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void CreateRoom_WithAPassword_PhotonCreatesTheTeamsRoom()
+		public void CreateRoom_WithAPassword_PhotonCreatesTheTeamsRoom_AndBackLeavesIt()
 		{
 			using var run = new GameRun();
 			run.RegisterUser(true);
-			string output = run.Play("testStartup", ToEntrance(CreateRoom).Concat(new[] { "screen" }).ToArray());
+			string output = run.Play("testStartup", ToEntrance(CreateRoom).Concat(new[] { "screen",
+				"tap MenuGlobal.OnBackClicked", "wait 1", "tap PopupAlert.OnClick 1", "wait 2" }).ToArray());
 
 			ServerTeam team = run.Server.State.Teams.Single();
 			Assert.Equal(4001ul, team.StepId);
@@ -107,6 +108,9 @@ namespace Game.Tests
 			// the host alone in the room, with the first card of its deck
 			Assert.Contains("/MenuMultiRoom/menuTable/memberObj(Clone)_000/userName: Tester", output);
 			Assert.DoesNotMatch(@"memberObj\(Clone\)_00[1-3]/userName: \S", output);   // the other seats are empty
+			// back, then confirm: the room is left cleanly (the room's refresh stays off while the confirmation is open)
+			Assert.Contains("PUN: OnLeftRoom", output);
+			Assert.DoesNotContain("[exception]", output);
 		}
 
 		[Fact]

@@ -137,8 +137,8 @@ namespace Game.Tests
 
 			var page = output.Substring(output.IndexOf("[scene] MenuMypage"));
 			Assert.Contains("/message: 日付が変わりました。", page.Substring(0, page.IndexOf("[tap] PopupAlertButton.OnClicked")));
-			Assert.Contains("[tap] PopupAlertButton.OnClicked\n[scene] GetUpdate\n[scene] LoginBonus", page);
-			Assert.Contains("[scene] MenuMypage", page.Substring(page.IndexOf("[scene] LoginBonus")));   // my page again, after the bonus
+			// then GetUpdate (my page's notice page, held back while the popup was open, opens as it goes), the bonus and my page again
+			Assert.Matches(@"\[tap\] PopupAlertButton\.OnClicked\n\[scene\] GetUpdate\n(\[webview\] \S+\n)?\[scene\] LoginBonus\n[\s\S]*\[scene\] MenuMypage", page);
 			Assert.Equal(new[] { "user/loginBonus", "user/login", "user/loginBonus" }, run.Server.Calls.Where(c => c.StartsWith("user/login")).TakeLast(3).ToArray());
 		}
 
