@@ -417,6 +417,7 @@ public class PopupQuestInfo : Popup
 			MenuCardData cardData = obj.GetComponent<MenuCardData>();
 
 			string texName = GuardiansUtil.GetTexCardName(quest.present_id);
+			while(atlasMgr.cardAtlas == null) yield return null;
 			UIAtlas cardAtlas = atlasMgr.cardAtlas.GetAtlas(texName);
 			cardData.Init(quest.present_id, eSortType.None, cardAtlas, texName);
 

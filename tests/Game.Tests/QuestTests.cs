@@ -122,7 +122,7 @@ namespace Game.Tests
 		public void QuestInfo_ShowsTheBossAndTheDropsFromQuestInfo()
 		{
 			using var run = new GameRun();
-			run.RegisterUser(true);
+			ServerUser user = run.RegisterUser(true);
 			string output = run.Play("testStartup", GameRun.Cmds(GameRun.StartToMyPage, ToQuestList,
 				"tap MenuQuestItem.OnQuestInfoClicked", "wait 3", "screen", "tree"));
 
@@ -133,6 +133,14 @@ namespace Game.Tests
 			// The drops that quest/info names: the slime's guardian (a card tile) and its material (an icon).
 			Assert.Contains("[tree] UI Root(Popup)/PopupQuestInfo(Clone)/m_DropGuardianUITable/Card(Clone): UIWidget MenuCardData", output);
 			Assert.Contains("[tree] UI Root(Popup)/PopupQuestInfo(Clone)/m_DropOtherUITable/itemObj(Clone): UISprite", output);
+
+			// The first popup of a session for a quest whose first-clear reward is a card (Forest Keeper, in the second stage).
+			foreach (ulong step in new ulong[] { 1001, 1002, 1003, 1004, 1011 }) user.ClearedSteps.Add(step);
+			string card = run.Play("testStartup", GameRun.Cmds(GameRun.StartToMyPage,
+				"tap MenuMypage.OnQuestSoloClicked", "wait 2",
+				"tap MenuStageItem.OnStageClicked itemObj(Clone)_000", "wait 2",
+				"tap MenuQuestItem.OnQuestInfoClicked itemObj(Clone)_000", "wait 3", "screen"));
+			Assert.Contains("PopupQuestInfo(Clone)/m_RewardNameLabel: Kage the Lancer x 1", card);
 		}
 
 		[Fact]
