@@ -24,7 +24,7 @@ namespace Game.Tests
 		// From the program's start to my page, then into the kingdom with my page's button.
 		static string[] ToKingdom(params string[] more)
 		{
-			return GameRun.StartToMyPage.Concat(new[] { "tap MenuMypage.OnKingdomClicked", "wait 2" }).Concat(more).ToArray();
+			return GameRun.StartToMyPage.Concat(new[] { "tap MenuMypage.OnKingdomClicked kingdomObj", "wait 2" }).Concat(more).ToArray();
 		}
 
 		static UserFactory Factory(ServerUser u, uint cd) { return u.Factories.Single(f => f.FactoryCd == cd); }
@@ -61,16 +61,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void KingdomMenuButton_StaysOffUntilTheFirstStageIsCleared()
+		public void KingdomButtons_StayOffUntilTheFirstStageIsCleared()
 		{
 			using var run = new GameRun();
 			Player(run, firstStageCleared: false);
 
 			string o = run.Play("testStartup", GameRun.StartToMyPage.Concat(new[] {
+				"tap MenuMypage.OnKingdomClicked kingdomObj", "wait 2",
 				"tap MenuGlobal.OnMenuClicked", "wait 1",
 				"tap MenuPopupMenu.OnButtonClicked Btn_2", "wait 2" }).ToArray());
 
 			Assert.Contains("[tap] MenuPopupMenu.OnButtonClicked: Btn_2 is disabled", o);
+			Assert.Contains("[tap] MenuMypage.OnKingdomClicked: kingdomObj is hidden", o);
 			Assert.DoesNotContain("[scene] MenuKingdom", o);
 			Assert.DoesNotContain("kingdom/index", run.Server.Calls);
 		}

@@ -86,13 +86,15 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Friends_ListsSearchByCodeFollowAndUnfollow()
+		public void Friends_ListsSearchByNameAndCodeFollowAndUnfollow()
 		{
 			using var run = new GameRun();
 			ServerUser u = run.SavedUser(false);
 			ServerUser bob = run.Server.State.CreateUser("Bob");
 			bob.InvitationCode = 12345678;
 			bob.Follows.Add(u.Id);
+			ulong helper3 = run.Server.State.Npc(2).Id;   // the server's helpers, Helper 1 to 3
+			u.Follows.Add(helper3);
 			string o = Play(run, GameRun.Cmds(OpenFriend, "screen",
 				"tap MenuFriend.OnFollowerButtonClicked", "wait 2", "screen",
 				"tap MenuGlobal.OnBackClicked", "wait 1.5",
@@ -101,6 +103,11 @@ namespace Game.Tests
 				"type MenuFriendSearchPopup.inputID 99999999",
 				"tap MenuFriendSearchPopup.OnSearchButtonClick", "wait 1", "screen",
 				"tap MenuFriendSearchPopup.OnClikedClose", "wait 1",
+				// a name lists every player so called, a row each
+				"tap MenuFriend.OnSearchFriendButtonClicked", "wait 1",
+				"type MenuFriendSearchPopup.inputName Helper",
+				"tap MenuFriendSearchPopup.OnSearchButtonClick", "wait 2", "screen",
+				"tap MenuGlobal.OnBackClicked", "wait 1.5",
 				// Bob's code finds him: follow him
 				"tap MenuFriend.OnSearchFriendButtonClicked", "wait 1",
 				"type MenuFriendSearchPopup.inputID 12345678",
@@ -109,9 +116,9 @@ namespace Game.Tests
 				"tap MenuFriendConfirmationPopup.OnClick Btn_1", "wait 1", "screen",
 				"tap PopupAlert.OnClick 0", "wait 1",
 				"tap MenuGlobal.OnBackClicked", "wait 1.5",
-				// the follow list holds him: unfollow him
+				// the follow list holds Helper 3 and him: unfollow him
 				"tap MenuFriend.OnFollowButtonClicked", "wait 2", "screen",
-				"tap MenuFriendListItem.OnFriendClicked", "wait 1",
+				"tap MenuFriendListItem.OnFriendClicked dummyPrefab(Clone)_001/itemObj(Clone)", "wait 1",
 				"tap MenuFriendConfirmationPopup.OnClick Btn_1", "wait 1", "screen"));
 			Assert.Contains("MenuFriend/inviteButton/label: Invite friends", o);
 			Assert.Contains("[scene] MenuFriendList", o);
@@ -120,9 +127,12 @@ namespace Game.Tests
 			Assert.Contains("PopupAlert(Clone)/title: Friend Follow Completion", o);
 			Assert.Contains("PopupAlert(Clone)/title: Friend Un Follow Completion", o);
 			Assert.DoesNotContain("[exception]", o);
-			Assert.Equal(new[] { "follow/search", "follow/search", "follow/follow", "follow/unFollow" },
+			for (int i = 0; i < 3; i++)
+				Assert.Contains("table/dummyPrefab(Clone)_00" + i + "/itemObj(Clone)/userName: Helper " + (i + 1), o);
+			Assert.Contains("table/dummyPrefab(Clone)_001/itemObj(Clone)/userName: Bob", o);
+			Assert.Equal(new[] { "follow/search", "follow/search", "follow/search", "follow/follow", "follow/unFollow" },
 				run.Server.Calls.Where(c => c.StartsWith("follow/")));
-			Assert.Empty(u.Follows);
+			Assert.Equal(new[] { helper3 }, u.Follows);
 		}
 
 		[Fact]
@@ -262,13 +272,15 @@ namespace Game.Tests
 			Assert.DoesNotContain("キャンペーンアイテムを受け取りました", o);
 			Assert.Equal(before, u.Presents.Count);
 
-			// with login's regulation_cd 1 the friend menu hides its invite button
+			// with login's regulation_cd 1 the friend menu hides its invite button and the campaign stays closed
 			using var run2 = new GameRun();
 			ServerUser v = run2.SavedUser(false);
 			v.RegulationCd = 1;
-			string o2 = Play(run2, GameRun.Cmds(OpenFriend, "screen"));
+			string o2 = Play(run2, GameRun.Cmds(OpenFriend, "screen", OpenCampaign));
 			Assert.Contains("[scene] MenuFriend", o2);
 			Assert.DoesNotContain("inviteButton/label: Invite friends", o2);
+			Assert.Contains("[tap] MenuPopupMenu.OnButtonClicked: Btn_9 is disabled", o2);
+			Assert.DoesNotContain("[scene] MenuCampaign", o2);
 		}
 
 		[Fact]

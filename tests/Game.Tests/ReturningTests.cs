@@ -103,9 +103,11 @@ namespace Game.Tests
 				"tap MenuGlobal.OnSummonsClicked", "wait 2", "tap MenuGlobal.OnHomeClicked", "wait 2",
 				"tap MenuGlobal.OnClickedOrb", "wait 2", "tap MenuGlobal.OnHomeClicked", "wait 2" }).ToList();
 			var menus = new[] { (1, "MenuShop"), (3, "MenuStatus"), (4, "MenuFriend"), (5, "MenuStoryArchive"),
-				(7, "MenuAbility"), (9, "MenuCampaign"), (10, "MenuStage"), (12, "MenuGZ_Help"), (13, "MenuConfig") };
+				(9, "MenuCampaign"), (10, "MenuStage"), (12, "MenuGZ_Help"), (13, "MenuConfig") };
 			foreach (var (button, _) in menus)
 				commands.AddRange(new[] { "tap MenuGlobal.OnMenuClicked", "wait 1", "tap MenuPopupMenu.OnButtonClicked Btn_" + button, "wait 2", "tap MenuGlobal.OnHomeClicked", "wait 2" });
+			// the ability stays closed below rank 12
+			commands.AddRange(new[] { "tap MenuGlobal.OnMenuClicked", "wait 1", "tap MenuPopupMenu.OnButtonClicked Btn_7", "wait 2" });
 			var output = run.Play("testStartup", commands.ToArray());
 
 			Assert.DoesNotContain("[scene] LoginBonus", output);
@@ -118,6 +120,8 @@ namespace Game.Tests
 			foreach (var scene in new[] { "MenuGuardianMenuList", "MenuGachaList", "MenuShopCharges" }.Concat(menus.Select(m => m.Item2)))
 				Assert.Contains("[scene] " + scene, scenes);
 			Assert.True(scenes.Count(l => l == "[scene] MenuMypage") >= 3);
+			Assert.Contains("[tap] MenuPopupMenu.OnButtonClicked: Btn_7 is disabled", output);
+			Assert.DoesNotContain("[scene] MenuAbility", output);
 		}
 
 		// My page checks for a new day against the time of this run's login, kept only in memory: a

@@ -164,10 +164,11 @@ namespace UnityEngine
                 mb = Active(cls, name);
                 m = Messages.Find(mb.GetType(), method, 1);
             }
-            // A real button called name, in the handler's own object, that the code has disabled does not answer a tap.
-            var shown = name == null ? null : Engine.objects.ToArray().Where(g => !g.destroyed && g.activeInHierarchy && (g.name == name || PathOf(g).EndsWith("/" + name))
-                    && (PathOf(g) + "/").StartsWith(PathOf(mb.go) + "/"))
-                .SelectMany(g => g.components).LastOrDefault(c => !c.destroyed && c.GetType().Name == "UIButton");
+            // A real button called name, in the handler's own object, that the code has hidden (it or a parent inactive) or disabled does not answer a tap.
+            var named = name == null ? new GameObject[0] : Engine.objects.ToArray().Where(g => !g.destroyed && (g.name == name || PathOf(g).EndsWith("/" + name))
+                    && (PathOf(g) + "/").StartsWith(PathOf(mb.go) + "/")).ToArray();
+            if (named.Length > 0 && !named.Any(g => g.activeInHierarchy)) { Out.Line("[tap] " + cls + "." + method + ": " + name + " is hidden"); return; }
+            var shown = named.Where(g => g.activeInHierarchy).SelectMany(g => g.components).LastOrDefault(c => !c.destroyed && c.GetType().Name == "UIButton");
             if (shown != null && shown.GetType().GetProperty("isEnabled")?.GetValue(shown) is false) { Out.Line("[tap] " + cls + "." + method + ": " + name + " is disabled"); return; }
             GameObject button = null;
             if (name != null) button = new GameObject(name);
