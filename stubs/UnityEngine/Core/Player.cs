@@ -125,8 +125,8 @@ namespace UnityEngine
                     case "type":
                         string cls = rest.Split(' ')[0];
                         cls = cls.Contains('.') ? cls.Substring(0, cls.LastIndexOf('.')) : cls;
-                        if (cls != "GUI" && Active(cls) != null) shownClasses.Add(cls);
-                        else if (cls != "GUI" && !shownClasses.Contains(cls))
+                        if (cls == "GUI" || Active(cls) != null) shownClasses.Add(cls);
+                        else if (!shownClasses.Contains(cls))
                         {
                             if (held == null) { held = line; heldUntil = Time.unscaledTime + HoldSeconds; }
                             if (Time.unscaledTime < heldUntil) return true;
