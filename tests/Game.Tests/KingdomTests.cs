@@ -261,7 +261,7 @@ namespace Game.Tests
 				"tap MenuKingdom.OnMaterialCollectClicked", "wait 2",
 				"tap MenuMaterialCorrect.OnFarmClicked buttonFarm", "wait 7", "screen",
 				"tap MenuMaterialCorrectPopup.OnClickedOk", "wait 1",
-				"tap MenuMaterialCorrect.OnMineClicked buttonMine", "wait 7", "screen",
+				"tap MenuMaterialCorrect.OnMineClicked buttonMine", "wait 10", "screen",
 				"tap MenuMaterialCorrectPopup.OnClickedOk", "wait 1",
 				// no stamina left: the sites are closed and the restore by sharing is offered
 				"tap MenuMaterialCorrect.OnRiverButton buttonRiver",

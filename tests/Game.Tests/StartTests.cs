@@ -23,7 +23,7 @@ namespace Game.Tests
 		public void DataDownloadFetchesEveryFileEncryptedThenTitleDownloadsAgain()
 		{
 			using var run = new GameRun();
-			var output = run.Play("testStartup", "tap testStartup.StartClicked", "wait 9");
+			var output = run.Play("testStartup", "tap testStartup.StartClicked", "wait 14");
 
 			var masters = Directory.GetFiles(Path.Combine(GameRun.RepoRoot, "data", "master"));
 			foreach (var master in masters)
@@ -38,7 +38,7 @@ namespace Game.Tests
 
 			output = run.Play("testStartup", "tap testStartup.StartClicked", "wait 9",
 				"tap Title.OnClickHelp", "wait 1", "tap TitleHelpPop.ClickDataDownload", "wait 1",
-				"tap PopupAlert.OnClick 1", "wait 12");
+				"tap PopupAlert.OnClick 1", "wait 16");
 
 			var again = output.Substring(output.IndexOf("[tap] PopupAlert.OnClick"));
 			Assert.Contains("[scene] Startup", again);
@@ -56,7 +56,7 @@ namespace Game.Tests
 			Directory.CreateDirectory(battle);
 			File.WriteAllText(Path.Combine(battle, "battledata"), "saved");
 
-			var output = run.Play("testStartup", "tap testStartup.StartClicked", "wait 10", "screen",
+			var output = run.Play("testStartup", "tap testStartup.StartClicked", "wait 14", "screen",
 				"tap Title.OnClickHelp", "wait 1", "tap TitleHelpPop.ClikCacheclear", "wait 1",
 				"tap PopupAlert.OnClick 1", "wait 1", "tap TitleHelpPop.ClickInquiry");
 

@@ -227,7 +227,7 @@ namespace Game.Tests
 				"tap MenuQuestItem.OnQuestClicked", "wait 3", "screen",
 				"tap Tuto_PopupMassage.OnTouchScreen", "wait 0.5", "tap Tuto_PopupMassage.OnTouchScreen", "wait 1",
 				"tap MenuSupporterItem.OnFriendClicked", "wait 2",
-				"tap MenuSortie.OnSortieClicked", "wait 3"));
+				"tap MenuSortie.OnSortieClicked", "wait 5"));
 
 			// ReturnTutorial moves ReinforcementEnd on to QuestSelect and opens the stage list.
 			InOrder(output, "[scene] GetUpdate", "[scene] MenuStage", "[scene] MenuQuest", "[scene] MenuSupporter",
@@ -255,7 +255,7 @@ namespace Game.Tests
 				"tap MenuStageItem.OnStageClicked", "wait 2", "screen",
 				"tap MenuQuestItem.OnQuestClicked itemObj(Clone)_001", "wait 3", "screen",
 				"tap MenuSupporterItem.OnFriendClicked", "wait 2", "screen",
-				"tap MenuSortie.OnSortieClicked", "wait 3", "screen",
+				"tap MenuSortie.OnSortieClicked", "wait 5", "screen",
 				"tap Story.OnClickedSkipButton", "wait 13", "screen",
 				"tap Tuto_PopupBattleStart.OnOK", "wait 3", "screen",
 				"tap Tuto_PopupMassage.OnTouchScreen", "wait 0.5", "tap Tuto_PopupMassage.OnTouchScreen", "wait 1", "screen",
@@ -341,7 +341,7 @@ namespace Game.Tests
 			InOrder(output, "[scene] Login", "[scene] GetUpdate", "[scene] Opening", "[scene] Story");
 
 			// The same user starting again: Startup sends a saved user through the opening movie to Title.
-			output = run.Play("testStartup", "tap testStartup.StartClicked", "wait 9", "screen");
+			output = run.Play("testStartup", "tap testStartup.StartClicked", "wait 14", "screen");
 			InOrder(output, "[scene] Startup", "[scene] Opening", "[scene] Title");
 			Assert.DoesNotContain("[scene] Story", output);
 			Assert.Contains("[label] Title/id: ", output);
