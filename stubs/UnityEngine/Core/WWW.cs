@@ -13,7 +13,9 @@ namespace UnityEngine
 {
     public class WWW : IDisposable
     {
-        static readonly HttpClient client = new HttpClient(new HttpClientHandler { UseProxy = false }) { Timeout = TimeSpan.FromMinutes(5) };
+        // Idle pooled connections are dropped before an HttpListener server closes them (15 s after a request),
+        // so that a request is never sent on a connection that the server is closing.
+        static readonly HttpClient client = new HttpClient(new SocketsHttpHandler { UseProxy = false, PooledConnectionIdleTimeout = TimeSpan.FromSeconds(10) }) { Timeout = TimeSpan.FromMinutes(5) };
         static Dictionary<string, string> hosts;
 
         private readonly CancellationTokenSource cts = new CancellationTokenSource();
