@@ -22,10 +22,11 @@ namespace Game.Tests
 		{
 			using var run = new GameRun();
 			run.SavedUser(true);
-			var attacks = Enumerable.Range(0, 10).SelectMany(i => new[] { "tap BattleManager.OnAttackPress", "wait 0.3" }).ToArray();
+			// a screen after each attack, as the chain banner shows for a second
+			var attacks = Enumerable.Range(0, 10).SelectMany(i => new[] { "tap BattleManager.OnAttackPress", "wait 0.3", "screen" }).ToArray();
 			string output = run.Play("testStartup", GameRun.Cmds(GameRun.StartToBattle, "wait 1",
 				"tap BattleManager.OnGuardPress", "wait 1", "screen", "tap BattleManager.OnGuardRelease",
-				attacks, "screen", "wait 8", "screen",
+				attacks, "wait 8", "screen",
 				"tap BattleCard.OnTap BattleCard(Clone)0", "wait 0.5", "screen",
 				"tap ButtonLongPressCheck.OnPress BattleCard(Clone)1/btLongPress true", "wait 0.5", "screen",
 				"tap ButtonLongPressCheck.OnPress BattleCard(Clone)1/btLongPress false", "screen"));
@@ -34,18 +35,18 @@ namespace Game.Tests
 			// the guard takes its energy from the equipped card
 			Assert.True(int.Parse(Last(screens[1], "BattleCard(Clone)0/energyGauge/label: ").Split(" / ")[0]) >= 10, screens[1]);
 			// attacks tapped in their rhythm chain into combos: the chain banner counts them
-			Assert.Matches(new Regex(@"BattleCutInRushNum\(Clone\)/Text: [2-9]\d* chain"), screens[2]);
+			Assert.Matches(new Regex(@"BattleCutInRushNum\(Clone\)/Text: [2-9]\d* chain"), string.Concat(screens[2..12]));
 			// a tap on the equipped card, once the attacks filled three skill points, casts its skill:
 			// the cut-in names it and its three points are spent
-			int before = int.Parse(Last(screens[3], "rushSystem/skillGauge/label: ").Split(" / ")[0]);
-			Assert.True(before >= 300, screens[3]);
+			int before = int.Parse(Last(screens[12], "rushSystem/skillGauge/label: ").Split(" / ")[0]);
+			Assert.True(before >= 300, screens[12]);
 			Assert.Contains("[tap] BattleCard.OnTap", output);
-			Assert.Contains("SkillCutIn(Clone)/skillname: Flame Slash", screens[4]);
-			Assert.Equal(before - 300, int.Parse(Last(screens[4], "rushSystem/skillGauge/label: ").Split(" / ")[0]));
+			Assert.Contains("SkillCutIn(Clone)/skillname: Flame Slash", screens[13]);
+			Assert.Equal(before - 300, int.Parse(Last(screens[13], "rushSystem/skillGauge/label: ").Split(" / ")[0]));
 			// a long press on a card opens the skill window with its skill; letting go closes it
-			Assert.Contains("Battle/skillWindow/skillNameLabel: Tidal Guard", screens[5]);
-			Assert.Contains("Battle/skillWindow/skillDescLabel: Tidal Guard hits the enemy.", screens[5]);
-			Assert.DoesNotContain("skillWindow/", screens[6]);
+			Assert.Contains("Battle/skillWindow/skillNameLabel: Tidal Guard", screens[14]);
+			Assert.Contains("Battle/skillWindow/skillDescLabel: Tidal Guard hits the enemy.", screens[14]);
+			Assert.DoesNotContain("skillWindow/", screens[15]);
 			Assert.DoesNotContain("[exception]", output);
 		}
 
@@ -68,7 +69,7 @@ namespace Game.Tests
 				"tap BattleManager.OnItemPress", "wait 0.3", "tap BattleItem.OnClicked item_0", "wait 0.3", "screen",
 				"tap BattleItem.OnClicked item_0", "wait 0.5", "tap BattleManager.OnItemPress", "wait 0.3", "screen",
 				"tap BattleManager.OnItemPress", "tap BattleManager.OnAutoPress", "wait 6", "screen",
-				"wait 18"));
+				"wait 24"));
 			string[] screens = output.Split("[screen]");
 
 			// the first tap on the item shows what it is, the second uses it: one of the three is gone

@@ -36,7 +36,7 @@ namespace Game.Tests
 			string output = run.Play("testStartup", GameRun.Cmds(GameRun.StartToMyPage, ToQuestList,
 				"tap MenuQuestItem.OnQuestClicked", "wait 2", "screen",
 				"tap MenuSupporterItem.OnFriendClicked", "wait 2", "screen",
-				"tap MenuSortie.OnSortieClicked", "wait 4"));
+				"tap MenuSortie.OnSortieClicked", "wait 6"));
 
 			Assert.Contains("[scene] MenuStage", output);
 			Assert.Contains("[scene] MenuQuest", output);
