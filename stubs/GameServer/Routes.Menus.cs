@@ -211,10 +211,8 @@ namespace GameServer
 		// Level from the exp table of mst_card_level (rarity, growth), up to the card's limit.
 		static void ApplyExp(GameServerHost host, UserCard c)
 		{
-			JsonObject mst = host.Master.Row("mst_card", c.MstCardId);
-			uint rarity = JsonRead.U32(mst, "rarity"), growth = JsonRead.U32(mst, "growth_speed_cd");
-			uint limit = JsonRead.U32(mst, "max_lv") + c.LimitBreakCount * 5;
-			foreach (var row in host.Master.Rows("mst_card_level").Where(x => JsonRead.U32(x, "rarity") == rarity && JsonRead.U32(x, "growth_speed_cd") == growth).OrderBy(x => JsonRead.U32(x, "lv")))
+			uint limit = JsonRead.U32(host.Master.Row("mst_card", c.MstCardId), "max_lv") + c.LimitBreakCount * 5;
+			foreach (var row in host.State.CardLevels(c.MstCardId).OrderBy(x => JsonRead.U32(x, "lv")))
 			{
 				uint lv = JsonRead.U32(row, "lv");
 				if (lv <= limit && JsonRead.U32(row, "exp") <= c.Exp && lv > c.Lv) c.Lv = lv;

@@ -220,12 +220,18 @@ namespace GameServer
 			return c;
 		}
 
-		// The exp a card's level starts at: its row of mst_card_level (the card's rarity and growth).
-		public uint CardExp(ulong mstCardId, uint lv)
+		// A card's exp table: the rows of mst_card_level for its rarity and growth.
+		public IEnumerable<JsonObject> CardLevels(ulong mstCardId)
 		{
 			JsonObject mst = host.Master.Row("mst_card", mstCardId);
-			return JsonRead.U32(host.Master.Rows("mst_card_level").FirstOrDefault(x => JsonRead.U32(x, "lv") == lv
-				&& JsonRead.U32(x, "rarity") == JsonRead.U32(mst, "rarity") && JsonRead.U32(x, "growth_speed_cd") == JsonRead.U32(mst, "growth_speed_cd")), "exp");
+			uint rarity = JsonRead.U32(mst, "rarity"), growth = JsonRead.U32(mst, "growth_speed_cd");
+			return host.Master.Rows("mst_card_level").Where(x => JsonRead.U32(x, "rarity") == rarity && JsonRead.U32(x, "growth_speed_cd") == growth);
+		}
+
+		// The exp a card's level starts at.
+		public uint CardExp(ulong mstCardId, uint lv)
+		{
+			return JsonRead.U32(CardLevels(mstCardId).FirstOrDefault(x => JsonRead.U32(x, "lv") == lv), "exp");
 		}
 
 		public void AddItem(ServerUser u, ulong mstItemId, uint count)
