@@ -796,9 +796,9 @@ public class MenuGuardianDetailScene : MenuBehaviour
 		Data_card before = _hash["Before_Card"] as Data_card;
 		Data_jewel jewel = _hash["Select_Jewel"] as Data_jewel;
 		
-		// All local equipped flags are cleared before the request.
-		this.menuRoot.global.mypage.jewel_list.ForEach(n => n.isEquiped = false);
 		System.Action<bool> action = (_isRemove) => {
+			// All local equipped flags are cleared when the request is sent.
+			this.menuRoot.global.mypage.jewel_list.ForEach(n => n.isEquiped = false);
 			if ( ! _isRemove ) {
 				SoundManager.PlaySE( (uint)eSeNo.edittimeup_start );
 			}

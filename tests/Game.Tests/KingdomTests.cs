@@ -288,16 +288,26 @@ namespace Game.Tests
 			using var run = new GameRun();
 			ServerUser u = Player(run);
 			u.Jewels.Add(new UserJewel { Id = run.Server.State.NextJewelId++, MstJewelId = 1 });
-			u.Jewels.Add(new UserJewel { Id = run.Server.State.NextJewelId++, MstJewelId = 2 });
+			var garnet = new UserJewel { Id = run.Server.State.NextJewelId++, MstJewelId = 2 };
+			u.Jewels.Add(garnet);
+			u.Cards.First(c => c.MstCardId == 101).JewelId = garnet.Id;   // set on Ash
 
-			string o = run.Play("testStartup", ToKingdom(
+			// Ash's Garnet is tapped on his jewel page and its removal cancelled: it stays set, and is not for sale.
+			string o = run.Play("testStartup", GameRun.Cmds(GameRun.StartToMyPage,
+				"tap MenuGlobal.OnGuardianClicked", "wait 1",
+				"tap MenuGuardianMenuList.OnJewelClicked", "wait 2",
+				"tap MenuCardData.OnClicked 00/Card_0", "wait 2", "screen",
+				"tap GuardianJewelEquipList.OnClicked 001", "wait 1",
+				"tap PopupAlert.OnClick 0", "wait 1",
+				"tap MenuGlobal.OnHomeClicked", "wait 2",
+				"tap MenuMypage.OnKingdomClicked kingdomObj", "wait 2",
 				"tap MenuKingdom.OnStorageButton", "wait 2",
 				"tap MenuWarehouseTop.OnClickItem", "wait 2", "screen",
 				"tap MenuGlobal.OnBackClicked", "wait 2",
 				"tap MenuWarehouseTop.OnClickMaterial", "wait 2", "screen",
 				"tap MenuGlobal.OnBackClicked", "wait 2",
 				"tap MenuWarehouseTop.OnClickJewel", "wait 2", "screen",
-				"tap MenuWarehouseJewel.OnClickJewelSell", "wait 2",
+				"tap MenuWarehouseJewel.OnClickJewelSell", "wait 2", "screen",
 				"tap MenuVariousJewelListItem.OnClickSelected orgJewelListItem(Clone)_000", "wait 1",
 				"tap MenuWarehouseJewelSell.OnClickJewelSellConfirm", "wait 1",
 				"tap PopupAlert.OnClick 1", "wait 2", "screen"));
@@ -308,6 +318,7 @@ namespace Game.Tests
 			Assert.Contains("orgMaterialListItem(Clone)_000/valueHaveCount: x5", o);
 			Assert.Contains("MenuWarehouseJewel/jewelList/table/orgJewelListItem(Clone)_001/valueJewelName: Garnet of Might", o);
 			Assert.Contains("[scene] MenuWarehouseJewelSell", o);
+			Assert.DoesNotContain("jewelSellList/table/orgJewelListItem(Clone)_001", o);
 			Assert.Contains("PopupAlert(Clone)/message: Pop Up Jewel Sell Success", o);
 			Assert.Contains("jewel/sell", run.Server.Calls);
 			Assert.Equal(new ulong[] { 2 }, u.Jewels.Select(j => j.MstJewelId).ToArray());

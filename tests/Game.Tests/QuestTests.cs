@@ -189,17 +189,25 @@ namespace Game.Tests
 			using var run = new GameRun();
 			ServerUser user = run.RegisterUser(true);
 			uint zill = user.Zill;
+			var quest = run.Server.Master.Row("mst_quest", 1001);   // a card as the first-clear reward, as Forest Keeper gives
+			quest["present_cd"] = 1;
+			quest["present_id"] = 105;
+			quest["present_count"] = 1;
 			string output = run.Play("testStartup", GameRun.Cmds(ToSortie,
 				"tap MenuSortie.OnSortieClicked", "wait 8", "tap BattleManager.OnAutoPress", "wait 36",
 				"tap Story.OnClickedSkipButton", "wait 8", "screen",
-				"tap MenuQuestResult.OnOkClicked", "wait 3", "screen",
+				"tap MenuQuestResult.OnOkClicked", "wait 3", "screen", "tree",
 				"tap MenuFirstRewardPopup.OnClickedOk", "wait 3", "screen",
 				"tap MenuSupporterItem.OnFriendClicked", "wait 1",
 				"tap MenuFriendConfirmationPopup.OnClick btn_1", "wait 2",
 				"tap PopupAlert.OnClick 1", "wait 3", "screen"));
 
 			Assert.Contains("MenuQuestResult/Point/questName: First Battle", output);
-			Assert.Equal(zill + 150 + 500, user.Zill);   // the 5 slimes fought, 30 zill each, and quest 1001's first-clear reward: 500 zill
+			Assert.Equal(zill + 150, user.Zill);   // the 5 slimes fought, 30 zill each
+			Assert.Contains(105ul, user.Cards.Select(c => c.MstCardId));
+			Assert.Contains("MenuFirstRewardPopup(Clone)/reward/name: Kage the Lancer", output);
+			Assert.Contains("MenuFirstRewardPopup(Clone)/reward/card/Card(Clone): UIWidget MenuCardData", output);
+			Assert.DoesNotContain("Exception", output);
 			Assert.Contains("Follor/memberMenuList/table/memberObj(Clone)_000/userName: Helper 3", output);
 			Assert.Contains(run.Server.State.Npc(2).Id, user.Follows);
 			Assert.Contains("mypage/check", run.Server.Calls);
