@@ -164,7 +164,8 @@ namespace Game.Tests
 			// below load from), to a battle, and to the motion check
 			var title = run.Play("Test", "tap GUI.Button Title", "wait 10");
 			var battle = run.Play("Test", "tap GUI.Button Start", "wait 3", "screen");
-			var motion = run.Play("Test", "tap GUI.Button Motion Play", "wait 1");
+			var motion = run.Play("Test", "tap GUI.Button Motion Play", "wait 1",
+				"tap GUI.Button Sword", "wait 1", "tap GUI.Button Back", "wait 1", "tap GUI.Button heal", "wait 1", "tree");
 			string[] scenes = { "TestSpine", "TestSpine2", "TestSpineM", "TestSpine3", "TestNavigation", "TestPackTexture", "TestStateTransition", "SkillCutinPositionEditor", "TestMotionCheck" };
 			var outputs = scenes.Select(s => run.Play(s, "wait 1", "key UpArrow", "key RightArrow", "key LeftArrow", "key DownArrow",
 				"tap GUI.Button Attack", "tap GUI.Button Damage", "tap GUI.Button Sword", "wait 1", "tree")).ToArray();
@@ -180,6 +181,8 @@ namespace Game.Tests
 			Assert.Contains("Spine LoadEnd", outputs[2]);
 			// the motion check's player is built and takes the sword
 			Assert.Contains("/BattlePlayer(Clone)/ch_1(Clone)/Root/Waist/RightWrist/wp_01001(Clone)", outputs[8]);
+			// its Back button leads from the sword's clips to the weapons again, and the healer's weapon is taken
+			Assert.Contains("/wp_11001(Clone)", motion);
 			Assert.All(outputs.Append(title).Append(battle).Append(motion), o => Assert.DoesNotContain("[exception]", o));
 		}
 

@@ -95,8 +95,14 @@ namespace Game.Tests
 			bob.Follows.Add(u.Id);
 			ulong helper3 = run.Server.State.Npc(2).Id;   // the server's helpers, Helper 1 to 3
 			u.Follows.Add(helper3);
+			for (int i = 1; i <= 6; i++) run.Server.State.CreateUser("Fan " + i).Follows.Add(u.Id);
 			string o = Play(run, GameRun.Cmds(OpenFriend, "screen",
+				// seven followers: the list is dragged up to bring the 7th row in, and he is followed back
 				"tap MenuFriend.OnFollowerButtonClicked", "wait 2", "screen",
+				"drag tableBox 0 240", "wait 1", "screen",
+				"tap MenuFriendListItem.OnFriendClicked dummyPrefab(Clone)_006/itemObj(Clone)", "wait 1",
+				"tap MenuFriendConfirmationPopup.OnClick Btn_1", "wait 1",
+				"tap PopupAlert.OnClick 0", "wait 1",
 				"tap MenuGlobal.OnBackClicked", "wait 1.5",
 				// an unknown code is refused
 				"tap MenuFriend.OnSearchFriendButtonClicked", "wait 1",
@@ -116,23 +122,26 @@ namespace Game.Tests
 				"tap MenuFriendConfirmationPopup.OnClick Btn_1", "wait 1", "screen",
 				"tap PopupAlert.OnClick 0", "wait 1",
 				"tap MenuGlobal.OnBackClicked", "wait 1.5",
-				// the follow list holds Helper 3 and him: unfollow him
+				// the follow list holds Helper 3, the 7th follower and him: unfollow him
 				"tap MenuFriend.OnFollowButtonClicked", "wait 2", "screen",
-				"tap MenuFriendListItem.OnFriendClicked dummyPrefab(Clone)_001/itemObj(Clone)", "wait 1",
+				"tap MenuFriendListItem.OnFriendClicked dummyPrefab(Clone)_002/itemObj(Clone)", "wait 1",
 				"tap MenuFriendConfirmationPopup.OnClick Btn_1", "wait 1", "screen"));
 			Assert.Contains("MenuFriend/inviteButton/label: Invite friends", o);
 			Assert.Contains("[scene] MenuFriendList", o);
 			Assert.Contains("itemObj(Clone)/userName: Bob", o);
-			Assert.Contains("notFoundRoot/message: No player has that id.", o);
+			Assert.Contains("notFoundRoot/message: No player has that name or id.", o);
 			Assert.Contains("PopupAlert(Clone)/title: Friend Follow Completion", o);
 			Assert.Contains("PopupAlert(Clone)/title: Friend Un Follow Completion", o);
 			Assert.DoesNotContain("[exception]", o);
 			for (int i = 0; i < 3; i++)
 				Assert.Contains("table/dummyPrefab(Clone)_00" + i + "/itemObj(Clone)/userName: Helper " + (i + 1), o);
-			Assert.Contains("table/dummyPrefab(Clone)_001/itemObj(Clone)/userName: Bob", o);
-			Assert.Equal(new[] { "follow/search", "follow/search", "follow/search", "follow/follow", "follow/unFollow" },
+			string dragged = o.Substring(o.IndexOf("[drag]"));
+			Assert.Contains("table/dummyPrefab(Clone)_006/itemObj(Clone)/userName: Fan 6", dragged);
+			Assert.Contains("table/dummyPrefab(Clone)_006/itemObj(Clone)/parent/Card(Clone)/statusLabel: Common Lv1", dragged);
+			Assert.Contains("table/dummyPrefab(Clone)_002/itemObj(Clone)/userName: Bob", o);
+			Assert.Equal(new[] { "follow/follow", "follow/search", "follow/search", "follow/search", "follow/follow", "follow/unFollow" },
 				run.Server.Calls.Where(c => c.StartsWith("follow/")));
-			Assert.Equal(new[] { helper3 }, u.Follows);
+			Assert.Equal(new[] { helper3, run.Server.State.Users.Values.Single(x => x.Name == "Fan 6").Id }, u.Follows);
 		}
 
 		[Fact]

@@ -1,5 +1,5 @@
 // The player (own code): the stand-in for the Unity player's main loop, driven by input commands on stdin.
-//   tap Class.Method [name] [true|false] | tap GUI.Button text | touch | key KeyCode (down for one frame) | type Class.field text | wait S | screen | tree (debug: all objects) | quit
+//   tap Class.Method [name] [true|false] | tap GUI.Button text | touch | drag name dx dy | key KeyCode (down for one frame) | type Class.field text | wait S | screen | tree (debug: all objects) | quit
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -120,6 +120,7 @@ namespace UnityEngine
                         waitUntil = Time.unscaledTime + float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture);
                         break;
                     case "touch": Input.pressRequested = true; Out.Line("[touch]"); break;
+                    case "drag": Drag(rest); break;
                     case "key": Input.keyRequests.Add((KeyCode)Enum.Parse(typeof(KeyCode), rest, true)); Out.Line("[key] " + rest); break;
                     case "tap":
                     case "type":
@@ -227,6 +228,32 @@ namespace UnityEngine
                 if (curF != null) curF.SetValue(null, old); else if (curP != null && curP.CanWrite) curP.SetValue(null, old);
                 if (button != null) Engine.Destroy(button, 0f);
             }
+        }
+
+        // A finger's drag on the shown object called name (a list's UIDragScrollView): NGUI's press, drag by (dx, dy)
+        // and release, sent to it with UICamera.currentTouch holding the delta.
+        static void Drag(string rest)
+        {
+            var parts = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            var g = parts.Length == 3 ? Engine.objects.ToArray().LastOrDefault(o => !o.destroyed && o.activeInHierarchy && (o.name == parts[0] || PathOf(o).EndsWith("/" + parts[0]))) : null;
+            var camera = Engine.FindType("UICamera");
+            if (g == null || camera == null) { Out.Line("[error] drag: expected a shown object, dx and dy"); return; }
+            var inv = System.Globalization.CultureInfo.InvariantCulture;
+            var delta = new Vector2(float.Parse(parts[1], inv), float.Parse(parts[2], inv));
+            var touch = Activator.CreateInstance(camera.GetNestedType("MouseOrTouch"));
+            touch.GetType().GetField("delta").SetValue(touch, delta);
+            touch.GetType().GetField("pressed").SetValue(touch, g);
+            var current = camera.GetField("currentTouch");
+            object old = current.GetValue(null);
+            current.SetValue(null, touch);
+            Out.Line("[drag] " + parts[0]);
+            try
+            {
+                g.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+                g.SendMessage("OnDrag", delta, SendMessageOptions.DontRequireReceiver);
+                g.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+            }
+            finally { current.SetValue(null, old); }
         }
 
         static void TypeText(string rest)

@@ -18,9 +18,9 @@ namespace UnityEngine
         public static bool enabled { get; set; } = true;
         public static int depth { get; set; }
 
-        // The text of the button that the player's input pressed, until the end of the next OnGUI pass.
+        // The text of the button that the player's input pressed (read as the player reads it, trimmed), until the end of the next OnGUI pass.
         internal static string pressed;
-        public static bool Button(Rect position, string text) { return text != null && text == pressed; }
+        public static bool Button(Rect position, string text) { return text != null && text.Trim() == pressed; }
         public static bool Button(Rect position, string text, GUIStyle style) { return Button(position, text); }
         public static bool Button(Rect position, Texture image) { return false; }
         public static void Label(Rect position, string text) { }
