@@ -13,9 +13,7 @@ namespace UnityEngine
 {
     public class WWW : IDisposable
     {
-        // Idle pooled connections are dropped before an HttpListener server closes them (15 s after a request),
-        // so that a request is never sent on a connection that the server is closing.
-        static readonly HttpClient client = new HttpClient(new SocketsHttpHandler { UseProxy = false, PooledConnectionIdleTimeout = TimeSpan.FromSeconds(10) }) { Timeout = TimeSpan.FromMinutes(5) };
+        static readonly HttpClient client = new HttpClient(new SocketsHttpHandler { UseProxy = false }) { Timeout = TimeSpan.FromMinutes(5) };
         static Dictionary<string, string> hosts;
 
         private readonly CancellationTokenSource cts = new CancellationTokenSource();
@@ -79,6 +77,9 @@ namespace UnityEngine
                     return;
                 }
                 var req = new HttpRequestMessage(post == null ? HttpMethod.Get : HttpMethod.Post, target);
+                // Each request on a connection of its own, closed after it: none is sent on a connection that an
+                // HttpListener server is closing (it closes one idle 15 s), nor sent again by HttpClient when that happens.
+                req.Headers.ConnectionClose = true;
                 if (post != null)
                 {
                     req.Content = new ByteArrayContent(post);
