@@ -152,11 +152,17 @@ namespace UnityEngine
             if (t == null || !typeof(MonoBehaviour).IsAssignableFrom(t)) return null;
             if (name != null)
             {
-                var named = Engine.objects.ToArray().Where(g => !g.destroyed && g.activeInHierarchy && (g.name == name || PathOf(g).EndsWith("/" + name)))
+                var named = Shown(name)
                     .SelectMany(g => g.components).LastOrDefault(c => !c.destroyed && t.IsInstanceOfType(c));
                 if (named != null) return (MonoBehaviour)named;
             }
             return Engine.FindObjectOfType(t) as MonoBehaviour;
+        }
+
+        // The live, shown objects called name (or whose path ends in "/name").
+        static IEnumerable<GameObject> Shown(string name)
+        {
+            return Engine.objects.ToArray().Where(g => !g.destroyed && g.activeInHierarchy && (g.name == name || PathOf(g).EndsWith("/" + name)));
         }
 
         static void Tap(string rest)
@@ -216,7 +222,7 @@ namespace UnityEngine
                     else if (btn != null && ps[0].ParameterType.IsInstanceOfType(btn)) a[0] = btn;
                     else if (ps[0].ParameterType == typeof(int) && int.TryParse(name, out var n)) a[0] = n;   // an EventDelegate's int argument (PopupAlert.OnClick 1)
                     else if (name != null && typeof(Component).IsAssignableFrom(ps[0].ParameterType))          // an EventDelegate's component argument: that component on the object called name
-                        a[0] = Engine.objects.ToArray().Where(g => !g.destroyed && g.activeInHierarchy && (g.name == name || PathOf(g).EndsWith("/" + name)))
+                        a[0] = Shown(name)
                             .SelectMany(g => g.components).LastOrDefault(c => !c.destroyed && ps[0].ParameterType.IsInstanceOfType(c));
                     for (int i = 0; i < ps.Length; i++) if (a[i] == null && ps[i].ParameterType.IsValueType) a[i] = Activator.CreateInstance(ps[i].ParameterType);
                 }
@@ -235,7 +241,7 @@ namespace UnityEngine
         static void Drag(string rest)
         {
             var parts = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            var g = parts.Length == 3 ? Engine.objects.ToArray().LastOrDefault(o => !o.destroyed && o.activeInHierarchy && (o.name == parts[0] || PathOf(o).EndsWith("/" + parts[0]))) : null;
+            var g = parts.Length == 3 ? Shown(parts[0]).LastOrDefault() : null;
             var camera = Engine.FindType("UICamera");
             if (g == null || camera == null) { Out.Line("[error] drag: expected a shown object, dx and dy"); return; }
             var inv = System.Globalization.CultureInfo.InvariantCulture;
