@@ -75,6 +75,12 @@ public class AnimationEndCallback : MonoBehaviour {
 
         clip = currentInfo[0].clip;
 
+		foreach (AnimationEvent existing in clip.events) {
+			if (existing.functionName == "FinishAnim" && Mathf.Approximately (existing.time, clip.length)) {
+				yield break;
+			}
+		}
+
 		AnimationEvent animEvent = new AnimationEvent ();
 		animEvent.functionName = "FinishAnim";
 		animEvent.time = clip.length;
