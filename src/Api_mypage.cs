@@ -145,7 +145,7 @@ public class Api_mypage : DataBase
 			this.UpdateItemList( tmpItemList );
 			break;
 		case eUpdateType.Item_set:
-			List<Data_item> tmpItemSet = _data.CreateList<Data_item>( "item_Set" );
+			List<Data_item> tmpItemSet = _data.CreateList<Data_item>( "item_set" );
 			item_set = tmpItemSet;
 			break;
 		case eUpdateType.Banner_list:
