@@ -427,10 +427,12 @@ public class BattleAttackEffect : MonoBehaviour
 						}
 						else
 						{
+							// The count was raised once already; one more per extra target.
+							endEffectCount += list.Count - 1;
 							foreach ( BattleChara chara in list )
 							{
 								// With several targets, each gets its own instance; every instance
-								// reports its end, but the count was raised only once.
+								// reports its end, and the count covers every instance.
 								GameObject obj = CreateEffectObj( effObj );
 								chara.SetEffect( obj, effectSetings[effectID].partsName, effectSetings[effectID].offset );
 							}
