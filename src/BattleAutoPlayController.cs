@@ -164,6 +164,7 @@ public class BattleAutoPlayController : SingletonMonoBehaviour<BattleAutoPlayCon
 					}
 
 					// 使用するカードで攻撃モード
+					useSkillFlag = false;
 					if ( nowcard.CheckAttackSkill () )
 					{
 						// スキル使用可能かチェック
