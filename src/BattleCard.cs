@@ -159,6 +159,7 @@ public class BattleCard : MonoBehaviour {
 	protected bool chargeEnergyFlag {get;set;}
 
 	private bool equipnewCard;
+	private int baseCardHeight = -1;
 	
 	public UIAtlas cardAtlas {
 		get {
@@ -208,6 +209,11 @@ public class BattleCard : MonoBehaviour {
 		if(this.data_card != null){
 			
 			this.emptyFlag = false;
+			weaponIcon.enabled = true;
+			cardFrame.enabled = true;
+			button.enabled = true;
+			useSkillWindow.SetActive(true);
+			buttonCollider.enabled = true;
 
 			var ability = SingletonMonoBehaviour<BattlePlayerManager>.Instance.myPlayer.playerAbility;
 			// Each stat is card base plus sub-deck bonus for this slot plus the player ability
@@ -267,7 +273,10 @@ public class BattleCard : MonoBehaviour {
 		cardSprite.type = UIBasicSprite.Type.Advanced;
 		cardSprite.topType = UIBasicSprite.AdvancedType.Invisible;
 		cardSprite.bottomType = UIBasicSprite.AdvancedType.Invisible;
-		cardSprite.height = cardSprite.height + num * 2;
+		if(baseCardHeight < 0){
+			baseCardHeight = cardSprite.height;
+		}
+		cardSprite.height = baseCardHeight + num * 2;
 
 		DisarmCard();
 	}
@@ -335,6 +344,7 @@ public class BattleCard : MonoBehaviour {
 			if(nowEnergy >= maxEnergy){
 				nowEnergy = maxEnergy;
 				StopChargeEnergy();
+				EnergyMax();
 				if(lockFlag){
 					UnLock();
 				}
