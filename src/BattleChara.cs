@@ -286,12 +286,12 @@ public abstract class BattleChara : MonoBehaviour
 	public void AddChangeInState(BattleChangeInState.eChangeInState stateType, BattleChangeInState.eLimitJudge judgeType , BattleChangeInState.eMakerState makerType, 
 	                                   int JudgeMaxCount, float abilityAppend, float effect, byte[] targetAttr,byte[] targetWeaponCd)
 	{
-		AddChangeInState(stateType, judgeType, makerType, effect, (float)JudgeMaxCount, abilityAppend, targetAttr,targetWeaponCd);
+		AddChangeInState(stateType, judgeType, makerType, (float)JudgeMaxCount, abilityAppend, effect, targetAttr,targetWeaponCd);
 	}
 	public void AddChangeInState(BattleChangeInState.eChangeInState stateType, BattleChangeInState.eMakerState makerType, 
 	                           float param, float limit, float  abilityAppend)
 	{
-		AddChangeInState(stateType, BattleChangeInState.eLimitJudge.None, makerType, param, limit, abilityAppend, new byte[]{0}, new byte[]{0});
+		AddChangeInState(stateType, BattleChangeInState.eLimitJudge.None, makerType, limit, abilityAppend, param, new byte[]{0}, new byte[]{0});
 	}
 
 	public virtual void RemoveChangeInState(BattleChangeInState.eChangeInState stateType)
