@@ -74,6 +74,13 @@ public BattleEnemyMotionControl(){}
 		// 指定されたアクションのモーションデータを取得
 		sMotionData? motionData = null;
 		motionData = this.GetMotionData(actionName);
+		if(motionData == null) {
+			if(endCallback != null) {
+				endCallback();
+				endCallback = null;
+			}
+			return;
+		}
 
 		string[] animNames = GetAnimName(motionData);
 
