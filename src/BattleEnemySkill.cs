@@ -384,10 +384,10 @@ public class BattleEnemySkill : MonoBehaviour {
 			SkillHitChangeInStateTarget (true, BattleChangeInState.eChangeInState.DefDownMultiplication, BattleChangeInState.eLimitJudge.ActionSeconds, mstSkill.timer, attr, weaponCd);
 			break;
 		case BattleSkillBase.eSkillType.EnergyUpFixedValue:
-			SkillHitChangeInStateTarget (true, BattleChangeInState.eChangeInState.SpdUPAdd, BattleChangeInState.eLimitJudge.ActionSeconds, mstSkill.timer, attr, weaponCd);
+			SkillHitChangeInStateTarget (false, BattleChangeInState.eChangeInState.SpdUPAdd, BattleChangeInState.eLimitJudge.ActionSeconds, mstSkill.timer, attr, weaponCd);
 			break;
 		case BattleSkillBase.eSkillType.EnergyUpPercent:
-			SkillHitChangeInStateTarget (true, BattleChangeInState.eChangeInState.SpdUPMultiplication, BattleChangeInState.eLimitJudge.ActionSeconds, mstSkill.timer, attr, weaponCd);
+			SkillHitChangeInStateTarget (false, BattleChangeInState.eChangeInState.SpdUPMultiplication, BattleChangeInState.eLimitJudge.ActionSeconds, mstSkill.timer, attr, weaponCd);
 			break;
 		case BattleSkillBase.eSkillType.EnergyDownFixedValue:
 			SkillHitChangeInStateTarget (true, BattleChangeInState.eChangeInState.SpdDownAdd, BattleChangeInState.eLimitJudge.ActionSeconds, mstSkill.timer, attr, weaponCd);
