@@ -315,7 +315,7 @@ public class BattleManagerPhoton : Photon.MonoBehaviour {
     private void RecvPlayerAttack(string userId, byte cardNo, int motionCombo, string enemyUniqueIds, bool move, float offset) {
         var player = GetMultiPlayer (userId);
         if (null != player) {
-            var ids = enemyUniqueIds.Split(',');
+            var ids = enemyUniqueIds.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             List<BattleChara> targetList = ids.Join(SingletonMonoBehaviour<BattleEnemyManager>.Instance.GetEnemyList(), (id) => ulong.Parse(id), (enemy) => enemy.unique_id, (id, enemy) => enemy as BattleChara).ToList();
             player.Attack(cardNo, motionCombo, targetList, move, offset);
         }
@@ -433,8 +433,8 @@ public class BattleManagerPhoton : Photon.MonoBehaviour {
         if (null != player) {
             player.AddChangeInState((BattleChangeInState.eChangeInState)stateType, (BattleChangeInState.eLimitJudge)judgeType, (BattleChangeInState.eMakerState)makerType,
                                     JudgeMax, effect, abilityAppend,
-            	                    targetAttr.Split(',').Select(t => byte.Parse(t)).ToArray(),
-                                    targetWeaponCd.Split(',').Select(t => byte.Parse(t)).ToArray());
+            	                    targetAttr.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(t => byte.Parse(t)).ToArray(),
+                                    targetWeaponCd.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(t => byte.Parse(t)).ToArray());
         }
     }
     
@@ -466,8 +466,8 @@ public class BattleManagerPhoton : Photon.MonoBehaviour {
         var player = SingletonMonoBehaviour<BattlePlayerManager>.Instance.myPlayer;
         player.AddChangeInState((BattleChangeInState.eChangeInState)stateType, (BattleChangeInState.eLimitJudge)judgeType, (BattleChangeInState.eMakerState)makerType,
                                 JudgeMax, effect, abilityAppend,
-            	                targetAttr.Split(',').Select(t => byte.Parse(t)).ToArray(),
-                                targetWeaponCd.Split(',').Select(t => byte.Parse(t)).ToArray());
+            	                targetAttr.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(t => byte.Parse(t)).ToArray(),
+                                targetWeaponCd.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(t => byte.Parse(t)).ToArray());
     }
     
     /// <summary>
@@ -798,7 +798,7 @@ public class BattleManagerPhoton : Photon.MonoBehaviour {
         if (null != enemy) {
             enemy.AddChangeInState((BattleChangeInState.eChangeInState)stateType, (BattleChangeInState.eLimitJudge)judgeType, (BattleChangeInState.eMakerState)makerType,
                                    JudgeMax, effect, abilityAppend,
-                                   targetAttr.Split(',').Select(t => byte.Parse(t)).ToArray(), targetWeaponCd.Split(',').Select(t => byte.Parse(t)).ToArray(),
+                                   targetAttr.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(t => byte.Parse(t)).ToArray(), targetWeaponCd.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(t => byte.Parse(t)).ToArray(),
                                    false);
         }
     }
