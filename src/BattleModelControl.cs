@@ -197,24 +197,36 @@ public class BattleModelControl : MonoBehaviour
     }
 
     /// <summary>
-    /// The same array goes to every renderer, and the colour lists are not refreshed, so
-    /// SetOriginalColor may afterwards index colours that no longer line up.
+    /// The same array goes to every renderer, and the colour lists are re-recorded from the
+    /// new materials so SetOriginalColor stays in step with them.
     /// </summary>
     public void SetMaterials(Material[] mats)
     {
         if (mesh != null)
         {
+            meshColors.Clear();
             foreach (MeshRenderer m in mesh)
             {
                 m.materials = mats;
+                foreach (var mat in m.materials)
+                {
+                    if (mat.HasProperty("_Color"))
+                        meshColors.Add(mat.color);
+                }
             }
         }
 
         if (skinMesh != null)
         {
+            skinMeshColors.Clear();
             foreach (SkinnedMeshRenderer s in skinMesh)
             {
                 s.materials = mats;
+                foreach (var mat in s.materials)
+                {
+                    if (mat.HasProperty("_Color"))
+                        skinMeshColors.Add(mat.color);
+                }
             }
         }
     }
@@ -709,9 +721,15 @@ public class BattleModelControl : MonoBehaviour
     }
 
     public void SetWeaponStopGuardCallback(System.Action callback) {
-        // Only the right-hand weapon receives the callback, and it is not null-checked, so calling
-        // this with no right weapon throws.
-        this.rightWeaponControl.SetStopGuardCallback( callback );
+        // Each equipped weapon receives the callback; a missing weapon is skipped.
+        if (this.rightWeaponControl != null)
+        {
+            this.rightWeaponControl.SetStopGuardCallback( callback );
+        }
+        if (this.leftWeaponControl != null)
+        {
+            this.leftWeaponControl.SetStopGuardCallback( callback );
+        }
     }
 
     //=============================================================================
