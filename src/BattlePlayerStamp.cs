@@ -79,6 +79,8 @@ public class BattlePlayerStamp : MonoBehaviour
 		Tween(0.0f, 1.0f, 0.2f, "easeOutBack");
 		m_Wait = 2.0f;
 
+		// Yields once so the handle is cleared only after StartCoroutine has returned it.
+		yield return null;
 		m_PopCoroutine = null;
 		yield break;
 	}
