@@ -91,9 +91,8 @@ public class BattleSkill_wp08_0 : BattleSkillBase
 				yield return null;
 			}
 			position = modelCtr.position + (modelCtr.position - targetChara.model.transform.position).normalized * 6f;
-			// Rotates the sum of attacker position and offset, not the offset alone, so the pivot
-			// distance grows with the attacker's distance from the origin.
-			position = UtilVector3.RotateAround(modelCtr.position + position, modelCtr.position, isVec ? 30 : (-30));
+			// Rotates the shot position about the attacker, keeping its distance from the attacker.
+			position = UtilVector3.RotateAround(position, modelCtr.position, isVec ? 30 : (-30));
 			position.y = 0.2f;
 			target = modelCtr.position + (targetChara.model.transform.position - modelCtr.position).normalized * 2f;
 			target.y = 0.5f;
