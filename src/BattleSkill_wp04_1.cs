@@ -77,7 +77,7 @@ public class BattleSkill_wp04_1 : BattleSkillBase
 			Vector3 modelDum = modelCtr.position - targetChara.model.transform.position;
             // Orbit point five times the target-to-attacker offset, swung 70 degrees around the
             // attacker; with a 2-unit gap the camera ends about 10 units out.
-            Vector3 posEnd = UtilVector3.RotateAround(modelDum * 5f, modelCtr.position, isVec ? 70 : -70);
+            Vector3 posEnd = UtilVector3.RotateAround(modelCtr.position + modelDum * 5f, modelCtr.position, isVec ? 70 : -70);
             posEnd.y = 3.5f;
 			float rollEnd = 6f;
 			float time = 0f;
@@ -95,14 +95,14 @@ public class BattleSkill_wp04_1 : BattleSkillBase
 			yield return new WaitForSeconds(0.6f);
 			roll = 0f;
 			// Hard cut to a low shot from the opposite side with roll cleared.
-			position = UtilVector3.RotateAround(modelDum * 5f, modelCtr.position, isVec ? -40 : 40);
+			position = UtilVector3.RotateAround(modelCtr.position + modelDum * 5f, modelCtr.position, isVec ? -40 : 40);
 			position.y = 0.3f;
 			yield return new WaitForSeconds(0.5f);
 			tagStart = target;
 			tagEnd = Vector3.Lerp(targetChara.model.transform.position, modelCtr.position, 0.2f);
 			tagEnd.y = 0.5f;
 			posStart = position;
-			posEnd = UtilVector3.RotateAround(modelDum * 5f, modelCtr.position, isVec ? -10 : 10);
+			posEnd = UtilVector3.RotateAround(modelCtr.position + modelDum * 5f, modelCtr.position, isVec ? -10 : 10);
 			posEnd.y = 3f;
 			time = 0f;
 			endTime = 1.4f;
@@ -118,7 +118,7 @@ public class BattleSkill_wp04_1 : BattleSkillBase
 			tagEnd = Vector3.Lerp(targetChara.model.transform.position, modelCtr.position, 0.4f);
 			tagEnd.y = 0.4f;
 			posStart = position;
-			posEnd = UtilVector3.RotateAround(modelDum * 3f, modelCtr.position, isVec ? -20 : 20);
+			posEnd = UtilVector3.RotateAround(modelCtr.position + modelDum * 3f, modelCtr.position, isVec ? -20 : 20);
 			posEnd.y = 0.3f;
 			time = 0f;
 			endTime = 0.3f;

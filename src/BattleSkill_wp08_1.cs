@@ -82,7 +82,7 @@ public class BattleSkill_wp08_1 : BattleSkillBase
 			base.position = this.modelCtr.position - this.targetChara.model.transform.position;
 			this.position = this.position.normalized * 15f;
 			// isVec picks the side of the orbit, so the camera mirrors to +55 or -55 degrees.
-			base.position = UtilVector3.RotateAround(base.position, this.modelCtr.position, (!base.isVec) ? -55f : 55f);
+			base.position = UtilVector3.RotateAround(this.modelCtr.position + base.position, this.modelCtr.position, (!base.isVec) ? -55f : 55f);
 			base.position.y = 4f;
 			base.target = this.modelCtr.position;
 			base.target.y = 0.5f;

@@ -80,7 +80,7 @@ public class BattleSkill_wp09_0 : BattleSkillBase
 			base.position = this.modelCtr.position - this.targetChara.model.transform.position;
 			this.position = this.position.normalized * 15f;
 			// isVec mirrors the orbit to +55 or -55 degrees.
-			base.position = UtilVector3.RotateAround(base.position, this.modelCtr.position, (!base.isVec) ? -55f : 55f);
+			base.position = UtilVector3.RotateAround(this.modelCtr.position + base.position, this.modelCtr.position, (!base.isVec) ? -55f : 55f);
 			base.position.y = 4f;
 			base.target = this.modelCtr.position;
 			base.target.y = 0.5f;

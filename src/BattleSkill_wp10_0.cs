@@ -78,7 +78,7 @@ public class BattleSkill_wp10_0 : BattleSkillBase
 			base.roll = 0f;
 			base.position = this.modelCtr.position - this.targetChara.model.transform.position;
 			this.position = this.position.normalized * 15f;
-			base.position = UtilVector3.RotateAround(base.position, this.modelCtr.position, (!base.isVec) ? -55f : 55f);
+			base.position = UtilVector3.RotateAround(this.modelCtr.position + base.position, this.modelCtr.position, (!base.isVec) ? -55f : 55f);
 			base.position.y = 4f;
 			base.target = this.modelCtr.position;
 			base.target.y = 0.5f;
