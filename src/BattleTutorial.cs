@@ -842,7 +842,7 @@ public class BattleTutorial : SingletonMonoBehaviour<BattleTutorial>
 			{
 			case 1:
 				this.SwitchGuardianWindow.SetMessage(stringArray[tutoMessageCount]);
-				supportObj.SetActive(false);
+				supportObj.SetActive(true);
 				break;
 			case 2:
 				tutoWindowEnd = true;
