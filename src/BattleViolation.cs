@@ -56,7 +56,7 @@ public class BattleViolation : MonoBehaviour
 		// Point mode uses a 20 maximum, matching the top tier threshold below.
 		m_ViolationGauge.Initialize( 20.0f, 0.0f );
 		m_ViolationGaugeForeground.spriteName = "btn_vt02";
-		m_Index = 0;
+		UpdateViolationMode( 0 );
 	}
 
 	public void UpdateViolationPoint( int point )
