@@ -298,8 +298,8 @@ public static class ClassExtension
 	}
 
     /// <summary>
-    /// string, string[] and int[] are printed inline. Any other reference-type field with a value,
-    /// arrays included, is expanded recursively after the inline fields.
+    /// string, string[] and arrays of value types are printed inline. Any other reference-type field
+    /// with a value, arrays included, is expanded recursively after the inline fields.
     /// </summary>
     private static bool IsCheckClassType(FieldInfo f)
     {
@@ -308,7 +308,7 @@ public static class ClassExtension
 
 
         Type type = f.FieldType;
-        if (type == typeof(string) || type == typeof(string[]) || type == typeof(int[]))
+        if (type == typeof(string) || type == typeof(string[]) || (type.IsArray && type.GetElementType().IsValueType))
             return false;
 
         return true;
