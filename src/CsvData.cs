@@ -54,8 +54,11 @@ public class CsvData
 			}
 		}
 
-		// Only text ended by a line break becomes a row; a last line with no trailing newline is
-		// dropped.
+		// A last line with no trailing newline still becomes a row.
+		if (row.Count > 0 || cell.Length > 0) {
+			row.Add (cell);
+			list.Add (row);
+		}
 		int rn = list.Count;
 		if (rn <= 0) {
 			return false;
