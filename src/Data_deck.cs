@@ -146,12 +146,12 @@ public class Data_deck : DataBase
 			return 0u;
 		}
 		float num = 0f;
-		// Stops at the first null group or null card, so later groups are not counted.
+		// Skips null groups; a null card ends the count.
 		foreach (Data_card[] array in this.sub)
 		{
 			if (array == null)
 			{
-				return (uint)num;
+				continue;
 			}
 			foreach (Data_card data_card in array)
 			{
@@ -180,7 +180,7 @@ public class Data_deck : DataBase
 		{
 			if (array == null)
 			{
-				return (uint)num;
+				continue;
 			}
 			foreach (Data_card data_card in array)
 			{
@@ -209,7 +209,7 @@ public class Data_deck : DataBase
 		{
 			if (array == null)
 			{
-				return (uint)num;
+				continue;
 			}
 			foreach (Data_card data_card in array)
 			{
