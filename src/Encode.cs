@@ -18,9 +18,8 @@ public static class Encode
             // bytes are what the checks below scan.
             bw.Write(strings);
 
-            // GetBuffer returns the stream's whole internal array, so length also covers unused
-            // capacity beyond the bytes written.
-            byte[]	bytes	= ms.GetBuffer();
+            // ToArray returns only the bytes written, so length excludes unused capacity.
+            byte[]	bytes	= ms.ToArray();
             int		length	= bytes.Length;
 
             byte	c1;
