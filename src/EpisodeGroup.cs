@@ -181,9 +181,9 @@ public class EpisodeGroup : MonoBehaviour
 			obj.SetActive(true);
 			float depth = -43;
 			if(mstStoryIdList.Count > ONE_LINE) {
-				// Past five scenes, the first row shifts down 3 and all later rows share one
-				// offset 85 lower, so a third row lies on the second.
-				depth += i < ONE_LINE ? -3 : -85;
+				// Past five scenes, the first row shifts down 3, the second row sits 85 lower,
+				// and each later row lies a further MAX_HAEIGHT below the one before.
+				depth += i < ONE_LINE ? -3 : -85 - MAX_HAEIGHT * (rows - 1);
 			}
 			obj.transform.localPosition = new Vector3 (-110 + MAX_WIDTH * (i%ONE_LINE), depth);
 			
