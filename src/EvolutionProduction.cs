@@ -123,9 +123,9 @@ public class EvolutionProduction : MonoBehaviour
 			ResouucesTextureLoad.Invoke(i);
 			i++;
 		}
-		// Stops waiting once both loads report, endCnt reaching 2, or once the fade ends, so a
-		// texture may still be null when assigned.
-		while (Fade.isFade && endCnt <= 1)
+		// Waits until both loads report, endCnt reaching 2, so the textures are ready when
+		// assigned.
+		while (endCnt <= 1)
 		{
 			yield return null;
 		}
@@ -198,6 +198,7 @@ public class EvolutionProduction : MonoBehaviour
 			AnimatorStateInfo currentAnimatorStateInfo = this.animator.GetCurrentAnimatorStateInfo(0);
 			this.animator.Play(currentAnimatorStateInfo.nameHash, 0, 1f);
 			this.TapTextAnimation();
+			this.isCall = true;
 			if (this.finishCallback != null)
 			{
 				this.finishCallback(true);
