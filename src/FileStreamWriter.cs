@@ -14,7 +14,7 @@ public class FileStreamWriter : FileIO.IFileWriter
     public void Write(bool value) { write.Write(value); }
     public void Write(char value) { write.Write(value); }
     public void Write(char[] buffer) { write.Write(buffer); }
-    public void Write(byte[] buffer) { write.Write(buffer); }
+    public void Write(byte[] buffer) { write.Flush(); write.BaseStream.Write(buffer, 0, buffer.Length); }
     public void Write(decimal value) { write.Write(value); }
     public void Write(double value) { write.Write(value); }
     public void Write(int value) { write.Write(value); }
