@@ -432,8 +432,8 @@ public class GuardianOrganization : MonoBehaviour
 
             _menuCard.SetTeamNumber(this.selectDeckCardIndex);
 
-            // The slot view is set up in a coroutine that reads selectDeckCardIndex when it runs.
-            // The index is reset to -1 a few lines below.
+            // The slot view is set up in a coroutine that keeps selectDeckCardIndex as it starts,
+            // before the index is reset to -1 a few lines below.
             this.StartCoroutine(SetCardAtlasData(_menuCard));
 
             if (this.tmpDeck.card[this.selectDeckCardIndex] == null)
@@ -469,6 +469,7 @@ public class GuardianOrganization : MonoBehaviour
     /// </summary>
     private IEnumerator SetCardAtlasData(MenuCardData _menuCard)
     {
+        int slotIndex = this.selectDeckCardIndex;
         string name = GuardiansUtil.GetTexCardName(_menuCard.GetData);
 
         if (this.atlasMgr.cardAtlas.GetAtlas(name) == null)
@@ -476,9 +477,9 @@ public class GuardianOrganization : MonoBehaviour
             yield return this.StartCoroutine(this.atlasMgr.AddTexCardAtlas(new List<string>() { name }));
         }
 
-        this.deckArray[this.selectDeckCardIndex].Init(_menuCard.GetData, eSortType.Level, this.atlasMgr.cardAtlas.GetAtlas(name), name, this.DeckCardClicked, this.detailCallback);
+        this.deckArray[slotIndex].Init(_menuCard.GetData, eSortType.Level, this.atlasMgr.cardAtlas.GetAtlas(name), name, this.DeckCardClicked, this.detailCallback);
 
-        this.deckArray[this.selectDeckCardIndex].newSpriteEnable(false);
+        this.deckArray[slotIndex].newSpriteEnable(false);
 
     }
 
