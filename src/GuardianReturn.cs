@@ -191,7 +191,9 @@ public class GuardianReturn
 			// Stores a copy of the card data in the slot.
 			cardData.CopyFrom(_menuCard.GetData);
 
-			_subWindowUtil.cardList.Add(cardData);
+			int emptySlot = _subWindowUtil.cardList.IndexOf(null);
+			if (emptySlot >= 0) _subWindowUtil.cardList[emptySlot] = cardData;
+			else _subWindowUtil.cardList.Add(cardData);
 
 			returnCardIdList.Add(_menuCard.GetData.usr_user_card_id);
 			_menuCard.SetSellCount(returnCardIdList.Count);
