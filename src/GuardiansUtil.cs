@@ -205,9 +205,10 @@ public class GuardiansUtil
 
         for(int i = 0; i < otherTargets.Count; i++)
         {
-            // Only myPos has its height zeroed; target positions keep their y, so a target above
-            // or below adds to the distance.
-            float tDist = Vector3.Distance(myPos, otherTargets[i].position);
+            // Target heights are zeroed as well, so only the horizontal distance counts.
+            Vector3 tPos = otherTargets[i].position;
+            tPos.y = 0;
+            float tDist = Vector3.Distance(myPos, tPos);
             if(tDist <= inviolableDistance)
             {
                 //近くいるつ
@@ -663,14 +664,14 @@ public class GuardiansUtil
     /// <param name="text">String type vector3 expression("(0,0,0)")</param>
     public static Vector3 ConvertStringToVector3(string text)
     {
-        // Parsing uses the current culture, so a culture with a comma decimal mark splits "1,5"
-        // wrongly; fewer than three parts throws IndexOutOfRangeException.
+        // Parsing uses the invariant culture, so dot decimals are read the same on every device;
+        // fewer than three parts throws IndexOutOfRangeException.
         var buf = text.Replace("(","");
         buf = buf.Replace(")","");
         var items = buf.Split(',');
-        return new Vector3(System.Single.Parse(items[0]),
-                           System.Single.Parse(items[1]),
-                           System.Single.Parse(items[2]));
+        return new Vector3(System.Single.Parse(items[0], System.Globalization.CultureInfo.InvariantCulture),
+                           System.Single.Parse(items[1], System.Globalization.CultureInfo.InvariantCulture),
+                           System.Single.Parse(items[2], System.Globalization.CultureInfo.InvariantCulture));
     }
 
     /// <summary>
@@ -682,9 +683,9 @@ public class GuardiansUtil
         var buf = text.Replace("(","");
         buf = buf.Replace(")","");
         var items = buf.Split(',');
-        return new Vector3(System.Single.Parse(items[0]),
+        return new Vector3(System.Single.Parse(items[0], System.Globalization.CultureInfo.InvariantCulture),
                            0,
-                           System.Single.Parse(items[1]));
+                           System.Single.Parse(items[1], System.Globalization.CultureInfo.InvariantCulture));
     }
 
     /// <summary>
