@@ -174,7 +174,9 @@ public class InputManager : SingletonMonoBehaviour<InputManager>
 			callback( info );
 		}
 
-		InputManager.Instance.isOpenKeyboard = false;
+		if( info.state != KeyBoardCallbackInfo.eState.CloseError_CalledDouble ){
+			InputManager.Instance.isOpenKeyboard = false;
+		}
 	}
 
 	/// <summary>
