@@ -51,8 +51,11 @@ public class Loading : SingletonMonoBehaviour<Loading>
 		if (sCnt <= 0 )
 		{
 			sCnt = 0;
-			// Throws if no instance exists yet, e.g. SubCount before the Loading scene has loaded.
-			Instance.transform.parent.gameObject.SetActive( false );
+			// With no instance yet, the Loading scene hides itself once it has loaded.
+			if (isInstance)
+			{
+				Instance.transform.parent.gameObject.SetActive( false );
+			}
 		}
 	}
 
@@ -65,6 +68,12 @@ public class Loading : SingletonMonoBehaviour<Loading>
 
 		// 初期化
 		mRollTime = 0;
+
+		// The count may already be back to 0 before the deferred load finished.
+		if (sCnt <= 0)
+		{
+			transform.parent.gameObject.SetActive( false );
+		}
 	}
 
 	//
