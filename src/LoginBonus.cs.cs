@@ -481,11 +481,12 @@ public class LoginBonus : MenuBehaviour
     }
 
     /// <summary>
-    /// Failure handler does nothing, so on an error the screen stays with no data and no
-    /// navigation.
+    /// Failure handler fades the screen out and goes to my page.
     /// </summary>
     private IEnumerator apiUserLoginBonusFailed()
     {
+        Fade.Out(0.5f, Color.black);
+        StartCoroutine(NextCoroutine());
         yield break;
     }
 }
