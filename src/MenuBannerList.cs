@@ -240,7 +240,9 @@ public class MenuBannerList : MonoBehaviour
         }
 
 		//ユーザーの見たバナーを記録する
-		TrackShowBanner(drawingBannerList[index].tapjoy_name);
+		List<int> keys = new List<int>(swaipObjDic.Keys);
+		keys.Sort();
+		TrackShowBanner(drawingBannerList[keys[index]].tapjoy_name);
     }
 	
 	private Dictionary<int,GameObject> swaipObjDic = new Dictionary<int, GameObject>();
@@ -275,7 +277,9 @@ public class MenuBannerList : MonoBehaviour
 		{
 			// A press that is released without dragging is treated as a tap on the current page's
 			// banner.
-			OnClickBanner( swaipObjDic[pageIndex] );
+			List<int> keys = new List<int>(swaipObjDic.Keys);
+			keys.Sort();
+			OnClickBanner( swaipObjDic[keys[pageIndex]] );
 		}
 	}
 
@@ -324,7 +328,7 @@ public class MenuBannerList : MonoBehaviour
 		if (splitUrl != null && splitUrl.Length >= 4 && splitUrl[3] == "event") {
 			//ストーリー再生判定
 			//すでにストーリーを再生しているかのチェック
-			string[] eventUrlParts = splitUrl [5].Split('_');
+			string[] eventUrlParts = splitUrl [4].Split('_');
 			Data_event playedCheck = null;
 			foreach (Data_event _event in mypage.startedEventList) {
 				if (_event.mst_event_id == ulong.Parse (eventUrlParts[0])) {

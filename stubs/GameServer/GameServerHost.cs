@@ -193,7 +193,7 @@ namespace GameServer
 						["text"] = "Under maintenance.",
 						["maintenance_banner_list"] = new JsonArray(new JsonObject
 						{
-							["link_url"] = req.BaseUrl + "/event/home/1_story", ["image_url"] = req.BaseUrl + "/download/common/banner/gacha_1.png", ["tapjoy_name"] = "maintenance",
+							["link_url"] = req.BaseUrl + "/event/1_story/home", ["image_url"] = req.BaseUrl + "/download/common/banner/gacha_1.png", ["tapjoy_name"] = "maintenance",
 							["start_date"] = Shapes.Date(DateTime.Now.AddDays(-1)), ["end_date"] = Shapes.Date(DateTime.Now.AddDays(1)),
 						}),
 					};

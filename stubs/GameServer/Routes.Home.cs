@@ -47,7 +47,7 @@ namespace GameServer
 		static JsonArray Banners(ApiRequest r)
 		{
 			var banners = new JsonArray();
-			foreach (string link in new[] { r.BaseUrl + "/event/home/1_story", "/gacha/2", "/payment" })
+			foreach (string link in new[] { r.BaseUrl + "/event/1_story/home", "/gacha/2", "/payment" })
 			{
 				banners.Add(new JsonObject
 				{

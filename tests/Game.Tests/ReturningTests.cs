@@ -200,7 +200,7 @@ namespace Game.Tests
 			Assert.Contains("Story/StoryFade(Clone)/titleLabel: Chapter 1", taps[2]);   // event 1's story, ME_01_001
 			// the story seen, my page's event_list has it: the banner opens the event's page instead
 			Assert.DoesNotContain("[scene] Story", taps[3]);
-			Assert.Contains("[webview] http://127.0.0.1:" + run.Port + "/event/home/1_story", taps[3]);
+			Assert.Contains("[webview] http://127.0.0.1:" + run.Port + "/event/1_story/home", taps[3]);
 			Assert.Single(run.Server.Calls, "event/story");
 			var link = output.Substring(output.IndexOf("[tap] WebMediator.StandInPostMessage"));
 			Assert.Contains("[scene] MenuKingdom", link.Substring(0, link.IndexOf("[tap] MenuGlobal.OnHomeClicked")));
