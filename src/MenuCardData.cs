@@ -513,6 +513,7 @@ public class MenuCardData : MenuListItem
     mst_card mstCard = null;
 
     ulong _card_id = 0;
+    int jewelRequest = 0;
     #endregion
 
     Action<MenuCardData> tapCallback = null;
@@ -661,6 +662,8 @@ public class MenuCardData : MenuListItem
             EmptyData(_cardAtlas);
             return;
         }
+        card = null;
+        keySpriteEnable(false);
         _card_id = _mst_card_id;
         mst_card makeCard = Global.master<mst_card>()[_card_id];
 
@@ -695,6 +698,8 @@ public class MenuCardData : MenuListItem
             EmptyData(null);
             return;
         }
+        card = null;
+        keySpriteEnable(false);
         _card_id = _mst_card_id;
         mst_card makeCard = Global.master<mst_card>()[_card_id];
 
@@ -979,6 +984,7 @@ public class MenuCardData : MenuListItem
     void EmptyData(UIAtlas _cardAtlas)
     {
         card = null;
+        _card_id = 0;
 
         if (cardSprite.spriteName != "blank_card")
         {
@@ -994,7 +1000,7 @@ public class MenuCardData : MenuListItem
         }
         else if (cardSprite.atlas == null)
         {
-            cardSprite.atlas = _cardAtlas;
+            cardSprite.atlas = _cardAtlas != null ? _cardAtlas : SingletonMonoBehaviour<AtlasManager>.Instance.blankAtlas.GetAtlas("blank_card");
         }
         // The label text is set while the belt is kept hidden, so turning on CardNameEnable later
         // shows this text.
@@ -1420,6 +1426,7 @@ public class MenuCardData : MenuListItem
             if (_mst_card.mst_card_id != 0)
             {
                 mstCard = _mst_card;
+                _card_id = _mst_card.mst_card_id;
                 SetupDrawData(_mst_card, false);
             }
             else
@@ -1439,6 +1446,7 @@ public class MenuCardData : MenuListItem
             return;
         // The coroutine runs on AtlasManager, not on this tile, so it keeps running if the tile is
         // disabled.
+        jewelRequest++;
         SingletonMonoBehaviour<AtlasManager>.Instance.StartCoroutine(CreateJewelAtlas(_card));
     }
 
@@ -1448,11 +1456,17 @@ public class MenuCardData : MenuListItem
     /// </summary>
     IEnumerator CreateJewelAtlas(Data_card _card)
     {
+        int request = jewelRequest;
         if (_card.usr_user_jewel_id != 0)
         {
             SingletonMonoBehaviour<AtlasManager>.Instance.CreateJewelAtlas("JewelAtlas");
             string name = GuardiansUtil.GetTexJewelName(_card.mst_jewel_id);
             yield return SingletonMonoBehaviour<AtlasManager>.Instance.StartCoroutine(SingletonMonoBehaviour<AtlasManager>.Instance.AddTexJewelAtlas(name));
+
+            if (this == null || request != jewelRequest || card == null)
+            {
+                yield break;
+            }
 
             SetJewelEquipIcon(true);
 
@@ -1575,7 +1589,7 @@ public class MenuCardData : MenuListItem
             return;
         }
         isPress = true;
-        startPos = transform.localPosition;
+        startPos = Vector3.zero;
     }
 
     /// <summary>
