@@ -219,6 +219,8 @@ public class MenuConfig : MenuBehaviour
     // Click.
     public void OnClick()
     {
+        if(isAnimFinish == false) return;
+
         if(pushIndex == 1)
         {
             pushIndex = 0;
