@@ -760,8 +760,8 @@ public class MenuDeck : MenuListItem{
 		// カードが存在しなければnull
 		for (sbyte i = 0;i < _cards.Length; i++) {
 
-			// The loop only runs over slots that sub has, but the label text is built from
-			// mDeck.sub[i] for each main card, so a null entry there throws.
+			// The loop only runs over slots that sub has, and the label text is built from
+			// mDeck.sub[i] for each main card, so a null entry there counts as no subs.
 			if (i >= mDeck.sub.Length) {
 				continue;
 			}
@@ -771,7 +771,7 @@ public class MenuDeck : MenuListItem{
 			} else {
 				subButton[i].gameObject.SetActive (true);
 				// The label shows how many subs that card has out of five, e.g. "Sub3/5".
-				subButtonLabel[i].text = "Sub"+ mDeck.sub[i].Length + "/5";
+				subButtonLabel[i].text = "Sub"+ (mDeck.sub[i] == null ? 0 : mDeck.sub[i].Length) + "/5";
 			}
 		}
 	}
