@@ -559,6 +559,7 @@ public class MenuDeckSelect : MonoBehaviour
 			}
 			
 			deckNo = mdeck.index;
+			pageIndex = deckNo;
 			
 			if(null != mChangeCallback) {
 				mChangeCallback(deckNo);
