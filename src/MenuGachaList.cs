@@ -465,6 +465,8 @@ public class MenuGachaList : MenuBehaviour
                 labelRightButtonBig.text = gacha.right_btn_txt_big;
                 labelRightButtonSmall.text = gacha.right_btn_txt_small;
                 labelRightButtonSmall.color = Color.white;
+                leftButton.GetComponent<UIButton>().normalSprite = activeButtonName;
+                rightButton.GetComponent<UIButton>().normalSprite = activeButtonName;
 
                 //カード保持上限を超えたら両方ガチャをさせない
                 if( menuRoot.global.mypage.user_data.max_card <= menuRoot.global.mypage.card_list.Count)
@@ -501,8 +503,9 @@ public class MenuGachaList : MenuBehaviour
                 string nowState = GuardiansUtil.GetFriendPoint(gacha.currency_count * currency_count) + "pt(所持" + GuardiansUtil.GetFriendPoint(menuRoot.global.mypage.user_data.fp) + "pt)";
                 labelFriendButtonSmall.color = Color.white;
 
-                // check1 is true only when the count or the unit cost is zero.
-                bool check1 = gacha.gacha_count_n * gacha.currency_count <= 0;
+                // check1 is true when the card limit is reached or the friend points do not cover the cost.
+                bool check1 = menuRoot.global.mypage.user_data.max_card <= menuRoot.global.mypage.card_list.Count
+                    || menuRoot.global.mypage.user_data.fp < gacha.currency_count * currency_count;
                 FriendGachaButton.GetComponent<UIButton>().normalSprite = check1 ? inActiveButtonName : activeButtonName;
                 labelFriendButtonSmall.text = nowState;
 
