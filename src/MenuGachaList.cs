@@ -827,7 +827,7 @@ public class MenuGachaList : MenuBehaviour
 		uint max_rarity = 0;
 		foreach( Data_gacha_result dgr in gachaResultList )
 		{
-			mst_card card = Global.master<mst_card>()[dgr.present_card_info.mst_card_id];
+			mst_card card = dgr == null ? null : Global.master<mst_card>()[dgr.present_card_info.mst_card_id];
 			if (card != null)
 			{
 				Debug.Log("==Rarity : " + card.rarity);

@@ -85,7 +85,7 @@ public class MenuGachaResult : MenuBehaviour {
 		List<Data_card> dCardList = new List<Data_card>();
 		foreach(Data_gacha_result card in resultList)
 		{
-			dCardList.Add(card.present_card_info);
+			dCardList.Add(card != null ? card.present_card_info : null);
 		}
 
 		// The item callback fires per generated card and looks up the atlas sprite built by

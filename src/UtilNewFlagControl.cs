@@ -72,7 +72,7 @@ public class UtilNewFlagControl
 		foreach ( Data_gacha_result card in _addCardList ) {
 
 			// プレゼントのカードかの判定
-			if ( card.present_cd != 1 ) { continue; }
+			if ( card == null || card.present_cd != 1 ) { continue; }
 
 			// 既に同じIDが登録されていないかどうかの判定
 			if ( addCardIdList.Contains(card.present_card_info.usr_user_card_id) ) {
