@@ -469,6 +469,9 @@ public class MenuGuardianDetail : MonoBehaviour
         }
         else
         {
+            callback = delegate() {
+                isFinished = true;
+            };
             StartCoroutine(ItemLimitBreakAnimation());
         }
 
@@ -528,8 +531,6 @@ public class MenuGuardianDetail : MonoBehaviour
 
         //限界突破
         yield return StartCoroutine(LimitBreak());
-
-        isFinished = true;
     }
 
     /// <summary>
