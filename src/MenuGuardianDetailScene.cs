@@ -331,7 +331,7 @@ public class MenuGuardianDetailScene : MenuBehaviour
 
 		// The material list is moved into _tmpMaterialCardList and cleared. ReinforceResult then
 		// sees an empty list and takes the item limit-break branch. ApiReinforcement restores the
-		// list from the temporary copy.
+		// list from the temporary copy if it is still empty.
 		if ( _sceneName == "ApiLimitBreakItem" ) {
 			this._tmpMaterialCardList.Clear();
 			this._tmpMaterialCardList.AddRange(this._materialCardList);
@@ -522,10 +522,11 @@ public class MenuGuardianDetailScene : MenuBehaviour
 	//---------------------------------------------------------
 	private void ApiReinforcement()
 	{
-		if ( this._tmpMaterialCardList.Count > 0 ) {
+		if ( this._materialCardList.Count == 0 && this._tmpMaterialCardList.Count > 0 ) {
 			this._materialCardList.Clear();
 			this._materialCardList.AddRange(this._tmpMaterialCardList);
 		}
+		this._tmpMaterialCardList.Clear();
 
 		// Any favourite among the materials stops the request with an alert.
 		Data_card fav = this._materialCardList.FirstOrDefault( n => n != null && n.favorite_flag == true );
