@@ -53,6 +53,10 @@ public class MenuGuardianOrganization : MenuBehaviour
 	{
 		//Mypageの準備ができるまで待つ
 		while (menuRoot.global.mypage == null) { yield return null; }
+		if (save_item_id == null)
+		{
+			OnEnable();
+		}
 		base.Start();
 
 		// 自分を登録
@@ -113,6 +117,10 @@ public class MenuGuardianOrganization : MenuBehaviour
 			}
 		}
 		//アイテム選択の準備
+		if (menuRoot.global.mypage == null)
+		{
+			return;
+		}
 		Load(SAVE_ITEM);
 		List<Data_item> set_db_list_item = new List<Data_item>();
 		for (int i = 0; i < save_item_id.Count; ++ i )
