@@ -196,8 +196,8 @@ public class MenuHealCost : MonoBehaviour {
 		/// <returns><c>true</c>, if max was ised, <c>false</c> otherwise.</returns>
 		public bool IsMax()
 		{
-			// Exact equality: a value above max counts as not max and keeps healing.
-			return (nowCost == maxCost);
+			// At or above max counts as max and stops healing.
+			return (nowCost >= maxCost);
 		}
 		public void Set(uint _now, uint _max, System.DateTime _healTime, uint _baseTime)
 		{
