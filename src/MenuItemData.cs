@@ -185,7 +185,7 @@ public class MenuItemData : MenuListItem
 	public void OnPress()
 	{
 		isPress = true;
-		startPos = transform.localPosition;
+		startPos = Vector3.zero;
 	}
 
 	public void OnRelease()
@@ -222,7 +222,6 @@ public class MenuItemData : MenuListItem
 		// the 15-unit drag threshold.
 		startPos = new Vector3(startPos.x + System.Math.Abs(_delta.x), startPos.y + System.Math.Abs(_delta.y), startPos.z);
 
-		// とりあえず(取得した座標の値を+-反対のとこに移動するとすぐにドラックと判定されてしまう)
 		if (System.Math.Abs(startPos.x) > 15f || System.Math.Abs(startPos.y) > 15f)
 		{
 			isDrag = true;
