@@ -94,6 +94,7 @@ public class MenuItemSet : MenuBehaviour {
 			// This aliases the mypage list, so the nulls added below and later slot edits change
 			// the shared list too.
 			setItemList = menuRoot.global.mypage.item_set;
+			setItemList.Clear ();
 
 		}
 
