@@ -228,6 +228,10 @@ public class MenuKingdomCommon : MenuBehaviour
 		BackgroundData data = null;
 
 		data = backgroundDatas[0];
+		foreach (var d in backgroundDatas)
+		{
+			if (d.kingdomLevel <= newLevel) data = d;
+		}
 
 		// The background is rebuilt only when the prefab changes, so repeated calls keep the
 		// existing instance.
