@@ -125,6 +125,7 @@ public class MenuMultiRoomMember : MenuListItem {
 			}
 			StartCoroutine(InitLeaderCard(mstCard, atlas, data.card_lv));
 			comment.text = mData.comment;
+			host.gameObject.SetActive(mData.isMaster);
 		}
 		else
 		{
