@@ -126,11 +126,11 @@ public class MenuMypageDeckDraw : MonoBehaviour
 						else
 						{
 							deckTeamArray[i].color = Color.white;
+							deckTeamArray[i].enabled = true;
 							if( deckTeamFrameArray[i] != null )
 							{
-								deckTeamArray[i].enabled = true;
+								deckTeamFrameArray[i].SetColor(Color.white);
 							}
-							deckTeamFrameArray[i].SetColor(Color.white);
 						}
 					}
 				
