@@ -175,6 +175,11 @@ public class MenuNewsScroll : MonoBehaviour
 
 	void NextLabelSetting()
 	{
+		if( prevDrawLabelIndex != -1 )
+		{
+			MoveLabelReset();
+		}
+
 		prevDrawLabelIndex = drawLabelIndex;
 		prevDrawTextLineSize = drawTextLineSize;
 
