@@ -244,7 +244,10 @@ public class MenuNpcCharacter : MonoBehaviour
     private void tweenOpenEnd()
     {
         this.npcMessageLabel.gameObject.SetActive(true);
-        this.npcMessageLabel.text = Global.GetText(this.message.textName);
+        if (this.message != null)
+        {
+            this.npcMessageLabel.text = Global.GetText(this.message.textName);
+        }
         this.npcMessageLabel.ProcessText();
         this.messageTypewriter.ResetToBeginning();
 
@@ -260,7 +263,7 @@ public class MenuNpcCharacter : MonoBehaviour
     private void tweenClose(float val)
     {
         var pos = this.texCharacter.transform.localPosition;
-        this.texCharacter.transform.localPosition = new Vector3((1.0f - val) * 130.0f, pos.y, 1.0f);
+        this.texCharacter.transform.localPosition = new Vector3(val * 130.0f, pos.y, 1.0f);
         this.npcBalloon.transform.localScale = new Vector3(val, val, 1.0f);
         var posItem = this.npcBackground.transform.localPosition;
         posItem.y = ((val - 1.0f) * npcBackground.height) + 70.0f;
