@@ -169,6 +169,7 @@ public class MenuPresentDetail : Popup
 		//固有情報表示用	取得物の中で表示出来そうなものを抽出して表示
 		thumbnailGroup.SetActive(false);	//一旦不可視
 		dataPresent = null;
+		cardData = null;
 		if(_present != null) {
 			dataPresent				= _present;
 			presentTitleLabel.text	= _present.title;
@@ -224,10 +225,10 @@ public class MenuPresentDetail : Popup
 	private IEnumerator SetTexture(MenuBehaviour _menu, string _name)
 	{
 		StartCoroutine(multiAtlas.AddTexture(_menu));
-		// Atlas is read once, so this loop ends only if GetAtlas already returned one; the sprite
+		// Atlas is polled each frame until GetAtlas returns one; the sprite
 		// wait then polls each frame until the sprite is loaded.
 		UIAtlas atlas = multiAtlas.GetAtlas(dataPresent.present_cd, _name);
-		while(atlas == null) yield return null;
+		while(atlas == null) { yield return null; atlas = multiAtlas.GetAtlas(dataPresent.present_cd, _name); }
 		while(atlas.GetSprite(_name) == null) yield return null;
 		
 		// 読み込み成功時の処理
