@@ -166,6 +166,7 @@ public class MenuReconstructionPopup : Popup
 		if (isOpenEnd == false) {
 			return;
 		}
+		isOpenEnd = false;
 		SoundManager.PlaySE(SoundManager.eSE.TAB);
 		// The callback runs before the close animation starts.
 		if (executionCallback != null) {
