@@ -264,7 +264,8 @@ public class MenuStatusAbility : MonoBehaviour
 		float n = dAbility.lv != 0 ? (float)dAbility.mst.total_abp : 0;
 
 		//過去レベルのポイント差分と現在のLvの差分から*ゲージの量(･o･;)*を求める
-		float g = ( nowPoint - n ) / ( (float)nextmAbility.total_abp - n );
+		float d = (float)nextmAbility.total_abp - n;
+		float g = d != 0 ? ( nowPoint - n ) / d : 1f;
 
 		//*UIに反映)^o^(
 		return g;
