@@ -124,6 +124,7 @@ public class MenuStatusAbilityMain : MonoBehaviour
 			var m = mAData.Where(a => (uint)a.lv == d.lv + 1).SingleOrDefault();
 			// At max level the current level's row is used, so the gauge is full rather than null.
 			if( m == null ) m = mAData.Where (a => a.lv == d.lv).SingleOrDefault();
+			if( (float)m.total_abp == n ) return 1f;
 			float c = ( (float)d.total_abp - n ) / ( (float)m.total_abp - n );
 			
 			return c;
