@@ -136,7 +136,8 @@ public class MenuStatusDetail : MonoBehaviour {
 		if( m == null ) m = mAData.Where( a => a.lv == ability.lv ).SingleOrDefault();
 
 		//過去レベルのポイント差分と現在のLvの差分からゲージの量を求める
-		float g = ( (float)ability.total_abp - n ) / ( (float)m.total_abp - n );
+		float d = (float)m.total_abp - n;
+		float g = d != 0 ? ( (float)ability.total_abp - n ) / d : 1f;
 
 		//UIに反映
 		abilityPtSprite.fillAmount = g;
