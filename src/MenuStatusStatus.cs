@@ -212,9 +212,9 @@ public class MenuStatusStatus : MenuBehaviour
 		Hashtable hash = new Hashtable();
 		hash["usr_user_id"] = Global.user.id;
 		
-		// Reads the label text rather than the value, then trims it; a comment that is only
+		// Reads the input value, then trims it; a comment that is only
 		// whitespace falls back to the old comment.
-		comment.value = comment.label.text.Trim();
+		comment.value = comment.value.Trim();
 		Debug.Log( "d" +   comment.value + "d" );
 
 		if( comment.value.Length <= 0 )
