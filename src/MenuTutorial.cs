@@ -678,9 +678,9 @@ public class MenuTutorial : SingletonMonoBehaviour<MenuTutorial> {
 		Global.quest_name = a.quest_name ;
 		Global.storyId = stepMst.start_scenario_id;
 
-		// This tests end_scenario_id while storyId holds start_scenario_id. An empty end scenario
-		// skips the story even if a start scenario exists.
-		if (stepMst.end_scenario_id != string.Empty  &&  isStoryPlay) {
+		// This tests start_scenario_id, which storyId holds. An empty start scenario skips the
+		// story.
+		if (stepMst.start_scenario_id != string.Empty  &&  isStoryPlay) {
 			this.StorySet(() => {
 				App.LoadLevel("Battle");
 				// Progress moves forward only when the story path was taken.
