@@ -259,8 +259,9 @@ public class MenuUIRoot : SingletonMonoBehaviour<MenuUIRoot>
 
         switch (mMenuStack.Count)
         {
-            // With an empty stack the lock is taken and never released here.
+            // With an empty stack there is nothing to pop, so the lock is released again.
             case 0:
+                Unlock();
                 break;
 
             // バトルシーンからのマイページへの遷移 
@@ -275,8 +276,12 @@ public class MenuUIRoot : SingletonMonoBehaviour<MenuUIRoot>
                         hash["reset"] = true;
                         // With a single non-mypage menu, popping reloads the my page scene with a
                         // reset instead of emptying the stack; if the single menu is the my page,
-                        // the lock stays on.
+                        // the lock is released.
                         LoadMenu("MenuMypage", hash);
+                    }
+                    else
+                    {
+                        Unlock();
                     }
                 }
                 break;
