@@ -256,7 +256,7 @@ public class MenuUrawazaPlay : MenuBehaviour
             // The end callback destroys the movie, restores the menu music and resets the buttons
             // to idle.
             m_movie = MovieRotation.CreateMovie(m_data.download_url.Substring(m_data.download_url.LastIndexOf('/') + 1), transform.localPosition, m_movieSize, () => {
-                Destroy(m_movie.gameObject);
+                if (m_movie != null) Destroy(m_movie.gameObject);
 
                 SoundManager.PlayBGM((uint)Cue.BGM.BGM_001);
                 m_mode = ePlayMode.Idle;
@@ -399,6 +399,9 @@ public class MenuUrawazaPlay : MenuBehaviour
 			case ePlayMode.Play:
 				if (m_type == (uint)MenuUrawaza.eKind.Movie)
 				{
+					if (m_movie == null)
+						break;
+
                     m_movie.PauseMpvie();
 				}
 				else if (m_type == (uint)MenuUrawaza.eKind.Sound)
