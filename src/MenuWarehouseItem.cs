@@ -100,7 +100,7 @@ public class MenuWarehouseItem : MenuBehaviour
             listTop,					    //List top
             listBottomSell,                 //List bottom
             orgItemListItem,                //リストの土台
-            itemDatalist.Count,             //リスト件数
+            itemDatalist != null ? itemDatalist.Count : 0,             //リスト件数
             (item, cnt) =>
             {
                 //所持アイテムのリストを作成
