@@ -345,9 +345,9 @@ public class MenuWarehouseJewel : MenuBehaviour
             menuRoot.global.mypage.UpdateData(res, Api_mypage.eUpdateType.User_data);
             menuRoot.global.updateMypage(menuRoot.global.mypage);
         }
-        if (res.Contains("card_list"))
+        if (res.Contains("jewel_list"))
         {
-            // A card_list key in the reply triggers the Jewel_list update type.
+            // A jewel_list key in the reply triggers the Jewel_list update type.
             menuRoot.global.mypage.UpdateData(res, Api_mypage.eUpdateType.Jewel_list);
         }
 
