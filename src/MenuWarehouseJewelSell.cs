@@ -233,9 +233,11 @@ public class MenuWarehouseJewelSell : MenuBehaviour
 
         StartCoroutine(InitJewelSellList());
 
-        // A rebuild starts a fresh selection list, but sellSelectCount and sellSelectZill are not
-        // reset here. Callers must zero them first, as ApiSuccessJewelSell does.
+        // A rebuild starts a fresh selection list, and sellSelectCount and sellSelectZill are
+        // reset with it.
         selectedList = new List<MenuVariousJewelListItem>();
+        sellSelectCount = 0;
+        sellSelectZill = 0;
 
         UpdateSellLabels();
     }
