@@ -102,9 +102,9 @@ public class MenuWarehouseMaterial : MenuBehaviour
 
         // リスト作成
         yield return StartCoroutine(CreateMaterialAtlas());
-        // The material list's count is read here, ahead of the null check below. The empty-list
-        // branch therefore only handles a list with zero entries.
-        materialList.Initialize<MenuVariousMaterialListItem>(this, listTop, listBottomSell, orgMaterialListItem, materialDatalist.Count,
+        // The material list's count is read here, ahead of the null check below; a null list
+        // counts as zero entries.
+        materialList.Initialize<MenuVariousMaterialListItem>(this, listTop, listBottomSell, orgMaterialListItem, materialDatalist == null ? 0 : materialDatalist.Count,
                 (item, cnt) =>
                 {
                     UIAtlas atlas = atlasMgr.materialAtlas.GetAtlas(GuardiansUtil.GetTexMaterialName(materialDatalist[cnt]));
