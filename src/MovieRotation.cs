@@ -248,7 +248,7 @@ public class MovieRotation : MonoBehaviour
 	/// </summary>
 	public void MovieDeleted()
 	{
-		Destroy( this );
+		Destroy( this.gameObject );
 	}
 
 	//
