@@ -345,6 +345,9 @@ public class Music : MonoBehaviour
 		else
 		{
 			mCpkPath = System.IO.Path.Combine(dataPath, cpk);
+			mAcfPath = acf;
+			mAcbPath = acb;
+			mAwbPath = awb;
 			mBind = BindState.Set;
 		}
 		StartCoroutine(InstallBind(callback));
@@ -420,7 +423,7 @@ public class Music : MonoBehaviour
 		DestroyPlayer(mSubBgm);
 
 		// バインドを終了
-		if (mBind == BindState.End)
+		if (mBind == BindState.End && mBinder != null)
 		{
 			// Only a finished bind is unbound and disposed.
 			CriFsBinder.Unbind(mBindId);
@@ -428,7 +431,7 @@ public class Music : MonoBehaviour
 		}
 
 		// ACFを削除
-		if (string.IsNullOrEmpty(mSheet))
+		if (!string.IsNullOrEmpty(mSheet))
 		{
 			CriAtom.RemoveCueSheet(mSheet);
 			CriAtomEx.UnregisterAcf();
