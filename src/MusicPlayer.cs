@@ -183,10 +183,15 @@ public class MusicPlayer : MonoBehaviour
 	/// </summary>
 	public void	Stop()
 	{
-		// Acts only while Playing, then fires the end callback.
+		// Cancels a pending play; acts while Playing or while a play waits to start, then fires the end callback.
+		StopAllCoroutines();
 		if (mAtomSource.status == CriAtomSource.Status.Playing)
 		{
 			mAtomSource.Stop();
+			CalcCallback();
+		}
+		else if (!isPlayStart)
+		{
 			CalcCallback();
 		}
 	}
