@@ -141,7 +141,7 @@ public class PoolMenuList : MenuList
             this.DetachItem(item);
         }
 
-        if (itemIndex >= dispIndex || itemIndex < dispIndex + dispNum)
+        if (itemIndex >= dispIndex && itemIndex < dispIndex + dispNum)
         {
             dispNum--;
         }
@@ -182,7 +182,7 @@ public class PoolMenuList : MenuList
         //-tが上に上がる。座標は下。
         if (isVertical)
         {
-            dispIndex = (int)((viewPos) / (itemSize + padding*2));
+            dispIndex = (int)((viewPos) / (itemSize));
             float firstItemPosModify = -viewPos + dispIndex * (itemSize);
             // The +1 adds a slot for an item only partly visible at the far edge. For example, a
             // clip of 600 with 120-unit slots and no offset gives 6 slots.
