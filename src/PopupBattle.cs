@@ -339,7 +339,7 @@ public class PopupBattle:Popup
 
 	public void OnClickClose()
 	{
-		if(isTouch){return;}
+		if(isTouch || !mPopend){return;}
 		isTouch =true;
 
 		SoundManager.PlaySE(( uint )SoundEffect.Cancel);
