@@ -258,6 +258,7 @@ public class PopupRobiRecConfig : Popup
 
 	// スワイプではなく押して離し判定時
 	public void OnRecClick() {
+		if( !isRecAnimFinish ) return;
 
 		isRec = !isRec;
 
@@ -267,8 +268,8 @@ public class PopupRobiRecConfig : Popup
 
 	// 上のボタン判定終了後
 	public void OnRecClicked(bool first=false) {
-		// A tap during the animation is dropped here, yet OnRecClick has already flipped isRec;
-		// oldIsRec is then not updated.
+		// A call during the animation is dropped here; OnRecClick drops a tap before flipping isRec,
+		// and oldIsRec is then not updated.
 		if( !isRecAnimFinish ) return;
 
 		if(!first) SoundManager.PlaySE((uint)SoundManager.eSE.POPUP2);
@@ -334,7 +335,8 @@ public class PopupRobiRecConfig : Popup
 	
 	// スワイプではなく押して離し判定時
 	public void OnVoiceClick() {
-		
+		if( !isVoiceAnimFinish ) return;
+
 		isVoice = !isVoice;
 		
 		// クリック判定したので、クリックしたボタンの結果を実行
