@@ -218,6 +218,9 @@ public class ProductionFirst : MonoBehaviour
 		// Only the first clip on layer 0 receives the event.
 		clip = currentInfo[0].clip;
 
+		// 既に同じイベントが登録済みなら追加しない
+		if (clip.events.Any(e => e.functionName == _eventName)) yield break;
+
 		// アニメーションイベントを新規で追加する
 		AnimationEvent animEvent = new AnimationEvent();
 		animEvent.functionName = _eventName;
