@@ -46,6 +46,8 @@ public class ProductionGroup : MonoBehaviour
 		set;
 	}
 
+	bool isFinishing;
+
 	public bool isActive
 	{
 		// The active flag belongs to the parent object, so hiding it also hides the siblings.
@@ -117,6 +119,7 @@ public class ProductionGroup : MonoBehaviour
 
 		// ステップ処理
 		eStep = ProductionStep.First;
+		isFinishing = false;
 
 		// アクティブ
 		isActive = true;
@@ -144,10 +147,13 @@ public class ProductionGroup : MonoBehaviour
 		}
 
 		// アニメーションとエフェクト開始
-		productionFirst.ParticleAction(true);
-		// The animation starts only after the fade-in, so its end event cannot come before the
-		// fade finishes.
-		productionFirst.AnimatorStart(false);
+		if (eStep == ProductionStep.First)
+		{
+			productionFirst.ParticleAction(true);
+			// The animation starts only after the fade-in, so its end event cannot come before the
+			// fade finishes.
+			productionFirst.AnimatorStart(false);
+		}
 	}
 
 	/// <summary>
@@ -223,8 +229,10 @@ public class ProductionGroup : MonoBehaviour
 			productionSecond.NextParamDraw();
 			break;
 
-		// A tap during the fade starts Finish again, so endCallback can run more than once.
+		// Finish is started only once, so endCallback runs a single time.
 		case ProductionStep.Last:
+			if (isFinishing) break;
+			isFinishing = true;
 			StartCoroutine(Finish());
 			break;
 		}
