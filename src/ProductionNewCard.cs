@@ -297,6 +297,13 @@ public class ProductionNewCard : MonoBehaviour {
 	public IEnumerator AddAnimEvent(string _eventName, float _startTime)
 	{
 		yield return null;
+		foreach (AnimationEvent existing in clip.events)
+		{
+			if (existing.functionName == _eventName)
+			{
+				yield break;
+			}
+		}
 		AnimationEvent animEvent = new AnimationEvent();
 		animEvent.functionName = _eventName;
 		animEvent.time = clip.length * _startTime;
