@@ -138,9 +138,9 @@ public class ResourceObj
 	/** 所持しているリソースのAtlasを取得
 	 */
 	public UIAtlas GetAtlas( int nIdx = 0 ){
-		// Always uses index 0 and does not check for null. This needs an AssetBundle at index 0
+		// Uses the given index and does not check for null. This needs an AssetBundle at that index
 		// whose mainAsset has a UIAtlas.
-		AssetBundle assetBundle = GetAssetBundle(0);
+		AssetBundle assetBundle = GetAssetBundle(nIdx);
 		GameObject go = assetBundle.mainAsset as GameObject;
 		if(go){
 			return go.GetComponent<UIAtlas>();
