@@ -833,7 +833,7 @@ public class BattleDataFactory : SingletonMonoBehaviour<BattleDataFactory> {
                     // SetRect can move the widget, so the local position is saved first and put
                     // back afterwards.
                     Vector3 posAdjust = rect.transform.localPosition;
-                    rect.SetRect(0, 0, info.width, info.height);
+                    if (info != null) rect.SetRect(0, 0, info.width, info.height);
                     rect.transform.localPosition = posAdjust;
 
                     resKeys.Add(key);

@@ -285,7 +285,7 @@ public partial class ResourcesLoad
 			// Reset is called on the loaded SkeletonDataAsset before it is handed over, and only
 			// on this path.
 			var ret = asset as SkeletonDataAsset;
-			ret.Reset();
+			if(ret != null) ret.Reset();
 			_action(key, ret);
 		}));
 	}
@@ -305,7 +305,7 @@ public partial class ResourcesLoad
 		ResourcesManager.CreateUniqueKey(name, eResFileType.AssetBundle, eResType.AssetBundle, eResGroupID.Atlas, delegate(ulong key) { ukey = key; });
 		yield return resMgr.StartCoroutine(LoadBundle(name, ukey, delegate (ulong key, Object asset) 
 		{
-			action(key, (asset as GameObject).GetComponent<UIAtlas>());
+			action(key, (asset as GameObject) != null ? (asset as GameObject).GetComponent<UIAtlas>() : null);
 		}));
 	}
 
@@ -320,7 +320,7 @@ public partial class ResourcesLoad
 		yield return resMgr.StartCoroutine(LoadBundle(name, ukey, delegate (ulong key, Object asset) 
 		{		
 			var ret = asset as SkeletonDataAsset;
-			ret.Reset();
+			if(ret != null) ret.Reset();
 			action(key, ret);
 		}));
 	}
@@ -341,7 +341,7 @@ public partial class ResourcesLoad
 		yield return resMgr.StartCoroutine(LoadBundle(name, ukey, delegate (ulong key, Object asset) 
 		{		
 			var ret = asset as SkeletonDataAsset;
-			ret.Reset();
+			if(ret != null) ret.Reset();
 			action(key, ret);
 		}));
 	}
@@ -353,7 +353,7 @@ public partial class ResourcesLoad
 		name = "story_atlas/" + name;
 		yield return resMgr.StartCoroutine(LoadBundle(name, ukey, delegate (ulong key, Object asset) 
 		{
-			action(key, (asset as GameObject).GetComponent<UIAtlas>());
+			action(key, (asset as GameObject) != null ? (asset as GameObject).GetComponent<UIAtlas>() : null);
 		}));
 	}
 
@@ -393,7 +393,7 @@ public partial class ResourcesLoad
 		name = "stamp/" + name;
 		yield return resMgr.StartCoroutine(LoadBundle(name, ukey, delegate (ulong key, Object asset) 
 		{
-			action(key,(asset as GameObject).GetComponent<UIAtlas>());
+			action(key,(asset as GameObject) != null ? (asset as GameObject).GetComponent<UIAtlas>() : null);
 		}));
 
 	}
@@ -420,7 +420,7 @@ public partial class ResourcesLoad
 		name = "status_icon/" + name;
 		yield return resMgr.StartCoroutine(LoadBundle(name, ukey, delegate (ulong key, Object asset) 
 		{
-			action(key,(asset as GameObject).GetComponent<UIAtlas>());
+			action(key,(asset as GameObject) != null ? (asset as GameObject).GetComponent<UIAtlas>() : null);
 		}));
 		
 	}
