@@ -297,7 +297,7 @@ public class ResourcesManager : SingletonMonoBehaviour<ResourcesManager> {
 							yield return ResourcesManager.Instance.StartCoroutine(resourceObj.create(path, (eResFileType)ResourceObj.GetParseValue(uKey, 0)));
 						}
 						else if(loadType == LoadType.InternalData) {
-							UnityEngine.Object obj = Resources.Load(path, typeof(UnityEngine.Object));
+							UnityEngine.Object obj = Resources.Load(path.Substring(0, path.Length - extension.Length), typeof(UnityEngine.Object));
 							resourceObj.SetResource(obj, (eResFileType)ResourceObj.GetParseValue(uKey, 0));
 						}
 						break;
@@ -308,7 +308,7 @@ public class ResourcesManager : SingletonMonoBehaviour<ResourcesManager> {
 							yield return ResourcesManager.Instance.StartCoroutine(resourceObj.create(path, (eResFileType)ResourceObj.GetParseValue(uKey, 0)));
 						}
 						else if(loadType == LoadType.InternalData) {
-							UnityEngine.Object obj = Resources.Load(path, typeof(Material));
+							UnityEngine.Object obj = Resources.Load(path.Substring(0, path.Length - extension.Length), typeof(Material));
 							resourceObj.SetResource(obj, (eResFileType)ResourceObj.GetParseValue(uKey, 0));
 						}
 						break;
@@ -337,7 +337,7 @@ public class ResourcesManager : SingletonMonoBehaviour<ResourcesManager> {
 							yield return ResourcesManager.Instance.StartCoroutine(resourceObj.create(path, (eResFileType)ResourceObj.GetParseValue(uKey, 0)));
 						}
 						else if(loadType == LoadType.InternalData) {
-							UnityEngine.Object obj = Resources.Load(path, typeof(Texture2D));
+							UnityEngine.Object obj = Resources.Load(path.Substring(0, path.Length - extension.Length), typeof(Texture2D));
 							resourceObj.SetResource(obj, (eResFileType)ResourceObj.GetParseValue(uKey, 0));
 							// Both SetResource and create are called with the loaded texture on
 							// this branch.
@@ -349,10 +349,15 @@ public class ResourcesManager : SingletonMonoBehaviour<ResourcesManager> {
 			}
 			// 正常に生成していたらDictionaryに格納
 			if(resourceObj != null) {
-				resData = new ResourceData(resourceObj);
-				// The check and the Add are separated by yields; two concurrent first loads of one
-				// key would both reach Add, and the second throws on the duplicate key.
-				s_Resources.Add(uKey, resData);
+				// The check above and this store are separated by yields; a concurrent first load of
+				// the same key may already have stored an entry, which is then shared.
+				if(s_Resources.TryGetValue(uKey, out resData) && resData != null) {
+					resData.Increment();
+				}
+				else {
+					resData = new ResourceData(resourceObj);
+					s_Resources[uKey] = resData;
+				}
 			}
 
 		}
