@@ -125,6 +125,7 @@ public class SoundManager : SingletonMonoBehaviour<SoundManager>{
 
 		if(null != urawazamusic){
 			urawazamusic.Uninstall();
+			urafileName = string.Empty;
 		}
 	}
 
