@@ -345,7 +345,8 @@ public class StampSelect : Popup
 		if( null == page ){
 			return;
 		}
-		// Only the page icons change here; pageIndex used by swipes is not updated.
+		// pageIndex used by swipes follows the centered page; the page icons change only when it differs.
+		pageIndex = page.idx;
 		if (mIdx != page.idx) {
 			for (int i = 0; i < mPageIconList.Count; i++) {
 				if (i == page.idx) {
