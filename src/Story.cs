@@ -369,7 +369,7 @@ public class Story : MonoBehaviour
             }
         }
         // wait中の場合に、スキップボタンが押されたら待ちを解除
-        else if (isWait && isSkip)
+        else if (isWait && isSkip && !storyFinished)
         {
             isWait = false;
         }
@@ -1274,7 +1274,7 @@ public class Story : MonoBehaviour
         voiceIDList.Add(voiceID);
 
         // アニメーション：話
-        if (standPos >= 0)
+        if (standPos >= 0 && charaList[standPos] != null)
         {
             charaList[standPos].Talk();
         }
@@ -1292,7 +1292,7 @@ public class Story : MonoBehaviour
         }
 
         // アニメーション：停止
-        if (standPos >= 0)
+        if (standPos >= 0 && charaList[standPos] != null)
         {
             charaList[standPos].Idle();
         }
