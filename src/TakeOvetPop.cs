@@ -114,8 +114,11 @@ public class TakeOvetPop : Popup
             back.SetActive(false);
             PopupAlert.CreateOk("完了！", "引き継ぎ処理が完了しました。", (idex) => {
                 this.OnClose();
-                // callBack is only set by Open; a popup opened by Start alone throws here.
-                callBack();
+                // callBack is only set by Open; a popup opened by Start alone has none to run.
+                if (callBack != null)
+                {
+                    callBack();
+                }
             });
 
         });
