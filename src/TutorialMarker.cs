@@ -89,6 +89,7 @@ public class TutorialMarker : MonoBehaviour {
 	public void StartTouch(eDirection dir = eDirection.Down,bool touchTextActive = true, bool effect = true){
         arrowSpr.gameObject.SetActive(false);
         pressObj.gameObject.SetActive(false);
+        taouchEff.gameObject.SetActive(true);
 		// Each hint mode resets the move target to the origin so offsets left by an earlier swipe
 		// do not carry over.
 		markerMoveTargetObj.transform.localPosition = Vector3.zero;
@@ -158,6 +159,7 @@ public class TutorialMarker : MonoBehaviour {
 		touchTextObj.SetActive(false);
 		taouchEff.gameObject.SetActive(false);
         pressObj.gameObject.SetActive(false);
+        arrowSpr.gameObject.SetActive(true);
 
         markerMoveTargetObj.transform.localPosition = Vector3.zero;
 
@@ -165,7 +167,7 @@ public class TutorialMarker : MonoBehaviour {
 		arrowSpr.transform.localScale = Vector3.one;
 		// Rotation and scale are reset so the Up case does not inherit the 90 degree turn and
 		// stretch from a Left swipe.
-		arrowSpr.transform.localRotation = new Quaternion();
+		arrowSpr.transform.localRotation = Quaternion.identity;
 
         
         switch (dir){
