@@ -281,7 +281,7 @@ public class MenuGuardianOrganization : MenuBehaviour
 		{
 			// 作成する
 			Reset(fileType);
-			SaveData(fileType);
+			SaveData(fileType, false, callback);
 			return;
 		} // end if
 

@@ -343,7 +343,7 @@ public class MenuItemSet : MenuBehaviour {
 		if(FileManager.IsFileExists(SAVE_ITEM) == false)
 		{
 			Reset();
-			SaveData();
+			SaveData(false, callback);
 			return;
 		}
 

@@ -857,7 +857,7 @@ public class MenuMultiRoom : MenuBehaviour
         if (!FileManager.IsFileExists(fileType))
         {
             Reset(fileType);
-            SaveData(fileType);
+            SaveData(fileType, false, callback);
             return;
         }
 

@@ -413,7 +413,7 @@ public class MenuQuestResult : MenuBehaviour {
 		if(!FileManager.IsFileExists(SAVE_QUEST)) {
 			Reset();
 
-			SaveQuest();
+			SaveQuest(false, callback);
 					return;
 		}
 

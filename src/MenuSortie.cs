@@ -640,7 +640,7 @@ public class MenuSortie : MenuBehaviour
 	{
 		if (!FileManager.IsFileExists (fileType)) {
 			this.Reset (fileType);
-			this.SaveData (fileType);
+			this.SaveData (fileType, false, callback);
 			return;
 		}
 

@@ -536,7 +536,7 @@ public class MenuStage : MenuBehaviour
         if (!FileManager.IsFileExists(SAVE_QUEST))
         {
             Reset();
-            SaveQuest();
+            SaveQuest(false, callback);
             return;
         }
         FileManager.ReadBinary(SAVE_QUEST, (br) =>

@@ -177,7 +177,7 @@ public class UrawazaFileManeger : SingletonMonoBehaviour<UrawazaFileManeger> {
 			Reset ();
 
 			//新規ファイルを生成
-			SaveURAWAZA ();
+			SaveURAWAZA (false, _callback);
 
 			return;
 		}
