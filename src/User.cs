@@ -79,7 +79,6 @@ public class User
 		bgmVolume = MAX_VOLUME;
 		seVolume = MAX_VOLUME;
 		voiceVolume = MAX_VOLUME;
-		pushFlag = 1;
         regulation_cd = 0;
 		Save (false, null);
 	}
@@ -138,7 +137,7 @@ public class User
         if (!FileManager.IsFileExists(SAVE_FILE))
         {
             Reset();
-            Save();
+            Save(false, callback);
             return;
         }
 
