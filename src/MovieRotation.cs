@@ -421,8 +421,8 @@ public class MovieRotation : MonoBehaviour
 
 		float nowScreenRate = (float)Screen.width/(float)Screen.height;
 
-		// aspectRate is never set here, so it stays 0 and this branch is not reached from the
-		// shown code.
+		// aspectRate is the reference aspect from the root's manual width and height.
+		aspectRate = baseWith / baseHeight;
 		if(aspectRate > nowScreenRate)
 		{
 			//リセット前提で行う為0を代入

@@ -64,8 +64,8 @@ public class UtilCamera : MonoBehaviour
         float _screenWidth = Configuration.WIDTH;
         float _screenHeight = Configuration.HEIGHT;
 
-        // aspectRate is never assigned in this class, so it stays 0 and is always below this
-        // value.
+        // aspectRate is the reference aspect from the Configuration width and height.
+        this.aspectRate = _screenWidth / _screenHeight;
         float _screenAspect = (float)Screen.width / Screen.height;
 
         //カメラのアスペクト比 > 画面のアスペクト比  
