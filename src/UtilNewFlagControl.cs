@@ -54,6 +54,9 @@ public class UtilNewFlagControl
 		if ( addCardIdList.Contains ( _usr_user_card_id ) ) {
 			addCardIdList.Remove ( _usr_user_card_id );
 			// A removal is persisted at once.
+			if ( addCardIdList.Count == 0 && FileManager.IsFileExists( SAVE_CARD_ID ) ) {
+				FileManager.DeleteFile( SAVE_CARD_ID );
+			}
 			Save ();
 		}
 	}
