@@ -46,19 +46,19 @@ public static class UtilText
 	/// <param name="self">Self.</param>
 	public static string RemoveBBCode(string self)
 	{
-		self = Regex.Replace ( self, @"\[b\](.*)\[\/b\]", "$1", OPTIONS );
-		self = Regex.Replace ( self, @"\[i\](.*)\[\/i\]", "$1", OPTIONS );
-		self = Regex.Replace ( self, @"\[u\](.*)\[\/u\]", "$1", OPTIONS );
-		self = Regex.Replace ( self, @"\[s\](.*)\[\/s\]", "$1", OPTIONS );
-		self = Regex.Replace ( self, @"\[sub\](.*)\[\/sub\]", "$1", OPTIONS );
-		self = Regex.Replace ( self, @"\[sup\](.*)\[\/sup\]", "$1", OPTIONS );
+		self = Regex.Replace ( self, @"\[b\](.*?)\[\/b\]", "$1", OPTIONS );
+		self = Regex.Replace ( self, @"\[i\](.*?)\[\/i\]", "$1", OPTIONS );
+		self = Regex.Replace ( self, @"\[u\](.*?)\[\/u\]", "$1", OPTIONS );
+		self = Regex.Replace ( self, @"\[s\](.*?)\[\/s\]", "$1", OPTIONS );
+		self = Regex.Replace ( self, @"\[sub\](.*?)\[\/sub\]", "$1", OPTIONS );
+		self = Regex.Replace ( self, @"\[sup\](.*?)\[\/sup\]", "$1", OPTIONS );
 
-		self = Regex.Replace ( self, @"\[url=.*?\](.*)\[\/url\]", "$1", OPTIONS );
+		self = Regex.Replace ( self, @"\[url=.*?\](.*?)\[\/url\]", "$1", OPTIONS );
 		// Closed colour tags are removed before the unclosed form, so "[ff0000]Hi[-]" becomes "Hi"
 		// with its [-] consumed.
-		self = Regex.Replace ( self, @"\[[0-9a-f]{6}\](.*)\[\-\]", "$1", OPTIONS );
+		self = Regex.Replace ( self, @"\[[0-9a-f]{6}\](.*?)\[\-\]", "$1", OPTIONS );
 		// An opening colour tag with no [-] is removed, and the text after it is kept.
-		self = Regex.Replace ( self, @"\[[0-9a-f]{6}\](.*)", "$1", OPTIONS );
+		self = Regex.Replace ( self, @"\[[0-9a-f]{6}\](.*?)", "$1", OPTIONS );
 		
 		return self;
 	}
