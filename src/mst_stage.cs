@@ -40,9 +40,13 @@ public class mst_stage : mst_base
 				if(def.Length == 2){
 					// ":00" adds seconds so "H:mm" parses as a time. Only the time of day is kept,
 					// not the date.
-					TimeSpan start = ((DateTime)tc.ConvertFromString(def[0]+":00")).TimeOfDay;
-					TimeSpan end = ((DateTime)tc.ConvertFromString(def[1]+":00")).TimeOfDay;
-					hours.Add(new TimeRange(start,end));
+					try{
+						TimeSpan start = ((DateTime)tc.ConvertFromString(def[0]+":00")).TimeOfDay;
+						TimeSpan end = ((DateTime)tc.ConvertFromString(def[1]+":00")).TimeOfDay;
+						hours.Add(new TimeRange(start,end));
+					}catch(FormatException){
+						// Times outside the valid day range are ignored.
+					}
 				}
 			}
 		}
