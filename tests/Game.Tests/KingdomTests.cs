@@ -132,6 +132,7 @@ namespace Game.Tests
 			string o = run.Play("testStartup", ToKingdom(
 				"tap MenuKingdom.OnKingdomReconstructionClicked", "wait 2",
 				"tap MenuKingdomReconstruction.OnReconstructionButtonClicked farm", "wait 1", "screen",
+				"tap MenuReconstructionPopup.OnLevelUpButtonClicked buttonLevelup",
 				"tap MenuReconstructionPopup.OnLevelUpButtonClicked buttonLevelup", "wait 2"));
 
 			Assert.Contains("[scene] MenuKingdomReconstruction", o);
@@ -139,7 +140,7 @@ namespace Game.Tests
 			Assert.Contains("MenuReconstructionPopup(Clone)/labelCostZill: 1000", o);
 			Assert.Contains("MenuReconstructionPopup(Clone)/costMaterial0/labelMaterialName: Wood", o);
 			Assert.Contains("MenuReconstructionPopup(Clone)/costMaterial1/labelMaterialName: Stone", o);
-			Assert.Contains("kingdom/levelupFactory", run.Server.Calls);
+			Assert.Single(run.Server.Calls, "kingdom/levelupFactory");   // a second tap while it closes sends nothing
 			Assert.Equal(1u, Factory(u, 3).StatusCd);       // being rebuilt
 			Assert.Equal(4000u, u.Zill);
 			Assert.Equal(3u, Count(u.Materials, 1));
