@@ -310,6 +310,8 @@ namespace Game.Tests
 				"tap MenuWarehouseTop.OnClickJewel", "wait 2", "screen",
 				"tap MenuWarehouseJewel.OnClickJewelSell", "wait 2", "screen",
 				"tap MenuVariousJewelListItem.OnClickSelected orgJewelListItem(Clone)_000", "wait 1",
+				"tap MenuWarehouseJewelSell.OnClickJewelSell", "wait 2",
+				"tap MenuVariousJewelListItem.OnClickSelected orgJewelListItem(Clone)_000", "wait 1", "screen",
 				"tap MenuWarehouseJewelSell.OnClickJewelSellConfirm", "wait 1",
 				"tap PopupAlert.OnClick 1", "wait 2", "screen"));
 
@@ -320,6 +322,8 @@ namespace Game.Tests
 			Assert.Contains("MenuWarehouseJewel/jewelList/table/orgJewelListItem(Clone)_001/valueJewelName: Garnet of Might", o);
 			Assert.Contains("[scene] MenuWarehouseJewelSell", o);
 			Assert.DoesNotContain("jewelSellList/table/orgJewelListItem(Clone)_001", o);
+			Assert.Contains("MenuWarehouseJewelSell/valueSellCount: Menu Various List Jewel Sell Select Value: 1 / 10", o);
+			Assert.Contains("MenuWarehouseJewelSell/valueSellTotal: 100", o);
 			Assert.Contains("PopupAlert(Clone)/message: Pop Up Jewel Sell Success", o);
 			Assert.Contains("jewel/sell", run.Server.Calls);
 			Assert.Equal(new ulong[] { 2 }, u.Jewels.Select(j => j.MstJewelId).ToArray());
