@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using GameServer;
 using Xunit;
 using Xunit.Abstractions;
@@ -169,11 +170,13 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Status_AnEmptyNameIsRefused()
+		public void Status_AnEmptyNameOrCommentKeepsTheOldOne()
 		{
 			using var run = new GameRun();
 			ServerUser u = run.SavedUser(false);
 			string o = Play(run, GameRun.Cmds(OpenStatus,
+				"type MenuStatusStatus.comment", "tap MenuStatusStatus.OnCommentSet", "wait 1",
+				"tap PopupAlert.OnClick 0",
 				"tap MenuStatusStatus.OnChangeNameClicked", "wait 1",
 				"type MenuStatusNameChangePop.input", "wait 0.2", "screen",
 				"tap MenuStatusNameChangePop.OnClickedRegister", "wait 1", "screen"));
@@ -181,6 +184,9 @@ namespace Game.Tests
 			Assert.Contains("nameChangePop(Clone)/warrning: Enter a name", o);
 			Assert.Contains("MenuGlobal/labelName: Tester", o);
 			Assert.Equal("Tester", u.Name);
+			// the empty comment goes as the old (empty) one, not as the input's prompt
+			Assert.Equal(2, run.Server.Calls.Count(c => c == "user/edit"));
+			Assert.Equal("", u.Comment);
 		}
 
 		[Fact]
@@ -379,6 +385,33 @@ namespace Game.Tests
 			var entries = kept.Split('|', StringSplitOptions.RemoveEmptyEntries);
 			Assert.Equal(2, entries.Length);
 			Assert.All(entries, e => Assert.InRange(DateTime.Parse(e.Split(',')[3]), DateTime.Now.AddDays(6.9), DateTime.Now.AddDays(7)));
+		}
+
+		[Fact]
+		public void Urawaza_AMovieWithoutThePlayerEndsAtOnce()
+		{
+			using var run = new GameRun();
+			var (bgm, se, voice) = UrawazaVolumes();
+			run.SavedUser(false, bgm, se, voice);
+			// the list also offers a movie (its file served from the picture's)
+			ApiHandler list = run.Server.Handlers["urawaza/urawazaList"];
+			run.Server.Handlers["urawaza/urawazaList"] = r =>
+			{
+				var n = list(r);
+				n["urawaza_list"].AsArray().Add(new JsonObject { ["mst_urawaza_id"] = 3, ["download_cd"] = 6,
+					["download_url"] = r.BaseUrl + "/download/common/urawaza/secret_picture.png", ["file_name"] = "Secret movie" });
+				return n;
+			};
+			string o = Play(run,
+				"tap MenuGlobal.OnMenuClicked", "wait 1",
+				"tap MenuPopupMenu.OnButtonClicked Btn_11", "wait 2",
+				"tap MenuUrawaza.OnClickButton Btn_6", "wait 1.5",
+				"tap MenuUrawazaItem.OnClickButton", "wait 2",
+				"tap MenuUrawazaPlay.OnPlayButton", "wait 1",
+				"tap MenuUrawazaPlay.OnPlayButton", "wait 1", "screen");
+			Assert.Contains("[scene] MenuUrawazaPlay", o);
+			Assert.True(File.Exists(Path.Combine(run.DataDir, "temp", "Movie", "secret_picture.png")));
+			Assert.DoesNotContain("[exception]", o);
 		}
 
 		[Fact]
