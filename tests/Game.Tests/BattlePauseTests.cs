@@ -15,6 +15,8 @@ namespace Game.Tests
 			using var run = new GameRun();
 			ServerUser user = run.SavedUser(true);
 			string output = run.Play("testStartup", GameRun.Cmds(GameRun.StartToBattle,
+				"tap BattleManager.OnMenuPress", "tap PopupBattle.OnClickClose", "wait 1",
+				"tap PopupBattle.OnClickClose", "wait 1", "screen",
 				"tap BattleManager.OnMenuPress", "wait 1", "screen",
 				"tap PopupBattle.OnClickLeftButton", "wait 0.5",
 				"type PopupBattle.mMusic 0.3", "wait 0.5", "screen",
@@ -22,6 +24,9 @@ namespace Game.Tests
 				"tap PopupBattle.OnClickRightButton", "wait 0.5", "screen",
 				"tap PopupBattle.OnClickRightButton", "wait 3", "screen"));
 
+			// closed at once while it opens, the menu still closes with a second tap, then opens again
+			int shut = output.LastIndexOf("[tap] PopupBattle.OnClickClose");
+			Assert.DoesNotContain("PopupBattle(Clone)/", output.Substring(shut, output.IndexOf("[tap] BattleManager.OnMenuPress", shut) - shut));
 			Assert.Contains("PopupBattle(Clone)/mMenuRoot/mQuestName: ", output);
 			// the music slider dragged to 3 of 10, shown and, decided, kept in the user's save
 			Assert.Contains("PopupBattle(Clone)/mSoundRoot/mMusicLabel: 3", output);
