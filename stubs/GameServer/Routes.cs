@@ -11,7 +11,7 @@ namespace GameServer
 		public static void RegisterAll(GameServerHost host)
 		{
 			var h = host.Handlers;
-			// Boot and account (issue 9).
+			// Boot and account.
 			h["download/downloadList"] = DownloadList;
 			h["download/setUserMasterVersion"] = SetUserMasterVersion;
 			h["user/regist"] = Regist;

@@ -1,4 +1,4 @@
-// Battle jobs (issues 8 and 12, job 4): the player's actions beyond the plain attack in a single-player
+// Battle jobs: the player's actions beyond the plain attack in a single-player
 // quest battle: guard, chained attacks, a skill, a battle item and a treasure box.
 using System;
 using System.IO;

@@ -1,4 +1,4 @@
-// Battle pause jobs (issues 8, 12 job 4, 16 job 6): a quest battle's pause menu with its sound panel and give-up, and a loss with its continue.
+// Battle pause jobs: a quest battle's pause menu with its sound panel and give-up, and a loss with its continue.
 using System;
 using System.IO;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Battle jobs (issue 12 job 4, issue 8): a quest battle from the sortie, fought through BattleManager.
+// Battle jobs: a quest battle from the sortie, fought through BattleManager.
 using System;
 using System.Linq;
 using GameServer;

@@ -1,4 +1,4 @@
-// Debug and test scenes (issue 18): testStartup's Develop panel and debug window, the debug console
+// Debug and test scenes: testStartup's Develop panel and debug window, the debug console
 // (DebugManager with its command groups), GuardiansDebugManager and the dev test scenes.
 using System.IO;
 using System.Linq;

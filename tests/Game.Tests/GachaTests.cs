@@ -1,4 +1,4 @@
-// Jobs of issue 14: gacha, shop, purchases and purchase history, from the program's start.
+// Jobs of the gacha, shop, purchases and purchase history, from the program's start.
 using System;
 using System.Collections.Generic;
 using System.IO;

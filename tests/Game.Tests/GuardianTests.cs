@@ -1,4 +1,4 @@
-// Guardian jobs (issue 13): deck edit, list and detail, reinforce, evolve, sell, jewels, pictorial book,
+// Guardian jobs: deck edit, list and detail, reinforce, evolve, sell, jewels, pictorial book,
 // each from the program's start through my page's Guardian footer.
 using System;
 using System.IO;

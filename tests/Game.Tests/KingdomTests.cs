@@ -1,4 +1,4 @@
-// Jobs of issue 15: the kingdom (factories, reconstruction, item and jewel creation, material collection,
+// Jobs of the kingdom (factories, reconstruction, item and jewel creation, material collection,
 // warehouse), from the program's start with the player's input commands.
 using System;
 using System.Linq;

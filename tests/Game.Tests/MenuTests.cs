@@ -1,4 +1,4 @@
-// Jobs of issue 16: the menu screens (presents, friends, status, ability, campaign, config, help,
+// Jobs of the menu screens (presents, friends, status, ability, campaign, config, help,
 // story archive, urawaza, notifications), from the program's start with the player's input commands.
 using System;
 using System.Collections.Generic;

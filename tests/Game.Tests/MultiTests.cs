@@ -1,4 +1,4 @@
-// Multiplayer jobs (issue 17): the entrance, room creation, the lobby, the room and the co-op battle, from the
+// Multiplayer jobs: the entrance, room creation, the lobby, the room and the co-op battle, from the
 // program's start with the player's input commands, over the Photon stand-in (the local player alone in its rooms).
 using System.Linq;
 using GameServer;

@@ -1,4 +1,4 @@
-// Quest loop jobs (issue 12): quest select, quest info, battle items, battle, quest result, story in quests.
+// Quest loop jobs: quest select, quest info, battle items, battle, quest result, story in quests.
 using System;
 using System.Linq;
 using GameServer;
