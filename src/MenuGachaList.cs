@@ -685,8 +685,8 @@ public class MenuGachaList : MenuBehaviour
 	/// </summary>
 	private void openGachaConfirmationPremium (bool isContinuity, bool isTutorial = false)
 	{
-		// The confirmation dialog is created once, under the global root, and reused for every
-		// later draw.
+		// The confirmation dialog is created under the global root; closing destroys it, so the
+		// next draw creates it again.
 		if (gachaConfirmation == null) {
 			GameObject confirmation = Instantiate (prefConfirmation) as GameObject;
 			Util.Attach (menuRoot.global.transform, confirmation.transform);
