@@ -79,8 +79,8 @@ public class MenuKingdomReconstruction : MenuKingdomBehaviour
 			Util.Attach(menuRoot.global.transform, obj.transform);
 			var popup = obj.GetComponent<MenuReconstructionPopup>();
 
-			// Completion checks pause while the confirmation popup is open. Closing it without
-			// confirming restores them.
+			// Completion checks pause while the confirmation popup is open. Closing it, with or
+			// without confirming, restores them.
 			kingdomCommon.enableBuildComplete = false;
 			popup.Open(item.popupTitle, item.popupText, nextFactoryLevel, () => {
 				CallLevelupFactoryApi(item.factory_cd);
