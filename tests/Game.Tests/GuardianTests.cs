@@ -189,6 +189,37 @@ namespace Game.Tests
 			Assert.Contains("materialData/possessionItem: 0Common Num", steps.Last());
 		}
 
+		// Two dolls chosen as Ash's materials stay through a Limit Crystal break; one is then marked
+		// favourite from its own detail (a long press), and the reinforcement uses the other one alone.
+		[Fact]
+		public void ReinforceAfterLimitBreakLeavesOutAMaterialMadeFavourite()
+		{
+			using var run = new GameRun();
+			ServerUser u = Owner(run);
+			string o = run.Play("testStartup", Commands(
+				"tap MenuGuardianMenuList.OnReinforcementClicked", "wait 2",
+				"tap MenuGuardianListReturn.OnSortFilterClicked", "wait 1",
+				"tap MenuGuardianSortFilter.OnSortButtonClicked Sort_9",
+				"tap MenuGuardianSortFilter.OnLogicStart", "wait 1",
+				"tap MenuCardData.OnClicked 00/Card_0", "wait 2",
+				// the materials: 102 103 104 120 120
+				"tap SubWindowMaterialData.OnListclicked", "wait 2",
+				"tap MenuCardData.OnClicked 00/Card_3",
+				"tap MenuCardData.OnClicked 00/Card_4", "wait 1",
+				"tap SubParamReinforceGroup.OnRightButtonClicked", "wait 2",
+				"tap SubWindowMaterialData.OnClickTabItem", "wait 1",
+				"tap SubParamReinforceGroup.OnRightButtonClicked", "wait 1", "touch", "wait 2",
+				"tap MenuCardData.OnPressCard grid/Card_1", "wait 2",
+				"tap MenuGuardianDetailScene.OnFavoriteClicked", "wait 1",
+				"tap MenuGlobal.OnBackClicked", "wait 2",
+				"tap SubWindowMaterialData.OnClickTabMtrl", "wait 1",
+				"tap SubParamReinforceGroup.OnRightButtonClicked", "wait 1", "touch", "wait 2", "screen"));
+			Assert.Contains("[scene] MenuGuardianDetail", o.Substring(o.IndexOf("[tap] MenuCardData.OnPressCard")));
+			Assert.Equal(new[] { "card/limitBreakItem", "card/updateFavorite", "composite/levelUp" }, run.Server.Calls.Where(c => c.StartsWith("composite/") || c.StartsWith("card/")));
+			UserCard kept = Assert.Single(u.Cards, c => c.MstCardId == 120);
+			Assert.True(kept.Favorite);
+		}
+
 		// Evolve Ash (at his level cap) with a doll: the cost is shown, composite/evolution, the effect
 		// (two taps), then the new card, Ash the Blade Master.
 		[Fact]
