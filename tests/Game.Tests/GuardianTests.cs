@@ -13,9 +13,15 @@ namespace Game.Tests
 		// From my page to the Guardian menu (the footer's Guardian button).
 		static readonly string[] ToGuardianMenu = { "tap MenuGlobal.OnGuardianClicked", "wait 1" };
 
-		static string[] Commands(params string[] more)
+		// The list's sort by card number, from its sort and filter popup.
+		static readonly string[] SortByNumber = {
+			"tap MenuGuardianListReturn.OnSortFilterClicked", "wait 1",
+			"tap MenuGuardianSortFilter.OnSortButtonClicked Sort_9",
+			"tap MenuGuardianSortFilter.OnLogicStart", "wait 1" };
+
+		static string[] Commands(params object[] more)
 		{
-			return GameRun.StartToMyPage.Concat(ToGuardianMenu).Concat(more).Concat(new[] { "quit" }).ToArray();
+			return GameRun.Cmds(GameRun.StartToMyPage, ToGuardianMenu, GameRun.Cmds(more), "quit");
 		}
 
 		// A registered user past the tutorial who owns several cards (the three starters in deck 1) and jewels.
@@ -42,9 +48,7 @@ namespace Game.Tests
 			ServerUser u = Owner(run);
 			string o = run.Play("testStartup", Commands(
 				"tap MenuGuardianMenuList.OnListReturnClicked", "wait 2",
-				"tap MenuGuardianListReturn.OnSortFilterClicked", "wait 1",
-				"tap MenuGuardianSortFilter.OnSortButtonClicked Sort_9",
-				"tap MenuGuardianSortFilter.OnLogicStart", "wait 1", "screen",
+				SortByNumber, "screen",
 				"tap MenuCardData.OnClicked 00/Card_3", "wait 2", "screen",
 				"tap MenuGuardianDetailScene.OnFavoriteClicked", "wait 1", "screen",
 				"tap MenuGuardianDetailScene.OnFavoriteClicked", "wait 1", "screen"));
@@ -122,9 +126,7 @@ namespace Game.Tests
 			ServerUser u = Owner(run);
 			string o = run.Play("testStartup", Commands(
 				"tap MenuGuardianMenuList.OnJewelClicked", "wait 2",
-				"tap MenuGuardianListReturn.OnSortFilterClicked", "wait 1",
-				"tap MenuGuardianSortFilter.OnSortButtonClicked Sort_9",
-				"tap MenuGuardianSortFilter.OnLogicStart", "wait 1",
+				SortByNumber,
 				"tap MenuCardData.OnClicked 00/Card_1", "wait 2", "screen",
 				"tap GuardianJewelEquipList.OnClicked 000", "wait 1", "screen",
 				"tap GuardianJewelEquipList.OnClicked 001", "wait 1", "screen",
@@ -156,9 +158,7 @@ namespace Game.Tests
 			run.Server.State.AddCard(u, 101, 2);
 			string o = run.Play("testStartup", Commands(
 				"tap MenuGuardianMenuList.OnReinforcementClicked", "wait 2",
-				"tap MenuGuardianListReturn.OnSortFilterClicked", "wait 1",
-				"tap MenuGuardianSortFilter.OnSortButtonClicked Sort_9",
-				"tap MenuGuardianSortFilter.OnLogicStart", "wait 1",
+				SortByNumber,
 				"tap MenuCardData.OnClicked 00/Card_0", "wait 2",
 				// the materials (the base left out): 101 102 103 104 107 / 120 120
 				"tap SubWindowMaterialData.OnListclicked", "wait 2",
@@ -198,9 +198,7 @@ namespace Game.Tests
 			ServerUser u = Owner(run);
 			string o = run.Play("testStartup", Commands(
 				"tap MenuGuardianMenuList.OnReinforcementClicked", "wait 2",
-				"tap MenuGuardianListReturn.OnSortFilterClicked", "wait 1",
-				"tap MenuGuardianSortFilter.OnSortButtonClicked Sort_9",
-				"tap MenuGuardianSortFilter.OnLogicStart", "wait 1",
+				SortByNumber,
 				"tap MenuCardData.OnClicked 00/Card_0", "wait 2",
 				// the materials: 102 103 104 120 120
 				"tap SubWindowMaterialData.OnListclicked", "wait 2",
@@ -231,9 +229,7 @@ namespace Game.Tests
 			ash.Lv = 30;
 			string o = run.Play("testStartup", Commands(
 				"tap MenuGuardianMenuList.OnEvolutionButton", "wait 2",
-				"tap MenuGuardianListReturn.OnSortFilterClicked", "wait 1",
-				"tap MenuGuardianSortFilter.OnSortButtonClicked Sort_9",
-				"tap MenuGuardianSortFilter.OnLogicStart", "wait 1",
+				SortByNumber,
 				"tap MenuCardData.OnClicked 00/Card_0", "wait 2", "screen",
 				"tap SubParamReinforceGroup.OnRightButtonClicked", "wait 2", "screen",
 				"tap EvolutionProduction.OnScreenTap", "wait 1",
@@ -263,9 +259,7 @@ namespace Game.Tests
 				"tap MenuGuardianMenuList.OnOrganizationClicked", "wait 2",
 				"tap MenuGuardianOrganization.OnOrganiationClicked", "wait 2",
 				// the list sorted by card id: 101 102 103 104 120 / 120
-				"tap MenuGuardianListReturn.OnSortFilterClicked", "wait 1",
-				"tap MenuGuardianSortFilter.OnSortButtonClicked Sort_9",
-				"tap MenuGuardianSortFilter.OnLogicStart", "wait 1", "screen",
+				SortByNumber, "screen",
 				"tap MenuCardData.OnClicked tsCardParent/Card_3", "wait 1",
 				"tap MenuCardData.OnClicked 00/Card_3", "wait 1", "screen",
 				"tap MenuCardData.OnClicked 00/Card_4", "wait 1", "screen",
@@ -296,9 +290,7 @@ namespace Game.Tests
 			foreach (UserCard doll in u.Cards.Where(c => c.MstCardId == 120)) doll.Favorite = true;
 			string o = run.Play("testStartup", Commands(
 				"tap MenuGuardianMenuList.OnEvolutionButton", "wait 2",
-				"tap MenuGuardianListReturn.OnSortFilterClicked", "wait 1",
-				"tap MenuGuardianSortFilter.OnSortButtonClicked Sort_9",
-				"tap MenuGuardianSortFilter.OnLogicStart", "wait 1",
+				SortByNumber,
 				"tap MenuCardData.OnClicked 00/Card_0", "wait 2", "screen"));
 			Assert.Contains("SubWindowGroup(Clone)/cardName: Ash the Swordsman", o);
 			Assert.Contains("ReinforceGroup(Clone)/necessaryManaLabel: 0", o);
