@@ -240,10 +240,19 @@ public class MenuBannerList : MonoBehaviour
         }
 
 		//ユーザーの見たバナーを記録する
+		TrackShowBanner(drawingBannerList[PageKey(index)].tapjoy_name);
+    }
+
+	/// <summary>
+	/// A banner whose image failed gets no page, so a page number is looked up among the sorted
+	/// banner indexes that have one.
+	/// </summary>
+	private int PageKey(int page)
+	{
 		List<int> keys = new List<int>(swaipObjDic.Keys);
 		keys.Sort();
-		TrackShowBanner(drawingBannerList[keys[index]].tapjoy_name);
-    }
+		return keys[page];
+	}
 	
 	private Dictionary<int,GameObject> swaipObjDic = new Dictionary<int, GameObject>();
 	private Vector2 startPos = Vector2.zero;
@@ -277,9 +286,7 @@ public class MenuBannerList : MonoBehaviour
 		{
 			// A press that is released without dragging is treated as a tap on the current page's
 			// banner.
-			List<int> keys = new List<int>(swaipObjDic.Keys);
-			keys.Sort();
-			OnClickBanner( swaipObjDic[keys[pageIndex]] );
+			OnClickBanner( swaipObjDic[PageKey(pageIndex)] );
 		}
 	}
 
