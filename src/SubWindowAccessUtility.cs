@@ -255,7 +255,7 @@ public class SubWindowAccessUtility
 			exp = 0;
 			complete = true;
 		}
-		uint needExp = next.exp - mcl.exp;
+		uint needExp = (next != null) ? next.exp - mcl.exp : 0;
 		// remainExp is exp still needed for the next level after adding material exp to the base
 		// card's exp within its current level; zero or below means at least one level is gained.
 		int remainExp = (int)(needExp - (exp + baseCard.exp - mcl.exp));
@@ -267,9 +267,9 @@ public class SubWindowAccessUtility
 			nextExp = (next != null) ? needExp : 0;
 			complete = true;
 		}
-		exp = (remainExp > 0) ? needExp - (exp + baseCard.exp - mcl.exp) : 0;
 		if (!complete)
 		{
+			exp = (remainExp > 0) ? needExp - (exp + baseCard.exp - mcl.exp) : 0;
 			// Each pass moves up one level and subtracts the overflow from the next level's
 			// requirement until some exp is still needed.
 			while (remainExp <= 0)

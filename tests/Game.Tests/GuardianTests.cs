@@ -218,6 +218,26 @@ namespace Game.Tests
 			Assert.True(kept.Favorite);
 		}
 
+		// Luna at level 60, the level table's last row, whose limit can still be broken, is a base:
+		// her materials are listed, and with a doll chosen she stays at 60.
+		[Fact]
+		public void ReinforceABaseAtTheLevelTablesLastRow()
+		{
+			using var run = new GameRun();
+			ServerUser u = run.RegisterUser(true);
+			run.Server.State.AddCard(u, 109, 60);
+			run.Server.State.AddCard(u, 120);
+			string o = run.Play("testStartup", Commands(
+				"tap MenuGuardianMenuList.OnReinforcementClicked", "wait 2",
+				SortByNumber,
+				"tap MenuCardData.OnClicked 00/Card_3", "wait 2",
+				// the materials: 101 102 103 120
+				"tap SubWindowMaterialData.OnListclicked", "wait 2",
+				"tap MenuCardData.OnClicked 00/Card_3", "wait 1", "screen"));
+			Assert.DoesNotContain("[exception]", o);
+			Assert.Contains("MenuGuardianReinforcementMaterialList/frontPanel/ReinforceGroup(Clone)/tsLv/LvAfter: 60", o);
+		}
+
 		// Evolve Ash (at his level cap) with a doll: the cost is shown, composite/evolution, the effect
 		// (two taps), then the new card, Ash the Blade Master.
 		[Fact]
