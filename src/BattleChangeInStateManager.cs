@@ -123,34 +123,33 @@ public class BattleChangeInStateManager
         // 上書き対象の状態異常
         BattleChangeInState overlapChangeInState = OverlapStateCheck(stateType, makerType);
 
+        float limitCount;
+        // A limit of 0 means "use the default for this type". Types with no default end up
+        // with a limit of 0.
+        if (limit == 0f)
+        {
+            limitCount = InitDefaultLimitCount(stateType);
+        }
+        else
+        {
+            limitCount = limit;
+        }
+
+        // The ability bonus scales the limit in use, the default one when limit is 0. For
+        // example, limit 10 with abilityAppendLimit 0.25 gives 10 + Ceil(2.5) = 13.
+        limitCount += Mathf.Ceil(limitCount * abilityAppendLimit);
+
         if (overlapChangeInState != null)
         {
             // A weaker duplicate is dropped entirely. It neither refreshes the duration nor adds a
             // second entry.
             if (compareRate >= overlapChangeInState.compareRate)
             {
-                overlapChangeInState.OverwriteChangeInState(param, limit, compareRate, targetElementCd, targetWeaponCd);
+                overlapChangeInState.OverwriteChangeInState(param, limitCount, compareRate, targetElementCd, targetWeaponCd);
             }
         }
         else
         {
-            float limitCount;
-            // A limit of 0 means "use the default for this type". Types with no default end up
-            // with a limit of 0.
-            if (limit == 0f)
-            {
-                limitCount = InitDefaultLimitCount(stateType);
-            }
-            else
-            {
-                limitCount = limit;
-            }
-
-            // The ability bonus scales the passed limit, not the default. For example, limit 10
-            // with abilityAppendLimit 0.25 gives 10 + Ceil(2.5) = 13. When limit is 0, the bonus
-            // adds nothing.
-            limitCount += Mathf.Ceil(limit * abilityAppendLimit);
-
             BattleChangeInState.eLimitJudge limitJudgeType;
             if (judgeType == BattleChangeInState.eLimitJudge.None)
             {
