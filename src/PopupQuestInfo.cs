@@ -418,6 +418,7 @@ public class PopupQuestInfo : Popup
 
 			string texName = GuardiansUtil.GetTexCardName(quest.present_id);
 			while(atlasMgr.cardAtlas == null) yield return null;
+			while(atlasMgr.cardAtlas.GetAtlas(texName) == null) yield return null;
 			UIAtlas cardAtlas = atlasMgr.cardAtlas.GetAtlas(texName);
 			cardData.Init(quest.present_id, eSortType.None, cardAtlas, texName);
 
@@ -436,6 +437,7 @@ public class PopupQuestInfo : Popup
 			m_RewardSprite.width = 96;
 			m_RewardSprite.height = 96;
 			string itemVessel = GuardiansUtil.GetTexItemName(quest.present_id);
+			while(atlasMgr.itemAtlas == null || atlasMgr.itemAtlas.GetAtlas(itemVessel) == null) yield return null;
 			m_RewardSprite.atlas = atlasMgr.itemAtlas.GetAtlas(itemVessel);
 			m_RewardSprite.spriteName = itemVessel;
 
@@ -450,6 +452,7 @@ public class PopupQuestInfo : Popup
 			m_RewardSprite.width = 96;
 			m_RewardSprite.height = 96;
 			string mtrlVessel = GuardiansUtil.GetTexMaterialName(quest.present_id);
+			while(atlasMgr.materialAtlas == null || atlasMgr.materialAtlas.GetAtlas(mtrlVessel) == null) yield return null;
 			m_RewardSprite.atlas = atlasMgr.materialAtlas.GetAtlas(mtrlVessel);
 			m_RewardSprite.spriteName = mtrlVessel;
 
@@ -635,6 +638,8 @@ public class PopupQuestInfo : Popup
 		List<string> cardName = new List<string>();
 		// The blank card texture is always included even when nothing drops.
 		cardName.Add( "blank_card" );
+		// The first-clear reward's card is shown from the same atlas.
+		if ((ePresentCD)m_Data.mst.present_cd == ePresentCD.Card) cardName.Add(GuardiansUtil.GetTexCardName(m_Data.mst.present_id));
 
 		List<mst_card> cardList = new List<mst_card>();
 		if (infoCardList != null) cardList.AddRange(infoCardList);
@@ -669,6 +674,7 @@ public class PopupQuestInfo : Popup
 		List<string> materialName = new List<string>();
 		// The box texture is always included in the material atlas, whatever drops.
 		materialName.Add( "box_list01" );
+		if ((ePresentCD)m_Data.mst.present_cd == ePresentCD.Material) materialName.Add(GuardiansUtil.GetTexMaterialName(m_Data.mst.present_id));
 
 		List<mst_material> materialList = new List<mst_material>();
 		if (infoMaterialList != null) materialList.AddRange(infoMaterialList);
@@ -698,6 +704,7 @@ public class PopupQuestInfo : Popup
 		List<string> itemName = new List<string>();
 		// The box texture is always included in the item atlas, whatever drops.
 		itemName.Add( "box_list01" );
+		if ((ePresentCD)m_Data.mst.present_cd == ePresentCD.Item) itemName.Add(GuardiansUtil.GetTexItemName(m_Data.mst.present_id));
 
 		List<mst_item> itemList = new List<mst_item>();
 		if (infoItemList != null) itemList.AddRange(infoItemList);
