@@ -38,18 +38,18 @@ public class MenuGuardianMenuList : MenuBehaviour
 	public void OnReinforcementClicked()
 	{
 		// During the reinforcement tutorial this is the only button let through, and it is
-		// disabled after the first tap so the tutorial cannot be entered twice.
+		// disabled after the first tap that goes through so the tutorial cannot be entered twice.
 		bool isNowProgressReinforcement = TutorialManager.isNowProgress(TutorialManager.eDegreeOfProgress.Reinforcement);
+
+		// Passing the tutorial flag lets this button through the tutorial block that IsButtonPush
+		// applies to every other button.
+		if (IsButtonPush(isNowProgressReinforcement)) { return; }
 
 		// クリックしたらボタンを押せないようにする
 		if (isNowProgressReinforcement)
 		{
 			ReinforcementButton.GetComponent<UIButton>().enabled = false;
 		}
-
-		// Passing the tutorial flag lets this button through the tutorial block that IsButtonPush
-		// applies to every other button.
-		if (IsButtonPush(isNowProgressReinforcement)) { return; }
 
 		// SE
 		SoundManager.PlaySE(6);
