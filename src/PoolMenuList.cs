@@ -212,7 +212,10 @@ public class PoolMenuList : MenuList
             else if (i < dispIndex || i >= dispIndex + dispNum)
             {
                 PoolMenuListDummy item = this.list[i] as PoolMenuListDummy;
-                this.DetachItem(item);
+                if (item.child != null)
+                {
+                    this.DetachItem(item);
+                }
             }
         }
 
@@ -243,8 +246,12 @@ public class PoolMenuList : MenuList
                     {
                         //なければ先頭を持ってくる
                         child = this.poolItems.FirstOrDefault();
-                        updateCallback(child as T, i);
-                        this.AttachItem(item, child);
+                        // With every pooled item in use the row stays empty, as rows out of view do.
+                        if (child != null)
+                        {
+                            updateCallback(child as T, i);
+                            this.AttachItem(item, child);
+                        }
                     }
                 }
             }
