@@ -123,13 +123,17 @@ public class ADC_Particle : AutoDestructChecker
 public class ADC_Timer : AutoDestructChecker
 {
 	public float timer = 0;
+	// The time still to run; each AdTargetInit starts it again from timer, so an AutoHide shown
+	// again waits the whole time once more.
+	float timeLeft;
 
 	/// <summary>
 	/// A timer of zero or less never adds to count and so never delays destruction.
 	/// </summary>
 	public override void AdTargetInit ()
 	{
-		if (null != adTarget && timer > 0) {
+		timeLeft = timer;
+		if (null != adTarget && timeLeft > 0) {
 			adTarget.count++;
 		}
 	}
@@ -139,12 +143,12 @@ public class ADC_Timer : AutoDestructChecker
 		if (null == adTarget) {
 			return;
 		}
-		if (timer <= 0) {
+		if (timeLeft <= 0) {
 			return;
 		}
-		timer -= Time.deltaTime;
+		timeLeft -= Time.deltaTime;
 		// Takes one from count exactly once, on the frame the timer crosses zero.
-		if (timer <= 0) {
+		if (timeLeft <= 0) {
 			adTarget.count--;
 		}
 	}
