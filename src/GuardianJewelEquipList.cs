@@ -98,10 +98,12 @@ public class GuardianJewelEquipList : MonoBehaviour
 
     IEnumerator JewelAtlasSetupWait(UIAtlas _jewelAtlas)
     {
-        // This loop never ends if it is given null, because the local parameter cannot change.
+        // An atlas not there yet is looked up again each frame, until the gem's texture is in the
+        // jewel atlas.
         while (_jewelAtlas == null)
         {
             yield return null;
+            _jewelAtlas = SingletonMonoBehaviour<AtlasManager>.Instance.jewelAtlas.GetAtlas(GuardiansUtil.GetTexJewelName(jewel));
         }
         // Checked after the wait so a row destroyed meanwhile does not touch its sprite.
         if (this.isDestroy == true)
