@@ -181,13 +181,13 @@ public class GuardianDetailCardFrame : MonoBehaviour {
 	private void SetFrame(uint _rarity)
 	{
 		string spriteName = string.Empty;
-		// Rarities 1 and 2 share one frame, as do 4 and 5; any other value leaves an empty sprite
+		// Rarities 2 and 3 share one frame, as do 4 and 5; any other value leaves an empty sprite
 		// name.
 		switch(_rarity){
 		case 1:
 			spriteName = "card_frame_rarity_01_g"; break;
 		case 2:
-			spriteName = "card_frame_rarity_01_g"; break;
+			spriteName = "card_frame_rarity_23_g"; break;
 		case 3:
 			spriteName = "card_frame_rarity_23_g"; break;
 		case 4:
