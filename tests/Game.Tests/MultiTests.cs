@@ -180,11 +180,13 @@ namespace Game.Tests
 		{
 			using var run = new GameRun();
 			ServerUser user = run.RegisterUser(true);
-			// attacks fill the skill gauge and clear wave 1; in wave 2 the magic burst (its gauge filled by the
-			// enemies' hits) and a tap on the selected card's skill (twice: a hit may hold the player) send the unison combo
+			// attacks (six presses: a hit may hold the player) fill the skill gauge and clear wave 1; in wave 2 the
+			// magic burst (its gauge filled by the enemies' hits) and a tap on the selected card's skill (twice: a hit
+			// may hold the player) send the unison combo
 			string output = run.Play("testStartup", ToEntrance(ToBattle).Concat(new[] {
 				"wait 3", "tap BattleManager.OnAttackPress", "wait 1", "tap BattleManager.OnAttackPress", "wait 1",
-				"tap BattleManager.OnAttackPress", "wait 1", "tap BattleManager.OnAttackPress", "wait 14",
+				"tap BattleManager.OnAttackPress", "wait 1", "tap BattleManager.OnAttackPress", "wait 1",
+				"tap BattleManager.OnAttackPress", "wait 1", "tap BattleManager.OnAttackPress", "wait 13",
 				"tap BattleViolation.ClickViolationStart", "wait 0.5", "tap BattleCard.OnTap BattleCard(Clone)0", "wait 0.5",
 				"tap BattleCard.OnTap BattleCard(Clone)0", "wait 1", "tap BattleManager.OnAutoPress", "wait 32", "screen" }).ToArray());
 
