@@ -22,10 +22,12 @@ namespace Game.Tests
 		{
 			using var run = new GameRun();
 			run.SavedUser(true);
-			// a screen after each attack, as the chain banner shows for a second
+			// guard pressed twice, as a hit may hold the player; a screen after each attack, as the chain banner
+			// shows for a second
 			var attacks = Enumerable.Range(0, 10).SelectMany(i => new[] { "tap BattleManager.OnAttackPress", "wait 0.3", "screen" }).ToArray();
 			string output = run.Play("testStartup", GameRun.Cmds(GameRun.StartToBattle, "wait 1",
-				"tap BattleManager.OnGuardPress", "wait 1", "screen", "tap BattleManager.OnGuardRelease",
+				"tap BattleManager.OnGuardPress", "wait 0.5", "tap BattleManager.OnGuardPress", "wait 0.5", "screen",
+				"tap BattleManager.OnGuardRelease",
 				attacks, "wait 8", "screen",
 				"tap BattleCard.OnTap BattleCard(Clone)0", "wait 0.5", "screen",
 				"tap ButtonLongPressCheck.OnPress BattleCard(Clone)1/btLongPress true", "wait 0.5", "screen",
